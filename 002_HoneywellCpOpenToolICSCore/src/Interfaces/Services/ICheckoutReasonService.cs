@@ -1,0 +1,11 @@
+using Honeywell.CPOpen.Tool.ICS.Core.Model;
+using Honeywell.CPOpen.Tool.ICS.Interfaces.Common;
+using System.Collections.Generic;
+
+namespace Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services
+{
+    public interface ICheckoutReasonService : IService<CheckoutReasonCoreModel>
+    {
+        IEnumerable<CheckoutReasonCoreModel> GetFiltered(CheckoutReasonSearchParameters filter);
+    }
+}

@@ -1,0 +1,10 @@
+using Honeywell.CPOpen.Tool.ICS.Core.Model;
+using Honeywell.CPOpen.Tool.ICS.Interfaces.Common;
+
+namespace Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services
+{
+    public interface IOverviewDataService : IService<OverviewDataCoreModel>
+    {
+        OverviewDataCoreModel GetByProjectId(int projectId);
+    }
+}

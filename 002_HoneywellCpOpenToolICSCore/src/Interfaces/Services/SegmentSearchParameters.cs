@@ -1,0 +1,13 @@
+namespace Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services
+{
+    /// <summary>
+    /// A null ProjectId is meant to leave the project criterion out.
+    /// </summary>
+    public class SegmentSearchParameters
+    {
+        /// <summary>
+        /// Gets or sets id of the project.
+        /// </summary>
+        public int? ProjectId;
+    }
+}
