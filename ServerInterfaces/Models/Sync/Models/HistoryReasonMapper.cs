@@ -1,0 +1,16 @@
+using System;
+
+namespace Honeywell.CPOpen.Tool.Server.Interfaces.Models.Sync.Models
+{
+    /// <summary>
+    /// Links a point checkout to a reason. Member names are the property names used in changeset values.
+    /// </summary>
+    public class HistoryReasonMapper
+    {
+        public Guid HistoryReasonMappingGuid { get; set; }
+
+        public Guid TestHistoryId { get; set; }
+
+        public Guid ReasonId { get; set; }
+    }
+}

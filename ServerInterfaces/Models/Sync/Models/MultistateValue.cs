@@ -1,0 +1,12 @@
+using System;
+
+namespace Honeywell.CPOpen.Tool.Server.Interfaces.Models.Sync.Models
+{
+    /// <summary>
+    /// Checkout of one MultistateValue point. Member names are the property names used in changeset values.
+    /// </summary>
+    public class MultistateValue
+    {
+        public Guid DataPointId { get; set; }
+    }
+}
