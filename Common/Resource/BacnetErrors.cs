@@ -1,0 +1,82 @@
+namespace Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Resource
+{
+    /// <summary>
+    /// BACnet error classes, numbered as in the standard.
+    /// </summary>
+    public enum ErrorClass
+    {
+        ERROR_CLASS_DEVICE = 0,
+        ERROR_CLASS_OBJECT = 1,
+        ERROR_CLASS_PROPERTY = 2,
+        ERROR_CLASS_RESOURCES = 3,
+        ERROR_CLASS_SECURITY = 4,
+        ERROR_CLASS_SERVICES = 5,
+        ERROR_CLASS_VT = 6,
+        ERROR_CLASS_COMMUNICATION = 7
+    }
+
+    /// <summary>
+    /// BACnet error codes, numbered as in the standard; codes above 255 are the controller
+    /// maker's own.
+    /// </summary>
+    public enum ErrorCode
+    {
+        ERROR_CODE_OTHER = 0,
+        ERROR_CODE_AUTHENTICATION_FAILED = 1,
+        ERROR_CODE_CONFIGURATION_IN_PROGRESS = 2,
+        ERROR_CODE_DEVICE_BUSY = 3,
+        ERROR_CODE_DYNAMIC_CREATION_NOT_SUPPORTED = 4,
+        ERROR_CODE_FILE_ACCESS_DENIED = 5,
+        ERROR_CODE_INCOMPATIBLE_SECURITY_LEVELS = 6,
+        ERROR_CODE_INCONSISTENT_PARAMETERS = 7,
+        ERROR_CODE_INCONSISTENT_SELECTION_CRITERION = 8,
+        ERROR_CODE_INVALID_DATA_TYPE = 9,
+        ERROR_CODE_INVALID_FILE_ACCESS_METHOD = 10,
+        ERROR_CODE_INVALID_FILE_START_POSITION = 11,
+        ERROR_CODE_INVALID_OPERATOR_NAME = 12,
+        ERROR_CODE_INVALID_PARAMETER_DATA_TYPE = 13,
+        ERROR_CODE_INVALID_TIME_STAMP = 14,
+        ERROR_CODE_KEY_GENERATION_ERROR = 15,
+        ERROR_CODE_MISSING_REQUIRED_PARAMETER = 16,
+        ERROR_CODE_NO_OBJECTS_OF_SPECIFIED_TYPE = 17,
+        ERROR_CODE_NO_SPACE_FOR_OBJECT = 18,
+        ERROR_CODE_NO_SPACE_TO_ADD_LIST_ELEMENT = 19,
+        ERROR_CODE_NO_SPACE_TO_WRITE_PROPERTY = 20,
+        ERROR_CODE_NO_VT_SESSIONS_AVAILABLE = 21,
+        ERROR_CODE_PROPERTY_IS_NOT_A_LIST = 22,
+        ERROR_CODE_OBJECT_DELETION_NOT_PERMITTED = 23,
+        ERROR_CODE_OBJECT_IDENTIFIER_ALREADY_EXISTS = 24,
+        ERROR_CODE_OPERATIONAL_PROBLEM = 25,
+        ERROR_CODE_PASSWORD_FAILURE = 26,
+        ERROR_CODE_READ_ACCESS_DENIED = 27,
+        ERROR_CODE_SECURITY_NOT_SUPPORTED = 28,
+        ERROR_CODE_SERVICE_REQUEST_DENIED = 29,
+        ERROR_CODE_TIMEOUT = 30,
+        ERROR_CODE_UNKNOWN_OBJECT = 31,
+        ERROR_CODE_UNKNOWN_PROPERTY = 32,
+        ERROR_CODE_UNKNOWN_VT_CLASS = 34,
+        ERROR_CODE_UNKNOWN_VT_SESSION = 35,
+        ERROR_CODE_UNSUPPORTED_OBJECT_TYPE = 36,
+        ERROR_CODE_VALUE_OUT_OF_RANGE = 37,
+        ERROR_CODE_VT_SESSION_ALREADY_CLOSED = 38,
+        ERROR_CODE_VT_SESSION_TERMINATION_FAILURE = 39,
+        ERROR_CODE_WRITE_ACCESS_DENIED = 40,
+        ERROR_CODE_CHARACTER_SET_NOT_SUPPORTED = 41,
+        ERROR_CODE_INVALID_ARRAY_INDEX = 42,
+        ERROR_CODE_COV_SUBSCRIPTION_FAILED = 43,
+        ERROR_CODE_NOT_COV_PROPERTY = 44,
+        ERROR_CODE_OPTIONAL_FUNCTIONALITY_NOT_SUPPORTED = 45,
+        ERROR_CODE_INVALID_CONFIGURATION_DATA = 46,
+        ERROR_CODE_NO_FACTORY_CURVE_IN_VAV = 256
+    }
+
+    /// <summary>
+    /// Failures of the communication layer itself, reported in place of a BACnet error code
+    /// (the class then carries the second value). Outside the BACnet code range.
+    /// </summary>
+    public enum ResponseCode
+    {
+        StatusFailedToDecodeData = 1001,
+        StatusFailedToSendRequest = 1002
+    }
+}
