@@ -2,6 +2,7 @@
 using Honeywell.CpOpen.Tool.ICS.Core;
 using Honeywell.CpOpen.Tool.ICS.DAL.Models;
 using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services;
+using Honeywell.CpOpen.Tool.ICS.Core.Model;
 using Honeywell.CPOpen.Tool.ICS.Core.Model;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Enums;

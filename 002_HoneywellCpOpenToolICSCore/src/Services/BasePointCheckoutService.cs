@@ -154,7 +154,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
                 }
                 else
                 {
-                    if (Repository.Insert(dbModel, true).OperationResult == DatabaseOperationResult.Fail)
+                    if (Repository.Insert(dbModel, true).OperationResult == (int)DatabaseOperationResult.Fail)
                     {
                         Logger.Error("Checkout", () => "Failed to creatae db with controller values");
                     }
@@ -346,7 +346,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
             }
             else
             {
-                if (Repository.Insert(dbModel, true).OperationResult == DatabaseOperationResult.Fail)
+                if (Repository.Insert(dbModel, true).OperationResult == (int)DatabaseOperationResult.Fail)
                 {
                     writeResult.WriteStatusData = WriteStatus.Failed;
                 }

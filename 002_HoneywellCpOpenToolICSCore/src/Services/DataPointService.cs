@@ -280,7 +280,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
                     {
                         query = query.Where(x => currentPlantIds.Contains(x.PlantId));
                     }
-                    query = query.FilterTextQuery(filter.FilterText);
+                    query = query.FilterTextQuery(filter.DataPointName);
                     // Include ids are ORed onto a false predicate, so a point matches if its id
                     // equals any of them.
                     var predicate = PredicateBuilder.False<DataPoint>();

@@ -99,7 +99,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
                 InsertionOperationResult result = this.Repository.Insert(Honeywell.CpOpen.Tool.ICS.Core.ObjectMapper.GetInstance().Map<FunctionalCheckoutHistory, FunctionalCheckoutHistoryCoreModel>(historyRecord), true);
                 // The result starts as Failed and only a Success from the repository turns it to
                 // Success.
-                writeResult.WriteStatusData = ((result.OperationResult == DatabaseOperationResult.Success) ? WriteStatus.Success : WriteStatus.Failed);
+                writeResult.WriteStatusData = ((result.OperationResult == (int)DatabaseOperationResult.Success) ? WriteStatus.Success : WriteStatus.Failed);
             }
 
             return writeResult;

@@ -125,7 +125,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
                 // is never added for a point whose status update failed.
                 var associatedPointHistoryCoreModel = Repository.Insert(testrecord);
 
-                if (associatedPointHistoryCoreModel.OperationResult == Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Model.InsertionOperationResult.Failed)
+                if (associatedPointHistoryCoreModel.OperationResult == (int)DatabaseOperationResult.Fail)
                 {
                     return new WriteResult { WriteStatusData = WriteStatus.Failed, EntityPropertyModel = entityProp };             
                 }

@@ -16,7 +16,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
     /// Besides plain CRUD, this service keeps the project's overview counters (SOO count and
     /// per-status checkout counts) in step with every create, save and delete.
     /// </summary>
-    public class SOOService : BaseService<SOOCoreModel, SOO>, ISOOService
+    public partial class SOOService : BaseService<SOOCoreModel, SOO>, ISOOService
     {
         private readonly IOverviewDataService _overviewDataService;
 

@@ -82,7 +82,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync
                   return ImportFileOperationStatus.Failed;
                 }
                 var gzipStreamResult = _cloudAdapter.ImportBinaries(projectGuid, selectedControllers);
-                if (gzipStreamResult.ImportBinariesOperationStatus == ImportFileOperationStatus.Success)
+                if (gzipStreamResult.ImportBinariesOperationStatus == ImportFileOperationStatus.Successful)
                 {                 
                     // Binaries are unpacked into a folder named after the project, under the
                     // personal directory. The name is escaped first so it forms a valid path part.
@@ -96,7 +96,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync
                         return ImportFileOperationStatus.Failed;
                     }
                     return (_changesetDataUpdater.UpdateControllerBinaryDetails(binaryDetails)
-                  ? ImportFileOperationStatus.Success
+                  ? ImportFileOperationStatus.Successful
                   : ImportFileOperationStatus.Failed);
                 }
                 // Any status other than Success from the adapter is passed through unchanged.

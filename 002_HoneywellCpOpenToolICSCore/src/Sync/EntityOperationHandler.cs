@@ -55,13 +55,13 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync
         /// </summary>
         /// <param name="service">The service.</param>
         /// <returns></returns>
-        public EntityOperationResult InsertAllEntities(IService<T> service)
+        public EntityOperationResult<IEnumerable<T>> InsertAllEntities(IService<T> service)
         {
             // Inserts every entity gathered by AddEntity since the last Clear; an empty list is
             // passed through as is, and the returned Entity is the same list, so a later Clear
             // empties it too.
             var result = service.CreateAll(_newEntities, true);
-            return new EntityOperationResult { IsSucceeded = result , Entity = _newEntities };
+            return new EntityOperationResult<IEnumerable<T>> { IsSucceeded = result , Entity = _newEntities };
         }
 
         /// <summary>

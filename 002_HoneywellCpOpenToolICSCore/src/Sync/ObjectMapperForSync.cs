@@ -16,7 +16,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync
     /// <summary>
     /// Map client to server mapping
     /// </summary>
-    public class ObjectMapperForSync : IObjectMapperForSync
+    public partial class ObjectMapperForSync : IObjectMapperForSync
     {
         /// <summary>
         /// Type Property Mapping.
@@ -187,6 +187,7 @@ t1 => t1.InstanceId, t2 => t2.ID, EntityType.ParameterPoint.ToString());
             // PowerLineInstallation), unlike the other checklist comments, which share one name.
             Map<InstallChecklist, Server.Interfaces.Models.Sync.Models.InstallChecklist, string, string>(
            t1 => t1.PowerLineInstallationComment, t2 => t2.PowerLineInstallation, EntityType.InstallChecklist.ToString());
+            RegisterUnderProcessorEntityTypes();
         }
 
         /// <summary>

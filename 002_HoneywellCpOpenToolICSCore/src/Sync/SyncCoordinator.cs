@@ -125,11 +125,11 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync
             try
             {
                 ImportBinariesOperationResultAsList importBinariesOperationResult = _studioClientAdapter.ImportBinary(controllerList,projectId);
-                if (importBinariesOperationResult.ImportBinariesOperationStatus == ImportFileOperationStatus.Success)
+                if (importBinariesOperationResult.ImportBinariesOperationStatus == ImportFileOperationStatus.Successful)
                 {
                    // A successful import is still reported as Failed if the binary details cannot
                    // be saved locally.
-                   return _changesetDataUpdater.UpdateControllerBinaryDetails(importBinariesOperationResult.BinaryDetails) ? ImportFileOperationStatus.Success : ImportFileOperationStatus.Failed;
+                   return _changesetDataUpdater.UpdateControllerBinaryDetails(importBinariesOperationResult.BinaryDetails) ? ImportFileOperationStatus.Successful : ImportFileOperationStatus.Failed;
                 }
                 return importBinariesOperationResult.ImportBinariesOperationStatus;
             }

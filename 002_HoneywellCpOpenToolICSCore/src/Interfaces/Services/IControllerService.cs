@@ -29,5 +29,6 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services
         int GetTotalControllersCount(int projectId);
         int GetPlantControllersCount(int projectId);
         int GetUnitaryControllersCount(int projectId);
+        System.Linq.IQueryable<ControllerDataPoints> GetAllIQueryable();
     }
 }

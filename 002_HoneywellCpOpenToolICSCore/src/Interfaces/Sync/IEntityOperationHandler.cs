@@ -15,7 +15,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Sync
         /// Items are only collected here; they are written later by InsertAllEntities.
         /// </summary>
         void AddEntity(IDictionary<string, string> entityValues, Action<T> defaultValueSetter);
-        EntityOperationResult InsertAllEntities(IService<T> service);
+        EntityOperationResult<IEnumerable<T>> InsertAllEntities(IService<T> service);
         bool UpdateEntity(IService<T> repository, IDictionary<string, string> entityValues, T existingItem);
         bool DeleteEntity(IService<T> repository, T existingItem);
         /// <summary>

@@ -19,7 +19,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
     public class BvEntityChangesetProcessor : BaseChangesetEntityProcessor<BvPointCheckoutCoreModel>
     {
         private readonly IPointCheckoutService<BvPointCheckoutCoreModel> _bvService;
-        private IList<Controller> _controllersCache;
+        private IList<Honeywell.CpOpen.Tool.ICS.DAL.Models.Controller> _controllersCache;
         private IDictionary<int, DataPointCoreModel> _dataPointsCache;
         private IList<BvPointCheckoutCoreModel> _bvpointsCache;
 
@@ -40,7 +40,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
 
             // The server's BinaryValue DataPointId guid is converted to a local data point id
             // through DataPointsCache.
-            var dataPointId1Key = GetMemberPropertyName((BinaryValue x) => x.DataPointId);
+            var dataPointId1Key = GetMemberPropertyName((Server.Interfaces.Models.Sync.Models.BinaryValue x) => x.DataPointId);
 
             GuidToIdConverterMap.Add(dataPointId1Key, DataPointsCache);
 

@@ -32,7 +32,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
 
         protected override Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util.TwoKeyDictionary<string, string, Honeywell.CPOpen.Tool.ICS.Core.Model.CheckoutTestHistoryCoreModel> MainCache
         {
-            get { return Honeywell.CPOpen.Tool.ICS.Core.Common.DataCacheHolder.CheckoutTestHistoryCache; }
+            get { return DataCacheHolder.CheckoutTestHistoryCache; }
         }
 
         public CheckoutTestHistoryChangesetEntityProcessor(IPointHistoryService checkoutTestHistoryService, IProjectService projectService, IEntityOperationHandler<Honeywell.CPOpen.Tool.ICS.Core.Model.CheckoutTestHistoryCoreModel> entityOperationHandler,
@@ -102,7 +102,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
 
             // New entities gathered by ProcessEntity are inserted in one batch; a failure throws,
             // which stops the status refresh and percentage recalculation below.
-            EntityOperationResult<List<Honeywell.CPOpen.Tool.ICS.Core.Model.CheckoutTestHistoryCoreModel>> modesInsertResult =
+            EntityOperationResult<IEnumerable<Honeywell.CPOpen.Tool.ICS.Core.Model.CheckoutTestHistoryCoreModel>> modesInsertResult =
             EntityOperationHandler.InsertAllEntities(DataService);
 
             if (modesInsertResult.IsSucceeded)
@@ -127,12 +127,12 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
                 // The newest point test is chosen by parsed TestedOn across every history row in
                 // the cache, not just this batch, so an older incoming test does not override a
                 // newer one.
-                CheckoutTestHistoryCoreModel lastPointCheckout = MainCache.Values.Where(h => h.DataPointId == dataPoint.Id && h.CheckoutType == CheckoutType.Point).OrderByDescending(h => DateTimeParser.ParseAllFormats(h.TestedOn)).FirstOrDefault();
+                CheckoutTestHistoryCoreModel lastPointCheckout = MainCache.Values.Where(h => h.DataPointId == dataPoint.Id && h.CheckoutType == (int)CheckoutType.Point).OrderByDescending(h => DateTimeParser.ParseAllFormats(h.TestedOn)).FirstOrDefault();
                 // A point with no point-type history keeps its current PointStatusId.
                 if (lastPointCheckout != null)
                     dataPoint.PointStatusId = lastPointCheckout.CheckoutStatusId;
 
-                CheckoutTestHistoryCoreModel lastWiringCheckout = MainCache.Values.Where(h => h.DataPointId == dataPoint.Id && h.CheckoutType == CheckoutType.Wiring).OrderByDescending(h => DateTimeParser.ParseAllFormats(h.TestedOn)).FirstOrDefault();
+                CheckoutTestHistoryCoreModel lastWiringCheckout = MainCache.Values.Where(h => h.DataPointId == dataPoint.Id && h.CheckoutType == (int)CheckoutType.Wiring).OrderByDescending(h => DateTimeParser.ParseAllFormats(h.TestedOn)).FirstOrDefault();
                 // A point with no wiring-type history keeps its current WiringStatusId.
                 if (lastWiringCheckout != null)
                     dataPoint.WiringStatusId = lastWiringCheckout.CheckoutStatusId;

@@ -18,7 +18,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
     {
         protected override TwoKeyDictionary<string, string, ControllerCoreModel> MainCache
         {
-            get { return Honeywell.CPOpen.Tool.ICS.Core.Common.DataCacheHolder.ControllersCache; }
+            get { return DataCacheHolder.ControllersCache; }
         }
 
         public ControllerEntityChangesetProcessor(IControllerService controllerService,
