@@ -3,7 +3,7 @@ using System.Linq;
 using Honeywell.CPOpen.Tool.ICS.Core;
 using Xunit;
 
-namespace Tests.Core
+namespace Tests
 {
     public class DateTimeTests
     {

@@ -4,7 +4,7 @@ using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Resource;
 using Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler;
 using Xunit;
 
-namespace Tests.Core
+namespace Tests
 {
     public class ErrorDetailsTests
     {

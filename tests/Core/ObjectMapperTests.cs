@@ -3,7 +3,7 @@ using Xunit;
 using Core = Honeywell.CpOpen.Tool.ICS.Core.Model;
 using Dal = Honeywell.CpOpen.Tool.ICS.DAL.Models;
 
-namespace Tests.Core
+namespace Tests
 {
     public class ObjectMapperTests
     {
@@ -36,7 +36,7 @@ namespace Tests.Core
         public void An_unregistered_pair_throws()
         {
             Assert.Throws<System.NotImplementedException>(() =>
-                ObjectMapper.GetInstance().Map<Core.UserCoreModel, Dal.Controller>(new Dal.Controller()));
+                ObjectMapper.GetInstance().Map<Core.ControllerCoreModel, Dal.Plant>(new Dal.Plant()));
         }
     }
 }

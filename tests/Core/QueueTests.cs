@@ -6,7 +6,7 @@ using Honeywell.CPOpen.Tool.ICS.Core;
 using Honeywell.CPOpen.Tool.ICS.Core.Utilities;
 using Xunit;
 
-namespace Tests.Core
+namespace Tests
 {
     public class QueueTests
     {

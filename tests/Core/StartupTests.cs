@@ -5,7 +5,7 @@ using Honeywell.CPOpen.Tool.ICS.Core.Init;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common;
 using Xunit;
 
-namespace Tests.Core
+namespace Tests
 {
     public class StartupTests
     {
