@@ -5,12 +5,12 @@ namespace Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Enums
     /// </summary>
     public enum CheckoutStatus
     {
-        NotTested = 0,
-        NotEvaluated = NotTested,
         Passed = 1,
         Pass = Passed,
         Failed = 2,
         Unable = 3,
-        NotRequired = 4
+        NotTested = 4,
+        NotEvaluated = NotTested,
+        NotRequired = 5
     }
 }

@@ -32,19 +32,19 @@ namespace Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Enums
         Bv = BinaryValue,
         BV = BinaryValue,
 
-        MultiStateInput = 7,
+        MultiStateInput = 9,
         MI = MultiStateInput,
         MultiState = MultiStateInput,
 
-        MultiStateOutput = 8,
+        MultiStateOutput = 18,
         Mo = MultiStateOutput,
         MO = MultiStateOutput,
 
-        MultiStateValue = 9,
+        MultiStateValue = 7,
         Mv = MultiStateValue,
         MV = MultiStateValue,
 
-        Accumulator = 10,
+        Accumulator = 17,
         ACC = Accumulator,
 
         // Field controller variables and parameters.

@@ -2,16 +2,13 @@ namespace Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Enums
 {
     /// <summary>
     /// Result of a point, wiring or sequence checkout, as stored in PointStatusId, WiringStatusId,
-    /// CheckoutStatusId and SOO.CheckoutStatus. The screens name the five stored values in
+    /// CheckoutStatusId and SOO.CheckoutStatus. The screens name the stored values in
     /// several ways; those names share the values.
     /// </summary>
     public enum PointCheckoutStatus
     {
-        NotTested = 0,
-        TestAgain = NotTested,
-        NoStatus = NotTested,
-        Blank = NotTested,
-        NotCheckedOut = NotTested,
+        Blank = 0,
+        NoStatus = Blank,
 
         Passed = 1,
         Pass = Passed,
@@ -27,7 +24,12 @@ namespace Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Enums
         NotComplete = UnableToTest,
         CheckedOutToTemplate = UnableToTest,
 
-        NotRequired = 4,
+        // A new point starts at 4 (DataPointCoreModel); imported software points get 5 for wiring.
+        NotTested = 4,
+        TestAgain = NotTested,
+        NotCheckedOut = NotTested,
+
+        NotRequired = 5,
         Waived = NotRequired,
         CheckedOut = NotRequired
     }
