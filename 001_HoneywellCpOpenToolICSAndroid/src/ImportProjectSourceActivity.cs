@@ -208,13 +208,15 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         }
 
         /// <summary>
-        /// Saves the cloud URL to the default shared preferences before each cloud operation runs.
+        /// Saves the cloud URL to the default shared preferences before each cloud operation runs,
+        /// unless a URL is already set there.
         /// </summary>
         private void ProceedCloudActivity()
         {
             using (var preferences = PreferenceManager.GetDefaultSharedPreferences(Application.Context))
             {
-                preferences.Edit().PutString(CLOUD_URL, _cloudUrl).Commit();
+                if (!preferences.Contains(CLOUD_URL))
+                    preferences.Edit().PutString(CLOUD_URL, _cloudUrl).Commit();
                 // After a relogin, any open progress or result dialogs are closed and the flags
                 // are switched, so the next token expiry ends in a failure dialog and not in
                 // another sign-in loop.

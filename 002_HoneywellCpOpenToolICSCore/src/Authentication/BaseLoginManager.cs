@@ -1,4 +1,5 @@
 using Honeywell.CPOpen.Tool.ICS.Core.Authentication.Interfaces;
+using Honeywell.CPOpen.Tool.ICS.Core.Interfaces;
 using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util.IoC;
 using System;
@@ -12,7 +13,8 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Authentication
         protected const string LASTLOGGEDIN_TIME = "lastloggedin_time";
         protected readonly string CLIENTSECRET_VALUE = "YOUR_CLIENT_SECRET";
         protected readonly string CLIENTID_VALUE = "YOUR_CLIENT_ID";      
-        protected readonly string OAUTH_BASE_URI = "https://sso.example";
+        protected const string SSO_BASE_URL = "SsoBaseUrl";
+        protected readonly string OAUTH_BASE_URI = PreferenceOrDefault(SSO_BASE_URL, "https://sso.example");
         protected readonly string SCOPE = "openid profile email";
         protected readonly string REFRESH_TOKEN = "refresh_token";
         protected readonly string ACCESS_TOKEN = "access_token";
@@ -102,6 +104,16 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Authentication
             // Fire-and-forget: the result, including a faulted task, is handed to
             // AccessTokenRefreshed on a thread-pool thread.
             _authenticator.GetAccessTokenFromRefreshTokenAsync(data, tokenUrl).ContinueWith(x => { AccessTokenRefreshed(x); });
+        }
+
+        /// <summary>
+        /// The sign-in address is read from the user preferences, so it can point at another
+        /// server; the code's address is the default.
+        /// </summary>
+        private static string PreferenceOrDefault(string key, string defaultValue)
+        {
+            var preferences = InversionOfControlWrapper.GetInstance().Create<IUserPreferences>();
+            return preferences.DoesValueExist(key) ? preferences.GetValue<string>(key) : defaultValue;
         }
 
         protected bool HasValidSession()
