@@ -287,8 +287,8 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
                     if (currentIncludeIds != null && currentIncludeIds.Any())
                     {
                         predicate = currentIncludeIds.Aggregate(predicate, (value, devType) => value.Or(i => i.Id == devType));
+                        query = query.Where(predicate);
                     }
-                    query = query.Where(predicate);
 
                     // The predicate is reset so that the controller condition is built
                     // independently of the include condition.
@@ -313,8 +313,8 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
                             .SelectMany(c => c.DataPoints)
                             .Select(d => d.Id)
                             .ToList()
-                            .Except(extInc)
-                            .Union(extEx)
+                            .Except(extEx)
+                            .Union(extInc)
                             .ToList()
                             .ForEach(x =>
                             {

@@ -1,0 +1,81 @@
+using System;
+using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
+
+namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
+{
+    /// <summary>
+    /// Checkout view of a binary output point.
+    /// </summary>
+    public class BoPointCheckoutViewModel : PointCheckoutBase
+    {
+        public BoPointCheckoutViewModel()
+        {
+            StateText = string.Empty;
+        }
+
+        /// <summary>
+        /// State number, "0" or "1".
+        /// </summary>
+        public string PresentValue { get => Get<string>(); set => Set(value); }
+
+        public string Polarity { get => Get<string>(); set => Set(value); }
+
+        public string TerminalAddress { get => Get<string>(); set => Set(value); }
+
+        /// <summary>
+        /// State names separated by ';'.
+        /// </summary>
+        public string StateText { get => Get<string>(); set => Set(value); }
+
+        public string RelinquishDefault { get => Get<string>(); set => Set(value); }
+
+        /// <summary>
+        /// Safety position by number: 0 hold, 1 off, 2 on.
+        /// </summary>
+        public string SafetyPosition { get => Get<string>(); set => Set(value); }
+
+        /// <summary>
+        /// Packed object identifier of the elapsed-time event enrollment.
+        /// </summary>
+        public int ElapsedTimeEEObjectId { get => Get<int>(); set => Set(value); }
+
+        /// <summary>
+        /// Packed object identifier of the change-of-state-count event enrollment.
+        /// </summary>
+        public int ChangeOfStateCountEEObjectId { get => Get<int>(); set => Set(value); }
+
+        public string ActiveText { get => Get<string>(); set => Set(value); }
+
+        public string InActiveText { get => Get<string>(); set => Set(value); }
+
+        public string MinOffTime { get => Get<string>(); set => Set(value); }
+
+        public string MinOnTime { get => Get<string>(); set => Set(value); }
+
+        public string PriorityArray { get => Get<string>(); set => Set(value); }
+
+        /// <summary>
+        /// Called on the UI thread with the priority array whenever it is received.
+        /// </summary>
+        public EventHandler<EventArgs<string>> PriorityArrayChanged { get; set; }
+
+        /// <summary>
+        /// Called on the UI thread with the present value whenever it is received.
+        /// </summary>
+        public EventHandler<EventArgs<string>> PresentValueReceived { get; set; }
+
+        protected override void OnPropertyUpdated(string propertyName)
+        {
+            base.OnPropertyUpdated(propertyName);
+            if (propertyName == nameof(PriorityArray))
+            {
+                RaiseOnUIThread(PriorityArrayChanged, PriorityArray);
+            }
+
+            if (propertyName == nameof(PresentValue))
+            {
+                RaiseOnUIThread(PresentValueReceived, PresentValue);
+            }
+        }
+    }
+}
