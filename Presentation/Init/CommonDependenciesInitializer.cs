@@ -61,6 +61,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Init
             container.Register<ISubnetService, SubnetService>();
             container.Register<IChannelService, ChannelService>();
             container.Register<IControllerService, ControllerService>();
+            container.Register<IOverviewControllerService, ControllerService>();
             container.Register<IPlantService, PlantService>();
             container.Register<ISegmentService, SegmentService>();
             container.Register<ISOOService, SOOService>();
@@ -75,6 +76,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Init
             container.Register<IFunctionalCheckoutReasonMapperService, FunctionalCheckoutReasonMapperService>();
             container.Register<IInstallCheckListService, InstallCheckListService>();
             container.Register<IOverviewDataService, OverviewDataService>();
+            container.Register<IOverviewService, OverviewDataService>();
             container.Register<IChangeTrackingService, ChangeTrackingService>();
         }
 

@@ -12,7 +12,7 @@ using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
 
 namespace Honeywell.CPOpen.Tool.ICS.Core.Services
 {
-    public partial class ControllerService
+    public partial class ControllerService : IOverviewControllerService
     {
         /// <summary>
         /// Sets the controller's percentage for the checkout type on the model; the model is not

@@ -10,7 +10,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
     /// <summary>
     /// The OverviewData service
     /// </summary>
-    public class OverviewDataService : BaseService<OverviewDataCoreModel, OverviewData>, IOverviewDataService
+    public class OverviewDataService : BaseService<OverviewDataCoreModel, OverviewData>, IOverviewDataService, IOverviewService
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="OverviewDataService" /> class.
