@@ -49,7 +49,7 @@ namespace Honeywell.CPOpen.Tool.ICS.DAL.Repositories
                 return;
             }
 
-            foreach (TableMapping.Column column in mapping.Columns.Where(column => !column.IsPK))
+            foreach (TableMapping.Column column in mapping.Columns.Where(column => !column.IsAutoInc))
             {
                 if (change.Operation == Operation.Add || !Equals(column.GetValue(change.Entity), column.GetValue(change.Original)))
                 {

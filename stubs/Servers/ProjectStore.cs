@@ -153,7 +153,7 @@ namespace Servers
         /// <summary>
         /// The changes from the version after baseVersion up to the latest, folded into one item
         /// per entity: an entity missing at the base and present now is an Add with all its
-        /// values, one present at both an Edit with the values changed since, one present at the
+        /// values, one present at both an Edit with all its current values, one present at the
         /// base and gone now a Remove. Returns the latest version with them.
         /// </summary>
         public StoredVersion ChangesSince(StoredProject project, Guid baseVersion, out List<ChangesetItem> items)
@@ -176,7 +176,7 @@ namespace Servers
                     }
                     else if (exists)
                     {
-                        items.Add(NewItem(key, Operation.Edit, since.States[key].Values));
+                        items.Add(NewItem(key, Operation.Edit, now.States[key].Values));
                     }
                     else if (existed)
                     {

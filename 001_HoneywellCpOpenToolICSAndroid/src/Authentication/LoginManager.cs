@@ -37,6 +37,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Authentication
             _authAccountStore = AuthAccountStore.GetAccountStoreInstance(_context);
             _userService = InversionOfControlWrapper.GetInstance().Create<IUserService>();
             AuthAccountStore.ServiceId = serviceId;
+            _authenticator = CreateAuthenticator();
         }
 
         protected override string AccessTokenRefreshTime {
@@ -153,9 +154,13 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Authentication
         /// Builds a fresh authenticator on every call. Completed is wired to AccessTokenReceived,
         /// the start of the sign-in chain.
         /// </summary>
-        private Intent SignInPageIntent()
+        /// <summary>
+        /// The authenticator that signs in, and that renews the access token from the refresh
+        /// token; the constructor makes one too, so a session can be renewed before any sign-in.
+        /// </summary>
+        private LDAPAuthenticator CreateAuthenticator()
         {
-            _authenticator = new LDAPAuthenticator(
+            return new LDAPAuthenticator(
                 CLIENTID_VALUE,
                 CLIENTSECRET_VALUE,
                 SCOPE,
@@ -163,6 +168,11 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Authentication
                 new Uri(OAUTH_BASE_URI + "/admin/OauthResponse.jsp"),
                 new Uri(OAUTH_BASE_URI + "/as/token.oauth2"),
                 null);
+        }
+
+        private Intent SignInPageIntent()
+        {
+            _authenticator = CreateAuthenticator();
 
             (_authenticator as LDAPAuthenticator).AllowCancel = allowCancel;
             (_authenticator as LDAPAuthenticator).Completed += AccessTokenReceived;

@@ -268,7 +268,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync
                 // version row exists or it fails to parse.
                 var exportStatus = _cloudAdapter.ExportChangesetToCloud(changeset, GetCurrentVersionOfProject(Guid.Parse(projectGuid)));
 
-                if (exportStatus.Result == ExportResult.Fail)
+                if (exportStatus.Result == ExportResult.Fail || exportStatus.Result == ExportResult.ExpiredToken)
                 {
                     return exportStatus;
                 }
