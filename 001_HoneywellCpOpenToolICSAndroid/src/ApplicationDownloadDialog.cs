@@ -1,3 +1,4 @@
+using IoC = Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util.IoC;
 using Android.App;
 using Android.Views;
 using Android.Views.Animations;

@@ -271,7 +271,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     {
                         intent.PutExtra("TitleKey", model.DataPointName);
                         intent.PutExtra("PointIdKey", model.DataPointId);
-                        intent.PutExtra("PointTypeKey", model.DataPointType);
+                        intent.PutExtra("PointTypeKey", (int)model.DataPointType);
                         intent.PutExtra("IsControllerOnlineKey", IsControllerOnline);
                         _activity.StartActivity(intent);
                     }

@@ -11,6 +11,7 @@ using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Enums;
 using Java.Lang;
 using System.Collections.Generic;
 using Honeywell.CPOpen.Interfaces.Common;
+using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
 using Honeywell.CpOpen.Tool.ICS.Android.Utility;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util.IoC;
 

@@ -4,6 +4,7 @@ using Android.Support.V4.App;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Honeywell.CPOpen.Interfaces.Common;
+using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
 using Honeywell.CpOpen.Tool.ICS.Android.Utility;
 using Honeywell.CPOpen.Tool.ICS.Core;
 using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services;

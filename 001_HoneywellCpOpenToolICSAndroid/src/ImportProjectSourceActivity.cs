@@ -28,6 +28,8 @@ using GalaSoft.MvvmLight.Helpers;
 
 namespace Honeywell.CpOpen.Tool.ICS.Android
 {
+    using Core = Honeywell.CPOpen.Tool.ICS.Core;
+
     [Activity(Label = "Import project", Icon = "@mipmap/icon", Theme = "@style/AppTheme", ScreenOrientation = ScreenOrientation.Portrait)]
     public class ImportProjectSourceActivity : BaseActionBarActivity
     {
@@ -368,7 +370,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     SyncPresenter.OnProgressPercentChanged += SyncPresenter_OnProgressPercentUpdated;
                     // Starts as Failed, so if ExportLatestChangeset is never reached the status
                     // still reads as a failure.
-                    CloudExportStatus cloudExportStatus = new CloudExportStatus { Result = ExportResult.Failed };
+                    CloudExportStatus cloudExportStatus = new CloudExportStatus { Result = ExportResult.Fail };
                     Logger.Debug("Connection", () => $"Sync To Studio : Connected : {TimeProvider.GetCurrentTime()}");
                     string projectGuid = _projectService.GetById(projectId).Guid;
                     // Only a completed pull from the cloud goes on to export the latest changeset;
@@ -396,7 +398,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                                 }
                                 Core.UITaskExecutor.Execute(() => { SyncCompleteDialog(); });
                                 break;
-                            case ExportResult.Failed:
+                            case ExportResult.Fail:
                                     string errorMessage = "Sync Failed.";
                                     if (cloudExportStatus.ErrorMessages != null && cloudExportStatus.ErrorMessages.Count != 0)
                                     {

@@ -8,7 +8,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
     /// </summary>
     public static class PeerConnectionHelper
     {
-        public static bool HasPeerConnection(Java.Lang.Object jObj)
+        public static bool HasPeerConnection(this Java.Lang.Object jObj)
         {
             // A zero Handle means the wrapper has no native peer, so the object is unusable.
             return jObj != null && jObj.Handle != IntPtr.Zero;

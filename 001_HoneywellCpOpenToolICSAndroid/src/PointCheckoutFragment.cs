@@ -820,7 +820,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             // on that position.
             if (this.IsWiringCheckout)
             {
-                this._bindingsList.Add(SetBinding(() => PointCheckoutViewModel.WiringCheckoutStatus).WhenSourceChanges(() =>
+                this._bindingsList.Add(this.SetBinding(() => PointCheckoutViewModel.WiringCheckoutStatus).WhenSourceChanges(() =>
                 {
                     this.UpdateUI(this.GetCurrentCheckoutStatus());
                     this._callback.UpdateHistoryCountValue();
@@ -829,7 +829,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             }
             else
             {
-                this._bindingsList.Add(SetBinding(() => PointCheckoutViewModel.CheckoutStatus).WhenSourceChanges(() =>
+                this._bindingsList.Add(this.SetBinding(() => PointCheckoutViewModel.CheckoutStatus).WhenSourceChanges(() =>
                 {
                     this.UpdateUI(this.GetCurrentCheckoutStatus());
                     this._callback.UpdateHistoryCountValue();

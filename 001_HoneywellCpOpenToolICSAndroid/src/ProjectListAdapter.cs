@@ -43,6 +43,23 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             _typeBold = Typeface.CreateFromAsset(_activity.Assets, "fonts/HoneywellSans-Bold.otf");
         }
 
+        /// <summary>
+        /// ProjectListFragment's list; its host must be the ProjectListActivity that the row menus
+        /// call. The rows mark the open project themselves, and SelectedItem is the fragment's row.
+        /// </summary>
+        public ProjectListAdapter(Activity activity, IList<ProjectCoreModel> projectList, IAdapterCallback adapterCallback, int openProjectId)
+            : this(projectList.ToList(), (ProjectListActivity)activity)
+        {
+            Inflater = activity.LayoutInflater;
+        }
+
+        public int SelectedItem { get; set; } = -1;
+
+        public void SetOpenProjectId()
+        {
+            NotifyDataSetChanged();
+        }
+
         public override long GetItemId(int position)
         {
             // The id is just the position, so ids are not stable across inserts or removals.
@@ -78,9 +95,9 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             if (_projectCoreModelList != null && _projectCoreModelList.Count > 0)
             {
                 var baseModel = _projectCoreModelList[position];
-                // Every row that gets drawn is forced back to NotSynced in the shared list, so
+                // Every row that gets drawn is forced back to NotDownloaded in the shared list, so
                 // this status never survives a redraw, whatever the model held before.
-                baseModel.DownloadStatus = ProjectCoreModel.ProjectStatus.NotSynced;
+                baseModel.DownloadStatus = ProjectCoreModel.ProjectStatus.NotDownloaded;
                 // The row's model is kept in a field so ValueSyncUp can read it. It is overwritten
                 // on every GetView call and is only meaningful during the current call.
                 _model = _projectCoreModelList[position];

@@ -187,7 +187,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 {
                     // The open project id is stored before the callback, the dialog and the
                     // adapter refresh run, so each of them sees the new project.
-                    _openProjectManager.SetOpenProjectId(_projectIDList[_selectedIndex].Id);
+                    _openProjectManager.SetProjectId(_projectIDList[_selectedIndex].Id);
                     _expListCallback.OnActionCalled();
                     ShowProjectListMessageDialog();
                     _projectListAdapter.SetOpenProjectId();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using IoC = Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util.IoC;
 using Android.Content;
 using Android.Runtime;
 using Android.Views;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Honeywell.CpOpen.Tool.ICS.Core.Model;
 using Honeywell.CPOpen.Tool.ICS.Core.Interfaces;
 using Honeywell.CPOpen.Tool.ICS.Core.Sync.ClientAdapter;
 using Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels;
@@ -24,5 +26,11 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Interfaces
         InsertOperationResult SyncFromCloud(string projectGuid, string token);
 
         CloudExportStatus ExportLatestChangeset(int projectId, string projectGuid, string token);
+
+        List<ProjectCoreModel> GetCloudProjectList(string token);
+
+        InsertOperationResult ImportFromCloud(string projectGuid, string token);
+
+        ImportFileOperationStatus ImportBinaries(int projectId, string token, List<string> controllerGuids);
     }
 }

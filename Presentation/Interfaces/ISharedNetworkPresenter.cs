@@ -43,6 +43,8 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Interfaces
         /// </summary>
         List<ControllerViewModel> GetPlantControllers(int subnetId);
 
+        List<ControllerViewModel> GetUnmappedOnlineControllers();
+
         /// <summary>
         /// Reads the open project's controllers again.
         /// </summary>

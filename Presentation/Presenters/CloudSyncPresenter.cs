@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Honeywell.CpOpen.Tool.ICS.Core.Model;
+using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services;
 using Honeywell.CPOpen.Tool.ICS.Core.Interfaces;
 using Honeywell.CPOpen.Tool.ICS.Core.Sync.ClientAdapter;
 using Honeywell.CPOpen.Tool.ICS.Presentation.Interfaces;
@@ -16,6 +20,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
 
         private readonly ICloudSyncCoordinator _cloudSyncCoordinator;
         private readonly IUserPreferences _userPreferences;
+        private readonly IProjectService _projectService;
         private readonly SyncViewModel _syncViewModel = new SyncViewModel();
 
         public event EventHandler OnTokenExpired;
@@ -26,8 +31,9 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
 
         public event EventHandler<int> OnProgressPercentChanged;
 
-        public CloudSyncPresenter(ICloudSyncCoordinator cloudSyncCoordinator, IUserPreferences userPreferences)
+        public CloudSyncPresenter(ICloudSyncCoordinator cloudSyncCoordinator, IUserPreferences userPreferences, IProjectService projectService)
         {
+            _projectService = projectService;
             _cloudSyncCoordinator = cloudSyncCoordinator;
             _userPreferences = userPreferences;
             _cloudSyncCoordinator.OnTokenExpired += (sender, e) => OnTokenExpired?.Invoke(this, e);
@@ -45,6 +51,43 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
         {
             string url = _userPreferences.GetValue<string>(CloudUrlKey);
             return _cloudSyncCoordinator.DownloadLatestVersionFromCloud(url, token, Guid.Parse(projectGuid));
+        }
+
+        /// <summary>
+        /// The cloud's projects, each marked downloaded (with its local id) when it is on this
+        /// device; null when the list could not be had.
+        /// </summary>
+        public List<ProjectCoreModel> GetCloudProjectList(string token)
+        {
+            var status = _cloudSyncCoordinator.GetCloudProjectList(_userPreferences.GetValue<string>(CloudUrlKey), token);
+            if (status == null || !status.IsCompleted || status.ProjectList == null)
+            {
+                return null;
+            }
+            return status.ProjectList.Select(cloudProject =>
+            {
+                var local = Guid.TryParse(cloudProject.ProjectGuid, out Guid guid) ? _projectService.GetByGuid(guid) : null;
+                return new ProjectCoreModel
+                {
+                    Id = local?.Id ?? 0,
+                    Guid = cloudProject.ProjectGuid,
+                    ProjectName = cloudProject.ProjectName,
+                    ProjectDescription = cloudProject.ProjectDescription,
+                    LastSyncedDateTime = local?.LastSyncedDateTime ?? cloudProject.CreationDate,
+                    DownloadStatus = local == null ? ProjectCoreModel.ProjectStatus.NotDownloaded : ProjectCoreModel.ProjectStatus.Downloaded
+                };
+            }).ToList();
+        }
+
+        public InsertOperationResult ImportFromCloud(string projectGuid, string token)
+        {
+            string url = _userPreferences.GetValue<string>(CloudUrlKey);
+            return _cloudSyncCoordinator.DownloadAllFromCloud(url, token, Guid.Parse(projectGuid));
+        }
+
+        public ImportFileOperationStatus ImportBinaries(int projectId, string token, List<string> controllerGuids)
+        {
+            return _cloudSyncCoordinator.ImportBinaries(_userPreferences.GetValue<string>(CloudUrlKey), token, projectId, controllerGuids);
         }
 
         public CloudExportStatus ExportLatestChangeset(int projectId, string projectGuid, string token)

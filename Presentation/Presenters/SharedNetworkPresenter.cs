@@ -27,6 +27,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
         private readonly IOpenProjectManager _openProjectManager;
         private readonly Dictionary<Guid, Subscriber> _subscribers = new Dictionary<Guid, Subscriber>();
         private readonly object _lock = new object();
+        private readonly Dictionary<int, ControllerCoreModel> _discoveredControllers = new Dictionary<int, ControllerCoreModel>();
 
         private List<ChannelDataWithListOfUnitaryControllersViewModel> _network;
         private int _loadedProjectId;
@@ -37,6 +38,13 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
             _controllerService = controllerService;
             _openProjectManager = openProjectManager;
             _controllerSummaryCoordinator.IamResponseReceived += OnIamResponseReceived;
+            _controllerSummaryCoordinator.DevicePropertyReceived += (sender, e) =>
+            {
+                lock (_lock)
+                {
+                    _discoveredControllers[e.Value.InstanceNumber] = e.Value;
+                }
+            };
         }
 
         public Guid Register()
@@ -119,6 +127,23 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
                 .Where(plant => plant.SubnetId == subnetId)
                 .Distinct()
                 .ToList();
+        }
+
+        /// <summary>
+        /// The discovered controllers that no controller of the open project is mapped to, by
+        /// device instance or unique id.
+        /// </summary>
+        public List<ControllerViewModel> GetUnmappedOnlineControllers()
+        {
+            var mapped = GetAllControllers().Where(c => c.MappedDeviceInstance > 0).Select(c => c.MappedDeviceInstance).ToList();
+            var uniqueIds = GetAllControllers().Where(c => !string.IsNullOrEmpty(c.UniqueId)).Select(c => c.UniqueId).ToList();
+            lock (_lock)
+            {
+                return _discoveredControllers.Values
+                    .Where(d => !mapped.Contains(d.InstanceNumber) && !uniqueIds.Contains(d.UniqueId))
+                    .Select(d => new ControllerViewModel { ControllerName = d.ControllerName, UniqueId = d.UniqueId, InstanceNumber = d.InstanceNumber, IsOnline = true })
+                    .ToList();
+            }
         }
 
         public void LoadData()

@@ -32,6 +32,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Init
             InversionOfControlWrapper.GetInstance().RegisterInstance(new TypefaceProvider());
             InversionOfControlWrapper.GetInstance().Register<IUserPreferences, UserPreferences>();
             InversionOfControlWrapper.GetInstance().Register<IFileManager, FileManager>();
+            InversionOfControlWrapper.GetInstance().Register<Honeywell.CPOpen.Tool.ICS.Presentation.Interfaces.ILogExporter, Honeywell.CpOpen.Tool.ICS.Android.Utils.LogExporter>();
 
             InversionOfControlWrapper.GetInstance().Register<IUIThreadChecker, UIThreadChecker>();
             InversionOfControlWrapper.GetInstance().Register<IBacnetStackWrapper, BacnetStackWrapper>();

@@ -226,6 +226,8 @@ namespace Android.Views
         }
 
         /// <summary>A tap: touch listeners first (down, up), then the click listener and Click handlers.</summary>
+        public virtual void OnWindowFocusChanged(bool hasWindowFocus) { }
+
         public virtual bool PerformClick()
         {
             if (!Enabled)

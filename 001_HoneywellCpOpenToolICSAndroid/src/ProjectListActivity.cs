@@ -1,0 +1,94 @@
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Honeywell.CpOpen.Tool.ICS.Android.Utility;
+using Honeywell.CPOpen.Tool.ICS.Core;
+using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services;
+using Honeywell.CPOpen.Tool.ICS.Interfaces.Common;
+using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Logger;
+using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
+using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util.IoC;
+
+namespace Honeywell.CpOpen.Tool.ICS.Android
+{
+    /// <summary>
+    /// The projects stored on this device: one is chosen to open it, and each row's menu syncs or
+    /// deletes its project.
+    /// </summary>
+    [Activity(Label = "Projects", Theme = "@style/AppThemeHome", ScreenOrientation = ScreenOrientation.Portrait)]
+    public class ProjectListActivity : BaseActionBarActivity, ProjectListFragment.ProjectListFragmentCallback
+    {
+        private IProjectService _projectService;
+        private IOpenProjectManager _openProjectManager;
+        private ProjectListFragment _projectListFragment;
+
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            Logger.Debug("ActivityLifeCycleMethod", () => "ProjectListActivity : OnCreate at " + TimeProvider.GetCurrentTime());
+
+            _projectService = InversionOfControlWrapper.GetInstance().Create<IProjectService>();
+            _openProjectManager = InversionOfControlWrapper.GetInstance().Create<IOpenProjectManager>();
+
+            SetContentView(Resource.Layout.ProjectListView);
+            HeaderText = GetString(Resource.String.projects_title);
+            SetUpActionBar();
+
+            // The remove page of the list goes into containerex, above the list.
+            _projectListFragment = new ProjectListFragment();
+            _projectListFragment.SetData(this);
+            SupportFragmentManager.BeginTransaction().Add(Resource.Id.projectListContainer, _projectListFragment).Commit();
+        }
+
+        /// <summary>
+        /// The list's selection changed or a project was opened; the list menu follows it.
+        /// </summary>
+        public void OnActionCalled()
+        {
+            InvalidateOptionsMenu();
+        }
+
+        /// <summary>
+        /// Pulls the project's changes and pushes the local ones, from the cloud or a Studio.
+        /// </summary>
+        public void SyncProject(int projectId, string guid)
+        {
+            using (var intent = new Intent(this, typeof(ImportProjectSourceActivity)))
+            {
+                intent.PutExtra(ImportProjectSourceActivity.IcsOperation, (int)Core.Constant.OperationType.Sync);
+                intent.PutExtra(ImportProjectSourceActivity.PROJECTID, projectId);
+                intent.PutExtra(ImportProjectSourceActivity.PROJECTGUID, guid);
+                StartActivity(intent);
+            }
+        }
+
+        /// <summary>
+        /// Asks first; the project and all its data are then removed from the device. Deleting the
+        /// open project leaves no project open.
+        /// </summary>
+        public void DeleteProject(int projectId)
+        {
+            DialogHelper.DisplayQuestion(this, GetString(Resource.String.delete_project_title), GetString(Resource.String.delete_project_question), ok =>
+            {
+                BackgroundTaskExecutor.Execute(() =>
+                {
+                    try
+                    {
+                        _projectService.Delete(projectId);
+                        if (_openProjectManager.GetOpenProjectId() == projectId)
+                        {
+                            _openProjectManager.SetProjectId(0);
+                        }
+                        UITaskExecutor.Execute(() => _projectListFragment.Notify());
+                    }
+                    catch (BaseException ex)
+                    {
+                        Logger.Fatal("Exception", () => $"Message: {ex.Message}\n Stacktrace: {ex.StackTrace} at time {TimeProvider.GetCurrentTime()}");
+                        UITaskExecutor.Execute(() => DisplayExceptionMessage(ex.UserMessage));
+                    }
+                });
+            });
+        }
+    }
+}
