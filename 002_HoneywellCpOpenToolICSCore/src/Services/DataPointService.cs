@@ -281,6 +281,31 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
                         query = query.Where(x => currentPlantIds.Contains(x.PlantId));
                     }
                     query = query.FilterTextQuery(filter.DataPointName);
+                    // The remaining search parameters narrow the query the same way.
+                    if (filter.ProjectId.HasValue)
+                    {
+                        var projectId = filter.ProjectId.Value;
+                        query = query.Where(x => x.ProjectId == projectId);
+                    }
+                    if (filter.ExcludeInvisible)
+                    {
+                        query = query.Where(x => x.IsVisible == 1);
+                    }
+                    if (filter.PointTypes != null)
+                    {
+                        var pointTypeIds = filter.PointTypes.Select(t => (int)t).ToList();
+                        query = query.Where(x => pointTypeIds.Contains(x.PointTypeId));
+                    }
+                    if (filter.PointStatusIds != null)
+                    {
+                        var pointStatusIds = filter.PointStatusIds.Select(t => (int)t).ToList();
+                        query = query.Where(x => pointStatusIds.Contains(x.PointStatusId));
+                    }
+                    if (filter.WiringStatusIds != null)
+                    {
+                        var wiringStatusIds = filter.WiringStatusIds.Select(t => (int)t).ToList();
+                        query = query.Where(x => wiringStatusIds.Contains(x.WiringStatusId));
+                    }
                     // Include ids are ORed onto a false predicate, so a point matches if its id
                     // equals any of them.
                     var predicate = PredicateBuilder.False<DataPoint>();
