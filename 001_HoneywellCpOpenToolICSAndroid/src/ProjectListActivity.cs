@@ -12,6 +12,8 @@ using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util.IoC;
 
 namespace Honeywell.CpOpen.Tool.ICS.Android
 {
+    using Core = Honeywell.CPOpen.Tool.ICS.Core;
+
     /// <summary>
     /// The projects stored on this device: one is chosen to open it, and each row's menu syncs or
     /// deletes its project.

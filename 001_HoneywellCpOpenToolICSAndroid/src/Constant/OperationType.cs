@@ -1,4 +1,4 @@
-namespace Honeywell.CpOpen.Tool.ICS.Core.Constant
+namespace Honeywell.CPOpen.Tool.ICS.Core.Constant
 {
     /// <summary>
     /// What the import source screen does with the chosen source; it travels as an int extra.
