@@ -109,7 +109,7 @@ namespace Android.Support.V4.App
 
         internal override void CreateFragmentOptionsMenus(IMenu menu)
         {
-            foreach (var fragment in SupportFragmentManager.Active().Where(f => f.HasOptionsMenu && !f.IsHidden))
+            foreach (var fragment in SupportFragmentManager.Active().Where(f => f.HasOptionsMenu && f.MenuVisible && !f.IsHidden))
             {
                 fragment.OnCreateOptionsMenu(menu, MenuInflater);
             }
@@ -118,7 +118,7 @@ namespace Android.Support.V4.App
         public override bool PerformOptionsItemSelected(IMenuItem item)
         {
             return OnOptionsItemSelected(item)
-                || SupportFragmentManager.Active().Where(f => f.HasOptionsMenu && !f.IsHidden).Any(f => f.OnOptionsItemSelected(item));
+                || SupportFragmentManager.Active().Where(f => f.HasOptionsMenu && f.MenuVisible && !f.IsHidden).Any(f => f.OnOptionsItemSelected(item));
         }
     }
 
@@ -144,6 +144,11 @@ namespace Android.Support.V4.App
         public string Tag { get; internal set; }
 
         public bool HasOptionsMenu { get; set; }
+
+        /// <summary>Whether the fragment's options menu is shown (a pager hides other pages' menus).</summary>
+        public bool MenuVisible { get; set; } = true;
+
+        public virtual void SetMenuVisibility(bool menuVisible) => MenuVisible = menuVisible;
 
         public bool IsAdded => Activity != null && State > 0 && FragmentManager != null && FragmentManager.IsAdded(this);
 
@@ -618,6 +623,7 @@ namespace Android.Support.V4.App
     {
         private readonly FragmentManager _fragmentManager;
         private FragmentTransaction _transaction;
+        private Fragment _primaryItem;
 
         protected FragmentPagerAdapter(FragmentManager fm)
         {
@@ -637,7 +643,27 @@ namespace Android.Support.V4.App
                 fragment = GetItem(position);
                 (_transaction ?? (_transaction = _fragmentManager.BeginTransaction())).Add(container.Id, fragment, tag);
             }
+            // As on a phone, only the current page's fragment shows its options menu.
+            if (fragment != _primaryItem)
+            {
+                fragment.MenuVisible = false;
+            }
             return fragment;
+        }
+
+        public override void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object)
+        {
+            var fragment = (Fragment)@object;
+            if (fragment != _primaryItem)
+            {
+                if (_primaryItem != null)
+                {
+                    _primaryItem.MenuVisible = false;
+                }
+                fragment.MenuVisible = true;
+                _primaryItem = fragment;
+                fragment.Activity?.InvalidateOptionsMenu();
+            }
         }
 
         public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
@@ -768,6 +794,11 @@ namespace Android.Support.V4.View
         {
         }
 
+        /// <summary>Called with the current page whenever it may have changed.</summary>
+        public virtual void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object)
+        {
+        }
+
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
 
         public virtual void NotifyDataSetChanged() => Changed?.Invoke(this, EventArgs.Empty);
@@ -843,6 +874,7 @@ namespace Android.Support.V4.View
                 return;
             }
             _currentItem = item;
+            _adapter.SetPrimaryItem(this, item, _pages[item]);
             PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
         }
 
@@ -863,6 +895,10 @@ namespace Android.Support.V4.View
             for (var i = _pages.Count; i < _adapter.Count; i++)
             {
                 _pages.Add(_adapter.InstantiateItem(this, i));
+            }
+            if (_currentItem < _pages.Count)
+            {
+                _adapter.SetPrimaryItem(this, _currentItem, _pages[_currentItem]);
             }
             _adapter.FinishUpdate(this);
         }
