@@ -1,11 +1,11 @@
 using System;
+using System.Globalization;
 using System.IO;
+using Android.App;
 using Android.Runtime;
-using Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Init;
-using Honeywell.CPOpen.Tool.ICS.Core.Init;
+using Honeywell.CpOpen.Tool.ICS.Android.Init;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Logger;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util.IoC;
-using Honeywell.CPOpen.Tool.ICS.Presentation.Init;
 using Honeywell.CPOpen.Tool.ICS.Presentation.Interfaces;
 using Xunit;
 
@@ -21,8 +21,8 @@ namespace Tests.Support
     }
 
     /// <summary>
-    /// Starts the app's layers once per test run in the start-up order of the phone's
-    /// InitializerFactory, with the test platform step in place of the Android ones.
+    /// Starts the app's layers once per test run with the phone's InitializerFactory on the
+    /// Android stand-in, its folders and preferences in a temporary folder.
     /// </summary>
     public static class TestApp
     {
@@ -38,16 +38,25 @@ namespace Tests.Support
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
             FileLogger.LogDirectory = NewTempDirectory();
-            var builder = new ApplicationBuilderBase();
-            var initializer = new Initializer();
-            initializer.Add(new TestPlatformInitializer());
-            builder.BuildLogger(initializer);
-            builder.BuildDatabaseDependencies(initializer);
-            initializer.Add(new BacnetInitializer());
-            builder.BuildCommonDependencies(initializer);
-            initializer.Initialize();
+            // Numbers are formatted with '.', as the app's Application class sets; the assets
+            // folder is where the bundled Master.db lies.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.InvariantCulture;
+            Device.AssetsDirectory = AppContext.BaseDirectory;
+            new InitializerFactory(Application.Context).Build().Initialize();
             return true;
         });
+
+        /// <summary>
+        /// The app's context once the app has started.
+        /// </summary>
+        public static Android.Content.Context Context
+        {
+            get
+            {
+                _ = Started.Value;
+                return Application.Context;
+            }
+        }
 
         public static string MasterDb => Path.Combine(AppContext.BaseDirectory, "Master.db");
 

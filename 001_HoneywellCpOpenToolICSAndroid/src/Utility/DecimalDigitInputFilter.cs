@@ -25,7 +25,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Utility
         /// </summary>
         public DecimalDigitInputFilter(int digitsAfterZero)
         {
-            mPattern = Pattern.Compile("^-?($|[0]|[1-9]|([^0][0-9]+))(\\.\\d{0," + digitsAfterZero + "})?([eE][-+]?\\d*)?$");
+            mPattern = Pattern.Compile("^-?($|[0]|[1-9]|([1-9][0-9]+))(\\.\\d{0," + digitsAfterZero + "})?([eE][-+]?\\d*)?$");
         }
 
         public ICharSequence FilterFormatted(ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)

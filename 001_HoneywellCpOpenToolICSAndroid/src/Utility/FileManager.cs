@@ -43,10 +43,23 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Utility
         }
 
 
+        /// <summary>
+        /// Reads until the buffer is full or the stream ends; one Read may return less.
+        /// </summary>
+        private static int ReadFully(Stream stream, byte[] buffer)
+        {
+            int total = 0, read;
+            while (total < buffer.Length && (read = stream.Read(buffer, total, buffer.Length - total)) > 0)
+            {
+                total += read;
+            }
+            return total;
+        }
+
         public bool DecompressFile(string directory, GZipStream zipStream)
         {
             var sizeBytes = new byte[4];
-            if (zipStream.Read(sizeBytes, 0, 4) < 4)
+            if (ReadFully(zipStream, sizeBytes) < 4)
             {
                 return false;
             }
@@ -57,18 +70,18 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Utility
             var nameStr = new System.Text.StringBuilder();
             for (var i = 0; i < nameSize; i++)
             {
-                zipStream.Read(sizeBytes, 0, 2);
+                ReadFully(zipStream, sizeBytes);
                 var c = BitConverter.ToChar(sizeBytes, 0);
                 nameStr.Append(c);
             }
             var name = nameStr.ToString().Replace("\\", "/");
 
             sizeBytes = new byte[4];
-            zipStream.Read(sizeBytes, 0, 4);
+            ReadFully(zipStream, sizeBytes);
             var fileSize = BitConverter.ToInt32(sizeBytes, 0);
 
             var fileBytes = new byte[fileSize];
-            zipStream.Read(fileBytes, 0, fileBytes.Length);
+            ReadFully(zipStream, fileBytes);
 
             var baseDir = Path.GetFullPath(string.IsNullOrEmpty(directory) ? "." : directory);
             var basePrefix = baseDir.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;

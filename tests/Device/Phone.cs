@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+namespace Tests.Support
+{
+    /// <summary>
+    /// The stand-in device (stubs/AndroidHost) as a process of its own: it starts the app on a data
+    /// folder, runs commands and returns the screens it printed.
+    /// </summary>
+    public static class Phone
+    {
+        private static readonly Dictionary<TestServers, string> SignedInFolders = new Dictionary<TestServers, string>();
+
+        /// <summary>A technician's e-mail that the code's first-sign-in rule accepts.</summary>
+        public const string Email = "ada.tech@honeywell.example";
+
+        private static string HostDll
+        {
+            get
+            {
+                var root = new DirectoryInfo(AppContext.BaseDirectory);
+                while (!File.Exists(Path.Combine(root.FullName, "ICS.sln")))
+                {
+                    root = root.Parent;
+                }
+                var configuration = AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug";
+                return Path.Combine(root.FullName, "stubs", "AndroidHost", "bin", configuration, "net10.0", "AndroidHost.dll");
+            }
+        }
+
+        /// <summary>A new, empty data folder: the app's first start.</summary>
+        public static string NewDataFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "ics-device-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>Starts the app on the data folder, runs the commands and returns all it printed.</summary>
+        public static string Run(string dataFolder, TestServers servers, params string[] commands)
+        {
+            var script = Path.Combine(dataFolder, "..", Path.GetFileName(dataFolder) + ".script");
+            File.WriteAllLines(script, commands);
+            var start = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            foreach (var argument in new[] { HostDll, "--data", dataFolder, "--script", script })
+            {
+                start.ArgumentList.Add(argument);
+            }
+            if (servers != null)
+            {
+                start.ArgumentList.Add("--pref");
+                start.ArgumentList.Add("CloudUrl=" + servers.CloudUrl);
+                start.ArgumentList.Add("--pref");
+                start.ArgumentList.Add("SsoBaseUrl=" + servers.SignInUrl);
+            }
+            using (var process = Process.Start(start))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                var output = process.StandardOutput.ReadToEnd();
+                if (!process.WaitForExit(120000))
+                {
+                    process.Kill();
+                }
+                return output + error.Result;
+            }
+        }
+
+        /// <summary>
+        /// A copy of a data folder in which the EULA was accepted and a technician signed in and
+        /// logged in, so the next start opens Home.
+        /// </summary>
+        public static string SignedIn(TestServers servers)
+        {
+            lock (SignedInFolders)
+            {
+                if (!SignedInFolders.TryGetValue(servers, out var template))
+                {
+                    template = NewDataFolder();
+                    Run(template, servers, "click Button_EulaAccept", "text signin_email " + Email, "text signin_given_name Ada",
+                        "text signin_family_name Tech", "click signin_submit", "click loginButton");
+                    SignedInFolders[servers] = template;
+                }
+                return Copy(template);
+            }
+        }
+
+        /// <summary>A copy of a data folder, so each test starts from the same state.</summary>
+        public static string Copy(string folder)
+        {
+            var copy = NewDataFolder();
+            foreach (var file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(copy, Path.GetRelativePath(folder, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            return copy;
+        }
+
+        /// <summary>The screens printed after the last command, from its "> " line on.</summary>
+        public static string Last(string output)
+        {
+            var at = output.LastIndexOf("\n> ", StringComparison.Ordinal);
+            return at < 0 ? output : output.Substring(at + 1);
+        }
+    }
+}
