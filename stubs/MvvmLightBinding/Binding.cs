@@ -145,7 +145,16 @@ namespace GalaSoft.MvvmLight.Helpers
             {
                 return (TTarget)(object)value.ToString();
             }
-            return (TTarget)PropertyPath.ChangeType(value, typeof(TTarget));
+            // A value of a type that has no conversion (before a converter is attached) leaves
+            // the target at its default, as the bound view shows nothing for it.
+            try
+            {
+                return (TTarget)PropertyPath.ChangeType(value, typeof(TTarget));
+            }
+            catch (InvalidCastException)
+            {
+                return default(TTarget);
+            }
         }
     }
 

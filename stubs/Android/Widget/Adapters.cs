@@ -328,8 +328,9 @@ namespace Android.Widget
             _layoutRequested = true;
             Looper.MainLooper.Post(() =>
             {
-                _layoutRequested = false;
+                // Rows that ask for a layout while they are bound do not start another one.
                 LayoutRows();
+                _layoutRequested = false;
                 ViewTreeObserver.DispatchOnGlobalLayout();
             }, 0);
         }
