@@ -35,6 +35,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 
             _token = Intent.GetStringExtra(ImportProjectSourceActivity.AUTH_TOKEN);
             _cloudPresenter = InversionOfControlWrapper.GetInstance().Create<ICloudSyncPresenter>();
+            _cloudPresenter.OnTokenExpired += OnTokenExpired;
             _projectsListView = FindViewById<ListView>(Resource.Id.cloudProjectsListView);
             var searchEditText = FindViewById<EditText>(Resource.Id.cloudSearchEditText);
             searchEditText.TextChanged += (sender, e) => _adapter?.Filter.InvokeFilter(searchEditText.Text);
@@ -46,6 +47,21 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         {
             base.OnResume();
             AnalyticsManager.TagScreen(Title);
+        }
+
+        /// <summary>
+        /// A token the cloud refused closes this screen: the source screen below signs in again and
+        /// opens a new one, or shows its unauthorized message.
+        /// </summary>
+        private void OnTokenExpired(object sender, System.EventArgs e)
+        {
+            Finish();
+        }
+
+        protected override void OnDestroy()
+        {
+            _cloudPresenter.OnTokenExpired -= OnTokenExpired;
+            base.OnDestroy();
         }
 
         private void LoadProjects()

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using Honeywell.CPOpen.Tool.ICS.Core;
 using Honeywell.CpOpen.Tool.ICS.Core.Model;
 using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services;
 using Honeywell.CPOpen.Tool.ICS.Core.Interfaces;
@@ -73,7 +75,8 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
                     Guid = cloudProject.ProjectGuid,
                     ProjectName = cloudProject.ProjectName,
                     ProjectDescription = cloudProject.ProjectDescription,
-                    LastSyncedDateTime = local?.LastSyncedDateTime ?? cloudProject.CreationDate,
+                    // The list parses this date, so a local project's stored time is written in a layout any parser reads.
+                    LastSyncedDateTime = local != null ? local.LastSyncedDateTime.ParseDateTimeICS().ToString("s", CultureInfo.InvariantCulture) : cloudProject.CreationDate,
                     DownloadStatus = local == null ? ProjectCoreModel.ProjectStatus.NotDownloaded : ProjectCoreModel.ProjectStatus.Downloaded
                 };
             }).ToList();

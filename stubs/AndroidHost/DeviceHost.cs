@@ -38,6 +38,9 @@ namespace AndroidHost
         /// <summary>The activity on top (the one shown), or null.</summary>
         public Activity Top => _stack.LastOrDefault()?.Activity;
 
+        /// <summary>The dialogs in view: those of the top activity (a covered activity's dialogs are hidden with it).</summary>
+        public IList<Dialog> ShownDialogs => Dialog.Showing.Where(d => !(d.Context is Activity) || d.Context == Top).ToList();
+
         /// <summary>The activities, bottom first.</summary>
         public IEnumerable<Activity> Stack => _stack.Select(r => r.Activity).ToList();
 
@@ -60,6 +63,18 @@ namespace AndroidHost
                 lock (_outside)
                 {
                     _outside.Add(intent);
+                }
+                // The other app (a share target, a browser) comes back at once; a caller waiting for
+                // its result gets Canceled, as a chooser gives.
+                var waiting = _stack.FirstOrDefault(r => r.Activity == caller);
+                if (requestCode >= 0 && waiting != null)
+                {
+                    _handler.Post(() =>
+                    {
+                        Pause(waiting);
+                        waiting.Results.Add(Tuple.Create(requestCode, Result.Canceled, (Intent)null));
+                        Resume(waiting);
+                    });
                 }
                 return;
             }

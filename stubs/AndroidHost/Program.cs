@@ -232,7 +232,7 @@ namespace AndroidHost
         private static void TypeText(string name, string text)
         {
             var field = Roots().SelectMany(Screen.ShownViews).FirstOrDefault(v => v.Id == Id(name))
-                ?? (Dialog.Showing.Count == 0 ? _host.Top?.OptionsMenu?.FindItem(Id(name))?.ActionView : null)
+                ?? (_host.ShownDialogs.Count == 0 ? _host.Top?.OptionsMenu?.FindItem(Id(name))?.ActionView : null)
                 ?? throw new CommandException("no view " + name + " shown");
             switch (field)
             {
@@ -269,7 +269,9 @@ namespace AndroidHost
                     }
                     var adapter = expandable.ExpandableListAdapter;
                     var id = child < 0 ? adapter.GetGroupId(group) : adapter.GetChildId(group, child);
-                    Post(() => expandable.PerformItemClick(expandable.GetChildAt(flat), flat, id));
+                    var tapped = expandable.GetChildAt(flat);
+                    // A row that takes clicks itself gets the tap, as on a phone; else the list's.
+                    Post(() => _ = tapped.Clickable ? tapped.PerformClick() : expandable.PerformItemClick(tapped, flat, id));
                     break;
                 case Spinner spinner:
                     var choice = Row(spinner.Count, row);
@@ -277,7 +279,9 @@ namespace AndroidHost
                     break;
                 case AbsListView list:
                     var position = Row(list.ChildCount, row);
-                    Post(() => list.PerformItemClick(list.GetChildAt(position), position, list.Adapter.GetItemId(position)));
+                    var rowView = list.GetChildAt(position);
+                    // A row that takes clicks itself gets the tap, as on a phone; else the list's item click.
+                    Post(() => _ = rowView.Clickable ? rowView.PerformClick() : list.PerformItemClick(rowView, position, list.Adapter.GetItemId(position)));
                     break;
                 case RecyclerView recycler:
                     var item = recycler.GetChildAt(Row(recycler.ChildCount, row));
@@ -332,7 +336,7 @@ namespace AndroidHost
         private static void Back()
         {
             var popup = PopupMenu.Showing.LastOrDefault();
-            var dialog = Dialog.Showing.LastOrDefault();
+            var dialog = _host.ShownDialogs.LastOrDefault();
             var activity = _host.Top;
             if (popup != null)
             {
@@ -355,7 +359,7 @@ namespace AndroidHost
         /// <summary>Taps a button of the top dialog: positive, negative, neutral, or the Nth button shown.</summary>
         private static void DialogButton(string which)
         {
-            var dialog = Dialog.Showing.LastOrDefault() ?? throw new CommandException("no dialog");
+            var dialog = _host.ShownDialogs.LastOrDefault() ?? throw new CommandException("no dialog");
             var code = which == "positive" ? -1 : which == "negative" ? -2 : which == "neutral" ? -3 : 0;
             Button button;
             if (code != 0)
@@ -374,7 +378,7 @@ namespace AndroidHost
         /// <summary>Where a tap can land: the top dialog while one is shown, else the top activity.</summary>
         private static IEnumerable<View> Roots()
         {
-            var dialog = Dialog.Showing.LastOrDefault();
+            var dialog = _host.ShownDialogs.LastOrDefault();
             if (dialog != null)
             {
                 return new[] { dialog.Window.DecorView };
@@ -386,7 +390,7 @@ namespace AndroidHost
         {
             var id = Id(name);
             return Roots().SelectMany(Screen.ShownViews).FirstOrDefault(v => v.Id == id)
-                ?? throw new CommandException("no view " + name + " shown" + (Dialog.Showing.Count > 0 ? " in the dialog" : ""));
+                ?? throw new CommandException("no view " + name + " shown" + (_host.ShownDialogs.Count > 0 ? " in the dialog" : ""));
         }
 
         private static int Id(string name)

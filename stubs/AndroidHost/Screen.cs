@@ -66,7 +66,7 @@ namespace AndroidHost
                     output.WriteLine("  menu: " + Items(menu));
                 }
             }
-            foreach (var dialog in Dialog.Showing)
+            foreach (var dialog in host.ShownDialogs)
             {
                 output.WriteLine("-- dialog " + dialog.GetType().Name);
                 PrintView(output, dialog.Window.DecorView, 1);
@@ -87,8 +87,15 @@ namespace AndroidHost
             {
                 // A chooser asks the user to pick an app for the intent it carries.
                 var target = intent.GetParcelableExtra(Android.Content.Intent.ExtraIntent) as Android.Content.Intent ?? intent;
-                output.WriteLine("-- outside the app: " + target.Action + (target.Type != null ? " " + target.Type : "")
+                output.WriteLine("-- outside the app: " + target.Action + (target.Type != null ? " " + target.Type : "") + (target.Data != null ? " " + target.Data : "")
+                    + (target.GetStringArrayExtra(Android.Content.Intent.ExtraEmail) is string[] to ? " to " + string.Join(",", to) : "")
                     + (target.GetStringExtra(Android.Content.Intent.ExtraSubject) is string subject ? " " + Quote(subject) : ""));
+                // The files handed over: one stream, or a list of them.
+                var single = target.GetParcelableExtra(Android.Content.Intent.ExtraStream);
+                foreach (var stream in single != null ? new object[] { single } : (target.GetParcelableArrayListExtra(Android.Content.Intent.ExtraStream) ?? new List<Android.OS.IParcelable>()).Cast<object>())
+                {
+                    output.WriteLine("   stream " + stream);
+                }
             }
         }
 

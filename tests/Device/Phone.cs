@@ -14,6 +14,8 @@ namespace Tests.Support
     {
         private static readonly Dictionary<TestServers, string> SignedInFolders = new Dictionary<TestServers, string>();
 
+        private static readonly Dictionary<TestServers, string> ProjectFolders = new Dictionary<TestServers, string>();
+
         /// <summary>A technician's e-mail that the code's first-sign-in rule accepts.</summary>
         public const string Email = "ada.tech@honeywell.example";
 
@@ -84,9 +86,30 @@ namespace Tests.Support
                 if (!SignedInFolders.TryGetValue(servers, out var template))
                 {
                     template = NewDataFolder();
-                    Run(template, servers, "click Button_EulaAccept", "text signin_email " + Email, "text signin_given_name Ada",
-                        "text signin_family_name Tech", "click signin_submit", "click loginButton");
+                    Run(template, servers, "click Button_EulaAccept", "wait 2000", "text signin_email " + Email, "text signin_given_name Ada",
+                        "text signin_family_name Tech", "click signin_submit", "wait 2000", "click loginButton");
                     SignedInFolders[servers] = template;
+                }
+                return Copy(template);
+            }
+        }
+
+        /// <summary>
+        /// A copy of a signed-in data folder in which the sample project was imported from the cloud
+        /// through the import screens and opened from the project list, so the next start opens Home
+        /// with the project's data.
+        /// </summary>
+        public static string WithProject(TestServers servers)
+        {
+            lock (ProjectFolders)
+            {
+                if (!ProjectFolders.TryGetValue(servers, out var template))
+                {
+                    template = SignedIn(servers);
+                    Run(template, servers, "click importLayout", "item importSourcesListView 0", "wait 500", "item cloudProjectsListView 0",
+                        "wait 2000", "click continueButton", "back", "menu home", "click projectlayout", "item list 0", "click menu_check",
+                        "back", "back");
+                    ProjectFolders[servers] = template;
                 }
                 return Copy(template);
             }

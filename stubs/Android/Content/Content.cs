@@ -133,6 +133,7 @@ namespace Android.Content
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
         public const string ActionChooser = "android.intent.action.CHOOSER";
+        public const string ActionView = "android.intent.action.VIEW";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
         public const string ExtraText = "android.intent.extra.TEXT";
@@ -151,6 +152,12 @@ namespace Android.Content
             Action = action;
         }
 
+        public Intent(string action, Android.Net.Uri uri)
+        {
+            Action = action;
+            Data = uri;
+        }
+
         public Intent(Context packageContext, System.Type type)
         {
             Component = new ComponentName(Device.PackageName, type.FullName);
@@ -159,6 +166,9 @@ namespace Android.Content
         public string Action { get; set; }
 
         public ComponentName Component { get; set; }
+
+        /// <summary>The address the intent acts on (a web page to view), or null.</summary>
+        public Android.Net.Uri Data { get; set; }
 
         public string Type { get; private set; }
 
@@ -213,6 +223,10 @@ namespace Android.Content
         public bool GetBooleanExtra(string name, bool defaultValue) => Get(name, defaultValue);
 
         public Java.Lang.Object GetParcelableExtra(string name) => Get<IParcelable>(name, null) as Java.Lang.Object;
+
+        public string[] GetStringArrayExtra(string name) => Get<string[]>(name, null);
+
+        public IList<IParcelable> GetParcelableArrayListExtra(string name) => Get<IList<IParcelable>>(name, null);
     }
 
     public class IntentFilter : Java.Lang.Object

@@ -513,7 +513,8 @@ namespace Android.Widget
                     var expanded = _expanded.Contains(group);
                     rows.Add(adapter.GetGroupView(group, expanded, null, this));
                     _flat.Add(((long)group << 32) | 0xFFFFFFFFL);
-                    if (!expanded)
+                    // A group the adapter expands while binding its row shows its children too.
+                    if (!_expanded.Contains(group))
                     {
                         continue;
                     }

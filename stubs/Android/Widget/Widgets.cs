@@ -57,6 +57,9 @@ namespace Android.Widget
         private IInputFilter[] _filters = new IInputFilter[0];
         private IOnEditorActionListener _editorActionListener;
 
+        /// <summary>The layout's autoLink makes the text's web addresses links.</summary>
+        private bool _webLinks;
+
         public TextView(Context context) : base(context)
         {
         }
@@ -189,6 +192,22 @@ namespace Android.Widget
             {
                 Hint = ResourceRegistry.ResolveText(hint);
             }
+            if (attributes.TryGetValue("autoLink", out var autoLink))
+            {
+                _webLinks = autoLink.Contains("web") || autoLink == "all";
+            }
+        }
+
+        /// <summary>A tap on a text with a web link opens the link's address in another app (a browser).</summary>
+        public override bool PerformClick()
+        {
+            var link = System.Text.RegularExpressions.Regex.Match(Text, @"https?://\S+");
+            if (_webLinks && Enabled && link.Success)
+            {
+                Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(link.Value)));
+                return true;
+            }
+            return base.PerformClick();
         }
     }
 
