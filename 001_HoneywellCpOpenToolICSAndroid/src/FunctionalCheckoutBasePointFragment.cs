@@ -272,9 +272,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 for (var i = first; i <= last; ++i)
                 {
                     // Header positions return null and are skipped. Duplicates are filtered by
-                    // DataPointId, so a point that appears twice is polled only once.
+                    // DataPointId within a type (parameters are numbered apart from points), so a
+                    // point that appears twice is polled only once.
                     var item = _adapter[i];
-                    if (item != null && itemList.Find(p => p.DataPointId == item.DataPointId) == null)
+                    if (item != null && itemList.Find(p => p.DataPointId == item.DataPointId && p.DataPointType == item.DataPointType) == null)
                     {
                         itemList.Add(item);
                     }

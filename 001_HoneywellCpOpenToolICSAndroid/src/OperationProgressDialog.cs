@@ -56,6 +56,13 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     Logger.Fatal("Exception", () => $"Message: {ex.Message}\n Stacktrace: {ex.StackTrace} at time {TimeProvider.GetCurrentTime()}");
                     failure = ex.UserMessage;
                 }
+                catch (Exception ex)
+                {
+                    // The Studio coordinator lets a refused passcode or a failed connection through
+                    // as a plain exception whose message is meant for the user.
+                    Logger.Fatal("Exception", () => $"Message: {ex.Message}\n Stacktrace: {ex.StackTrace} at time {TimeProvider.GetCurrentTime()}");
+                    failure = ex.Message;
+                }
                 UITaskExecutor.Execute(() =>
                 {
                     _dialog.Dismiss();

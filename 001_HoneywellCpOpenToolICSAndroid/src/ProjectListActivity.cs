@@ -2,8 +2,10 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
+using Android.Views;
 using Honeywell.CpOpen.Tool.ICS.Android.Utility;
 using Honeywell.CPOpen.Tool.ICS.Core;
+using Honeywell.CPOpen.Tool.ICS.Core.Interfaces;
 using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Logger;
@@ -49,6 +51,30 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         public void OnActionCalled()
         {
             InvalidateOptionsMenu();
+        }
+
+        /// <summary>
+        /// Shows the details and binaries of the chosen project. The details screen reads the
+        /// project from the preferences the list writes for each row it draws, so the chosen
+        /// project's values are written last.
+        /// </summary>
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            if (item.ItemId != Resource.Id.project_details || !_projectListFragment.HasProjectSelected())
+            {
+                return base.OnOptionsItemSelected(item);
+            }
+            var project = ((ProjectListAdapter)_projectListFragment.ListAdapter)[_projectListFragment.GetSelectedIndex()];
+            var preferences = InversionOfControlWrapper.GetInstance().Create<IUserPreferences>();
+            preferences.SetValue("ProjectId", project.Id);
+            preferences.SetValue("ProjectName", project.ProjectName);
+            preferences.SetValue("ProjectDescription", project.ProjectDescription);
+            preferences.SetValue("LastSyncedDateTime", project.LastSyncedDateTime);
+            using (var intent = new Intent(this, typeof(DetailsBinaryActivity)))
+            {
+                StartActivity(intent);
+            }
+            return true;
         }
 
         /// <summary>

@@ -8,6 +8,7 @@
 // Commands, one per line (from FILE or standard input): show, click ID, longclick ID,
 // text ID VALUE, check ID, item ID N (item ID G or G/C in an expandable list), menu ID (home is
 // the up button), back, dialog positive|negative|neutral|N, tab N, wait MS, pref KEY VALUE, quit.
+// ID#N names the Nth (from 0) shown view of that id.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -181,7 +182,9 @@ namespace AndroidHost
                 case "show":
                     break;
                 case "click":
-                    var clicked = FindView(argument);
+                    // "click ID N" taps the Nth shown view with that id (0 first), e.g. a button in row N of a list.
+                    var clicked = rest == null ? FindView(argument)
+                        : Roots().SelectMany(Screen.ShownViews).Where(v => v.Id == Id(argument)).ElementAtOrDefault(Number(rest)) ?? throw new CommandException("no view " + argument + " " + rest + " shown");
                     if (!clicked.Enabled)
                     {
                         Console.WriteLine("! " + argument + " is disabled");
@@ -231,7 +234,7 @@ namespace AndroidHost
         /// <summary>Types the text into the field (taking focus first) and presses the keyboard's Done key.</summary>
         private static void TypeText(string name, string text)
         {
-            var field = Roots().SelectMany(Screen.ShownViews).FirstOrDefault(v => v.Id == Id(name))
+            var field = Shown(name)
                 ?? (_host.ShownDialogs.Count == 0 ? _host.Top?.OptionsMenu?.FindItem(Id(name))?.ActionView : null)
                 ?? throw new CommandException("no view " + name + " shown");
             switch (field)
@@ -388,9 +391,17 @@ namespace AndroidHost
 
         private static View FindView(string name)
         {
-            var id = Id(name);
-            return Roots().SelectMany(Screen.ShownViews).FirstOrDefault(v => v.Id == id)
+            return Shown(name)
                 ?? throw new CommandException("no view " + name + " shown" + (_host.ShownDialogs.Count > 0 ? " in the dialog" : ""));
+        }
+
+        /// <summary>The first shown view of the id NAME; NAME#N is the Nth (from 0), as when two panes show one layout.</summary>
+        private static View Shown(string name)
+        {
+            var at = name.IndexOf('#');
+            var id = Id(at < 0 ? name : name.Substring(0, at));
+            var skip = at < 0 ? 0 : Number(name.Substring(at + 1));
+            return Roots().SelectMany(Screen.ShownViews).Where(v => v.Id == id).Skip(skip).FirstOrDefault();
         }
 
         private static int Id(string name)

@@ -112,7 +112,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync
             var project = _projectService.GetById(projectId);
             var dbGuid = project.Guid;
             var currentProject = _studioClientAdapter.GetCurrentOpenProject(passcode);
-            if (currentProject == null)
+            if (currentProject?.Project == null)
             {
                 return ImportFileOperationStatus.Failed;
             }
