@@ -10,7 +10,8 @@ namespace Honeywell.CPOpen.Interfaces.Common
         Accept = 1,
         NotComplete = 2,
         Accessed = 3,
-        Waived = 4
+        // Not required, as PointCheckoutStatus.Waived; a sequence to test again (4) shows no mark.
+        Waived = 5
     }
 }
 

@@ -38,16 +38,17 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Enums
         // A display checkbox whose set value opens the event enrollment.
         CB_TYPE3 = CheckboxDisplay,
 
-        // Names the property factories use.
+        // Names the property factories use. The present value of a field-controller checkout
+        // (Separation in some factories) is the row whose tap relinquishes the point.
         Header = BasicInfo,
         Section = AdvancedPropertiesSectionHeader,
-        Separation = AdvancedPopertiesSeparator,
+        Separation = RelinquishDefault,
         Text = ApTextField,
         String = ApTextField,
         Number = ApTextField,
         NumberEdit = ApTextField,
         Double = ApTextField,
-        PresentValue = ApTextField,
+        PresentValue = RelinquishDefault,
         PriorityArray = ApTextField,
         Mode = ApTextField,
         Edit = StaticText,

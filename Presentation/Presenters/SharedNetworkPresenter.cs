@@ -148,13 +148,22 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
 
         public void LoadData()
         {
-            Load(false);
+            Load();
             RefreshAll();
         }
 
+        /// <summary>
+        /// Every controller goes offline. The view models stay the same objects, which the lists
+        /// keep and mark online as discovery answers.
+        /// </summary>
         public void NetworkRefresh()
         {
-            Load(true);
+            GetNetwork();
+            foreach (ControllerViewModel viewModel in GetAllControllers())
+            {
+                viewModel.IsOnline = false;
+            }
+
             RefreshAll();
         }
 
@@ -233,7 +242,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
             {
                 if (_network == null || _loadedProjectId != _openProjectManager.GetOpenProjectId())
                 {
-                    Load(false);
+                    Load();
                 }
 
                 return _network;
@@ -242,9 +251,9 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
 
         /// <summary>
         /// Reads the open project's plant controllers with their channels and unitary controllers.
-        /// A controller keeps its online state unless offline is asked for.
+        /// A controller of the same project keeps its online state.
         /// </summary>
-        private void Load(bool offline)
+        private void Load()
         {
             lock (_lock)
             {
@@ -258,7 +267,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
                     ? new List<ChannelDataWithListOfUnitaryControllersViewModel>()
                     : ChannelDataWithListOfUnitaryControllersViewModel.From(_controllerSummaryCoordinator.GetNetworkViewData(projectId, null, plantControllerIds));
 
-                HashSet<int> online = offline || _loadedProjectId != projectId
+                HashSet<int> online = _loadedProjectId != projectId
                     ? new HashSet<int>()
                     : new HashSet<int>(GetAllControllers().Where(c => c.IsOnline).Select(c => c.ControllerId));
                 _network = network;
@@ -359,6 +368,8 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
             }
 
             handlers.ForEach(handler => handler(this, e));
+            // The subscribers mark the controller online, then their lists are drawn again.
+            RefreshAll();
         }
 
         private class Subscriber

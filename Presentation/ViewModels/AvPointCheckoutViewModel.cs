@@ -57,7 +57,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
             base.OnPropertyUpdated(propertyName);
             if (propertyName == nameof(PriorityArray))
             {
-                RaiseOnUIThread(PriorityArrayChanged, PriorityArray);
+                RaiseOnUIThread(() => PriorityArrayChanged, PriorityArray);
             }
         }
     }

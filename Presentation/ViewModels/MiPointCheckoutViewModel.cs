@@ -36,7 +36,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
             base.OnPropertyUpdated(propertyName);
             if (propertyName == nameof(PresentValue))
             {
-                RaiseOnUIThread(PresentValueReceived, PresentValue);
+                RaiseOnUIThread(() => PresentValueReceived, PresentValue);
             }
         }
     }

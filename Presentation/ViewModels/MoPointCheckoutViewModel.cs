@@ -39,12 +39,12 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
             base.OnPropertyUpdated(propertyName);
             if (propertyName == nameof(PriorityArray))
             {
-                RaiseOnUIThread(PriorityArrayChanged, PriorityArray);
+                RaiseOnUIThread(() => PriorityArrayChanged, PriorityArray);
             }
 
             if (propertyName == nameof(PresentValue))
             {
-                RaiseOnUIThread(PresentValueReceived, PresentValue);
+                RaiseOnUIThread(() => PresentValueReceived, PresentValue);
             }
         }
     }

@@ -52,15 +52,13 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
         }
 
         /// <summary>
-        /// Calls a handler that a screen assigned to one of the delegate properties, on the UI
-        /// thread.
+        /// Calls the handler that a screen assigned to one of the delegate properties, on the UI
+        /// thread; the handler is looked up there, so a screen that is still being built when the
+        /// value arrives gets it.
         /// </summary>
-        protected void RaiseOnUIThread<T>(EventHandler<EventArgs<T>> handler, T value)
+        protected void RaiseOnUIThread<T>(Func<EventHandler<EventArgs<T>>> handler, T value)
         {
-            if (handler != null)
-            {
-                UITaskExecutor.Execute(() => handler(this, new EventArgs<T>(value)));
-            }
+            UITaskExecutor.Execute(() => handler()?.Invoke(this, new EventArgs<T>(value)));
         }
     }
 }

@@ -184,7 +184,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
 
             if (propertyName == nameof(OutOfService))
             {
-                RaiseOnUIThread(RaiseOutOfServicePropertyChanged, OutOfService);
+                RaiseOnUIThread(() => RaiseOutOfServicePropertyChanged, OutOfService);
             }
         }
     }

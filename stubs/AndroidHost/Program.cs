@@ -189,6 +189,11 @@ namespace AndroidHost
                     {
                         Console.WriteLine("! " + argument + " is disabled");
                     }
+                    // A view the app made unclickable takes no tap.
+                    if (!clicked.Clickable && clicked.HasOnClickListeners)
+                    {
+                        throw new CommandException(argument + " is not clickable");
+                    }
                     Post(() => clicked.PerformClick());
                     break;
                 case "longclick":
@@ -225,6 +230,13 @@ namespace AndroidHost
                     break;
                 case "pref":
                     PutPreference(argument, rest ?? "");
+                    break;
+                case "wifi":
+                    // "wifi off" / "wifi on": the Wi-Fi drops or comes back, and the system broadcasts the new state.
+                    Device.WifiConnected = argument == "on";
+                    var wifi = new Intent("android.net.wifi.STATE_CHANGE").PutExtra("networkInfo",
+                        new Android.Net.NetworkInfo(Device.WifiConnected ? Android.Net.NetworkInfo.State.Connected : Android.Net.NetworkInfo.State.Disconnected));
+                    Post(() => Application.Context.SendBroadcast(wifi));
                     break;
                 default:
                     throw new CommandException("unknown command " + command);

@@ -194,9 +194,10 @@ namespace AndroidHost
             {
                 parts.Add(compound.Checked ? "[x]" : "[ ]");
             }
-            if (view is ImageView image && image.Drawable != null)
+            // An image view shows its image, else the drawable set as its background (status icons).
+            if (view is ImageView image && (image.Drawable ?? image.Background) != null)
             {
-                parts.Add("@" + ResourceRegistry.GetEntry(image.Drawable.ResourceId));
+                parts.Add("@" + ResourceRegistry.GetEntry((image.Drawable ?? image.Background).ResourceId));
             }
             if (view is ProgressBar progress)
             {
@@ -242,7 +243,7 @@ namespace AndroidHost
                 var text = view is Spinner spinner ? Summary(spinner.GetChildAt(spinner.SelectedItemPosition)) : Text(view);
                 var token = view is CompoundButton compound ? (name ?? "") + (compound.Checked ? "[x]" : "[ ]") + (string.IsNullOrEmpty(text) ? "" : Quote(text))
                     : !string.IsNullOrEmpty(text) ? (name != null ? name + "=" : "") + Quote(text)
-                    : view is ImageView image && image.Drawable != null && name != null ? name + "=@" + ResourceRegistry.GetEntry(image.Drawable.ResourceId)
+                    : view is ImageView image && (image.Drawable ?? image.Background) != null && name != null ? name + "=@" + ResourceRegistry.GetEntry((image.Drawable ?? image.Background).ResourceId)
                     : null;
                 if (token != null)
                 {

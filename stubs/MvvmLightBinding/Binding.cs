@@ -71,11 +71,12 @@ namespace GalaSoft.MvvmLight.Helpers
             return this;
         }
 
-        /// <summary>Runs the callback every time the source changes (in any mode).</summary>
+        /// <summary>Runs the callback at once, then every time the source changes (in any mode).</summary>
         public Binding<TSource, TTarget> WhenSourceChanges(Action callback)
         {
             _onSourceUpdate = callback;
             _source.Attach();
+            ForceUpdateValueFromSourceToTarget();
             return this;
         }
 

@@ -1,30 +1,363 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Builder;
+using SQLite;
 using Tests.Support;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>Projects on the device, from the cloud and from Studio, driven through the stand-in device.</summary>
-    [Collection(AppCollection.Name)]
-    public class Issue11Tests : IClassFixture<TestServers>
+    /// <summary>
+    /// Cloud and sign-in servers of their own whose store holds two projects: the sample and a copy
+    /// of it under new ids, "Riverside Clinic" (its air handler named "RTU-1 Controller"). Data
+    /// folders signed in against them, and with both projects imported, are made once.
+    /// </summary>
+    public sealed class Issue11Servers : IDisposable
     {
-        private readonly TestServers _servers;
+        private readonly WebApplication _app;
+        private string _signedIn;
+        private string _twoProjects;
 
-        public Issue11Tests(TestServers servers)
+        public Issue11Servers()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "ics-issue11-" + Guid.NewGuid().ToString("N"));
+            var sample = Path.Combine(AppContext.BaseDirectory, "data", "sample");
+            foreach (var file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(data, "sample", Path.GetRelativePath(sample, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            var second = Regex.Replace(File.ReadAllText(Path.Combine(sample, "v1.json")), "[0-9a-f]{8}(-[0-9a-f]{4}){3}-[0-9a-f]{12}",
+                    id => new Guid(MD5.HashData(Encoding.UTF8.GetBytes("second" + id.Value))).ToString())
+                .Replace("Sample Building", "Riverside Clinic").Replace("AHU-1 Controller", "RTU-1 Controller");
+            Directory.CreateDirectory(Path.Combine(data, "second"));
+            File.WriteAllText(Path.Combine(data, "second", "v1.json"), second);
+
+            var ports = Enumerable.Range(0, 3).Select(i => new TcpListener(IPAddress.Loopback, 0)).ToList();
+            ports.ForEach(p => p.Start());
+            var numbers = ports.Select(p => ((IPEndPoint)p.LocalEndpoint).Port.ToString()).ToList();
+            ports.ForEach(p => p.Stop());
+            CloudUrl = "http://127.0.0.1:" + numbers[0];
+            SignInUrl = "http://127.0.0.1:" + numbers[1];
+            _app = Servers.Program.Create(new[] { "--cloud-port", numbers[0], "--signin-port", numbers[1], "--studio-port", numbers[2], "--data", data });
+            _app.StartAsync().GetAwaiter().GetResult();
+        }
+
+        public string CloudUrl { get; }
+
+        public string SignInUrl { get; }
+
+        /// <summary>A copy of a data folder signed in against these servers, at Home.</summary>
+        public string SignedIn()
+        {
+            lock (this)
+            {
+                if (_signedIn == null)
+                {
+                    _signedIn = Phone.NewDataFolder();
+                    Phone.Run(_signedIn, null, "pref CloudUrl " + CloudUrl, "pref SsoBaseUrl " + SignInUrl, "click Button_EulaAccept", "wait 2000",
+                        "text signin_email " + Phone.Email, "text signin_given_name Ada", "text signin_family_name Tech", "click signin_submit",
+                        "wait 2000", "click loginButton");
+                }
+                return Phone.Copy(_signedIn);
+            }
+        }
+
+        /// <summary>A copy of a signed-in data folder with both projects imported from the cloud and none open.</summary>
+        public string TwoProjects()
+        {
+            lock (this)
+            {
+                if (_twoProjects == null)
+                {
+                    _twoProjects = SignedIn();
+                    Phone.Run(_twoProjects, null, "click importLayout", "item importSourcesListView 0", "wait 500", "item cloudProjectsListView 0",
+                        "wait 2000", "click continueButton", "item importSourcesListView 0", "wait 500", "item cloudProjectsListView 1", "wait 2000",
+                        "click continueButton", "back");
+                }
+                return Phone.Copy(_twoProjects);
+            }
+        }
+
+        public void Dispose()
+        {
+            _app.StopAsync().GetAwaiter().GetResult();
+            _app.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        }
+    }
+
+    /// <summary>
+    /// Projects on the device, from the cloud and from Studio, driven through the stand-in device:
+    /// the cloud jobs against Issue11Servers, the Studio jobs against TestServers' Studio, whose
+    /// open project is the sample.
+    /// </summary>
+    [Collection(AppCollection.Name)]
+    public class Issue11Tests : IClassFixture<TestServers>, IClassFixture<Issue11Servers>
+    {
+        /// <summary>Opens the project of row N from Home with the drawer open, and comes back to Home.</summary>
+        private static string[] Open(int row) => new[] { "click projectlayout", "item list " + row, "click menu_check", "back", "back" };
+
+        /// <summary>Finds the Studio workstation of TestServers and taps it with the passcode given.</summary>
+        private static string[] Studio(string passcode) => new[]
+        {
+            "text studioIpAddressEditText " + TestServers.StudioAddress, "text studioPasscodeEditText " + passcode, "click studioFindButton",
+            "item studioListView 0", "wait 1000"
+        };
+
+        private readonly TestServers _servers;
+        private readonly Issue11Servers _cloud;
+
+        public Issue11Tests(TestServers servers, Issue11Servers cloud)
         {
             _servers = servers;
+            _cloud = cloud;
+        }
+
+        private static string[] Commands(params object[] parts)
+        {
+            return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
+        }
+
+        /// <summary>What the screen showed after the Nth (1 first) run of the command, up to the next command.</summary>
+        private static string After(string output, string command, int occurrence = 1)
+        {
+            var at = -1;
+            for (var i = 0; i < occurrence; i++)
+            {
+                at = output.IndexOf("\n> " + command + "\n", at + 1, StringComparison.Ordinal);
+                Assert.True(at >= 0, "no command " + command);
+            }
+            var end = output.IndexOf("\n> ", at + 3, StringComparison.Ordinal);
+            return end < 0 ? output.Substring(at + 1) : output.Substring(at + 1, end - at - 1);
+        }
+
+        private static int Count(string data, string sql, params object[] values)
+        {
+            using (var database = new SQLiteConnection(Path.Combine(data, "files", "Master.db")))
+            {
+                return database.ExecuteScalar<int>(sql, values);
+            }
+        }
+
+        [Fact]
+        public void Job8_the_project_list_shows_name_last_sync_and_marks_the_open_project()
+        {
+            var output = Phone.Run(_cloud.TwoProjects(), null, "click projectlayout", "item list 1", "click menu_check", "back");
+
+            Assert.Contains("textViewProjectList TextView \"Projects (2)\"", output);
+            var list = After(output, "click projectlayout");
+            Assert.Matches("\\[0\\] textView2a=\"Sample Building\" lastSyncedDate=\"Last Synced: \\d\\d-\\w{3}-\\d{4} \\d\\d:\\d\\d:\\d\\d\"", list);
+            Assert.Contains("[1] textView2a=\"Riverside Clinic\" lastSyncedDate=\"Last Synced: ", list);
+            Assert.DoesNotContain("IsSelected", list);
+            Assert.Contains("commonMessage TextView \"The chosen project is now open.\"", After(output, "click menu_check"));
+            Assert.Contains("[1] IsSelected=@drawable/ic_complete textView2a=\"Riverside Clinic\"", Phone.Last(output));
+            Assert.Contains("[0] textView2a=\"Sample Building\"", Phone.Last(output));
         }
 
         [Fact]
         public void Job9_an_opened_project_shows_its_name_overview_and_controllers()
         {
-            var data = Phone.WithProject(_servers);
+            var output = Phone.Run(_cloud.TwoProjects(), null, Commands(Open(1), "tab 1", "menu home", Open(0), "tab 1"));
 
-            var output = Phone.Run(data, _servers, "show", "tab 1");
+            var riverside = After(output, "tab 1");
+            Assert.Contains("Toolbar \"Riverside Clinic\"", riverside);
+            Assert.Contains("plantControllerNameTextView=\"RTU-1 Controller\"", riverside);
+            Assert.Contains("overview_rectangle_total_number_text_view TextView \"5\"", After(output, "back", 2));
+            Assert.Contains("Toolbar \"Sample Building\"", Phone.Last(output));
+            Assert.Contains("plantControllerNameTextView=\"AHU-1 Controller\"", Phone.Last(output));
 
-            var home = Phone.Last(output);
+            var home = Phone.Last(Phone.Run(Phone.WithProject(_servers), _servers, "show"));
             Assert.Contains("Toolbar \"Sample Building\"", home);
-            Assert.Contains("plantControllerNameTextView=\"AHU-1 Controller\"", home);
-            Assert.Contains("overview_rectangle_total_number_text_view TextView \"5\"", output);
+            Assert.Contains("overview_rectangle_plants_number_text_view TextView \"2\"", home);
+        }
+
+        [Fact]
+        public void Job10_a_project_deleted_from_its_row_menu_leaves_the_list_and_the_database()
+        {
+            var data = _cloud.TwoProjects();
+            var riversideId = Count(data, "select Id from Project where ProjectName = ?", "Riverside Clinic");
+
+            var output = Phone.Run(data, null, "click projectlayout", "click optionMenu 1", "menu delete", "click directMappingButton",
+                "click optionMenu 1", "menu delete", "click okButton", "back", "menu home");
+
+            Assert.Contains("-- popup on optionMenu: sync \"Sync\" | delete \"Delete\"", After(output, "click optionMenu 1"));
+            Assert.Contains("information TextView \"The project and all its data will be removed from this device. Changes not synced are lost.\"",
+                After(output, "menu delete"));
+            Assert.Contains("list ListView 2 rows", After(output, "click directMappingButton"));
+            var list = After(output, "click okButton");
+            Assert.Contains("list ListView 1 rows", list);
+            Assert.DoesNotContain("Riverside Clinic", list);
+            Assert.Contains("textViewProjectList TextView \"Projects (1)\"", Phone.Last(output));
+            Assert.Equal(1, Count(data, "select count(*) from Project"));
+            Assert.Equal(0, Count(data, "select count(*) from Controller where ProjectId = ?", riversideId));
+            Assert.Equal(0, Count(data, "select count(*) from DataPoint where ProjectId = ?", riversideId));
+            Assert.Equal(85, Count(data, "select count(*) from DataPoint"));
+        }
+
+        [Fact]
+        public void Job11_a_cloud_project_is_downloaded_and_then_offered_for_update()
+        {
+            var data = _cloud.SignedIn();
+
+            var output = Phone.Run(data, null, "click importLayout", "item importSourcesListView 0", "wait 500", "item cloudProjectsListView 1",
+                "wait 2000", "click continueButton", "item importSourcesListView 0", "wait 500", "back", "back", "menu home", "click projectlayout");
+
+            var cloud = After(output, "wait 500");
+            Assert.Contains("== ImportFromCloudActivity", cloud);
+            Assert.Contains("[0] tv_cloud_name=\"Sample Building\" tv_cloud_lastSyncedDate=\"Mar. 05 2024 02:30\" iv_cloud_download_layout=@drawable/down_arrow_icon", cloud);
+            Assert.Contains("[1] tv_cloud_name=\"Riverside Clinic\" tv_cloud_lastSyncedDate=\"Mar. 05 2024 02:30\" iv_cloud_download_layout", cloud);
+            Assert.Contains("information TextView \"The project was imported.\"", After(output, "wait 2000"));
+            var again = After(output, "wait 500", 2);
+            Assert.Contains("[0] tv_cloud_name=\"Sample Building\" tv_cloud_lastSyncedDate=\"Mar. 05 2024 02:30\" iv_cloud_download_layout", again);
+            Assert.Matches("\\[1\\] tv_cloud_name=\"Riverside Clinic\" tv_cloud_lastSyncedDate=\"\\w{3}\\. \\d\\d \\d{4} \\d\\d:\\d\\d\" tv_cloud_update_layout=\"Update\"", again);
+            Assert.Contains("list ListView 1 rows\n      [0] textView2a=\"Riverside Clinic\"", Phone.Last(output));
+            Assert.Equal(85, Count(data, "select count(*) from DataPoint"));
+        }
+
+        [Fact]
+        public void Job12_the_cloud_list_narrows_to_the_projects_whose_name_holds_the_search()
+        {
+            var output = Phone.Run(_cloud.SignedIn(), null, "click importLayout", "item importSourcesListView 0", "wait 500",
+                "text cloudSearchEditText RIVER", "text cloudSearchEditText zzz", "text cloudSearchEditText", "text cloudSearchEditText ing");
+
+            var found = After(output, "text cloudSearchEditText RIVER");
+            Assert.Contains("cloudProjectsListView ListView 1 rows\n    [0] tv_cloud_name=\"Riverside Clinic\"", found);
+            Assert.Contains("cloudProjectsListView ListView 0 rows", After(output, "text cloudSearchEditText zzz"));
+            Assert.Contains("cloudProjectsListView ListView 2 rows", After(output, "text cloudSearchEditText"));
+            Assert.Contains("cloudProjectsListView ListView 1 rows\n    [0] tv_cloud_name=\"Sample Building\"", Phone.Last(output));
+        }
+
+        [Fact]
+        public void Job13_an_imported_project_is_updated_to_the_version_another_device_pushed()
+        {
+            var phone = _cloud.TwoProjects();
+            var other = _cloud.TwoProjects();
+            Phone.Run(other, null, Commands(Open(0), "tab 1", "click plantControllerLayout 1", "check checkbox_installed_network",
+                "text edittxt_network Patched to switch 3", "back", "menu home", "click projectlayout", "click optionMenu 0", "menu sync",
+                "item importSourcesListView 0", "wait 2000"));
+
+            var output = Phone.Run(phone, null, Commands("click importLayout", "item importSourcesListView 0", "wait 500",
+                "item cloudProjectsListView 0", "wait 2000", "click continueButton", "back", "menu home", Open(0), "tab 1", "click plantControllerLayout 1"));
+
+            Assert.Contains("information TextView \"Sync complete\"", After(output, "wait 2000"));
+            Assert.Contains("Toolbar \"Install checklist: Boiler Controller\"", Phone.Last(output));
+            var checklist = Phone.Last(output);
+            Assert.Contains("checkbox_installed_network CheckBox \"Network installed\" [x]", checklist);
+            Assert.Contains("edittxt_network EditText \"Patched to switch 3\"", checklist);
+        }
+
+        [Fact]
+        public void Job14_the_project_open_in_Studio_is_imported_with_address_and_passcode()
+        {
+            var data = Phone.SignedIn(_servers);
+
+            var output = Phone.Run(data, _servers, Commands("click importLayout", "item importSourcesListView 1", "text studioIpAddressEditText 127.0.0.2",
+                "click studioFindButton", "wait 500", Studio("4321"), "click continueButton", Studio(TestServers.Passcode), "click continueButton",
+                "back", "menu home", "click projectlayout"));
+
+            Assert.Contains("== ImportCPOStudio", After(output, "item importSourcesListView 1"));
+            Assert.Contains("-- toast \"Connection not established : 127.0.0.2\"", After(output, "click studioFindButton"));
+            Assert.Contains("[0] textIPAddress=\"127.0.0.1\"", After(output, "click studioFindButton", 2));
+            Assert.Contains("information TextView \"Passcode does not match\"", After(output, "wait 1000"));
+            Assert.Contains("information TextView \"The project was imported.\"", After(output, "wait 1000", 2));
+            Assert.Contains("list ListView 1 rows\n      [0] textView2a=\"Sample Building\"", Phone.Last(output));
+            Assert.Equal(85, Count(data, "select count(*) from DataPoint"));
+        }
+
+        [Fact]
+        public void Job15_a_cloud_sync_pushes_the_local_change_and_a_second_device_sees_it()
+        {
+            var data = _cloud.TwoProjects();
+
+            var output = Phone.Run(data, null, Commands(Open(0), "tab 1", "click plantControllerLayout", "check checkbox_installed_controller",
+                "text edittxt_controller Mounted in plant room", "back", "menu home", "click projectlayout", "click optionMenu 0", "menu sync",
+                "item importSourcesListView 0", "wait 2000"));
+            var second = Phone.Run(_cloud.SignedIn(), null, Commands("click importLayout", "item importSourcesListView 0", "wait 500",
+                "item cloudProjectsListView 0", "wait 2000", "click continueButton", "back", "menu home", Open(0), "tab 1", "click plantControllerLayout"));
+
+            Assert.Contains("== ImportProjectSourceActivity", After(output, "menu sync"));
+            Assert.Contains("Toolbar \"Sync project\"", After(output, "menu sync"));
+            Assert.Contains("dialogContent TextView \"Sync complete\"", Phone.Last(output));
+            Assert.Equal(0, Count(data, "select count(*) from ChangeTracking"));
+            var checklist = Phone.Last(second);
+            Assert.Contains("checkbox_installed_controller CheckBox \"Controller installed\" [x]", checklist);
+            Assert.Contains("edittxt_controller EditText \"Mounted in plant room\"", checklist);
+        }
+
+        [Fact]
+        public void Job16_a_Studio_sync_pushes_the_open_project_and_refuses_another()
+        {
+            var output = Phone.Run(_cloud.TwoProjects(), null, Commands(Open(0), "tab 1", "click plantControllerLayout", "check checkbox_point_wired",
+                "back", "menu home", "click projectlayout", "click optionMenu 1", "menu sync", "item importSourcesListView 1", Studio(TestServers.Passcode),
+                "click continueButton", "back", "click optionMenu 0", "menu sync", "item importSourcesListView 1", Studio(TestServers.Passcode)));
+            var second = Phone.Run(Phone.SignedIn(_servers), _servers, Commands("click importLayout", "item importSourcesListView 1",
+                Studio(TestServers.Passcode), "click continueButton", "back", "menu home", Open(0), "tab 1", "click plantControllerLayout"));
+
+            Assert.Contains("== SyncCPOStudio", After(output, "item importSourcesListView 1"));
+            Assert.Contains("information TextView \"The sync with Studio failed.\"", After(output, "wait 1000"));
+            Assert.Contains("information TextView \"Sync complete\"", After(output, "wait 1000", 2));
+            Assert.Contains("checkbox_point_wired CheckBox \"Points wired\" [x]", Phone.Last(second));
+        }
+
+        [Fact]
+        public void Job17_the_details_screen_shows_the_chosen_project()
+        {
+            var output = Phone.Run(_cloud.TwoProjects(), null, "click projectlayout", "item list 1", "item list 1", "menu project_details", "item list 1",
+                "menu project_details", "back", "item list 0", "menu project_details");
+
+            Assert.Contains("== ProjectListActivity", After(output, "menu project_details"));
+            var riverside = After(output, "menu project_details", 2);
+            Assert.Contains("== DetailsBinaryActivity", riverside);
+            Assert.Contains("detail_binaries_desc TextView \"Riverside Clinic\"", riverside);
+            Assert.Matches("last_synced_val TextView \"\\d\\d/\\d\\d/\\d{4} ", riverside);
+            Assert.Contains("btn_import_backup Button \"Import from backup\"", riverside);
+            Assert.Contains("detail_binaries_desc TextView \"Sample Building\"", Phone.Last(output));
+        }
+
+        [Fact]
+        public void Job18_cloud_binaries_of_the_chosen_controllers_are_stored_under_the_project()
+        {
+            var data = _cloud.TwoProjects();
+
+            var output = Phone.Run(data, null, Commands(Open(0), "tab 1", "menu action_import", "item importSourcesListView 0", "click binariesImportButton",
+                "item binariesSubnetListView 0", "item plantsExpandableListView 1", "item plantsExpandableListView 1/2", "click plantsDoneButton",
+                "click binariesImportButton", "wait 1000", "click continueButton", "item binariesSubnetListView 0", "check IsSelectedCheckBox",
+                "click plantsDoneButton", "click binariesImportButton", "wait 1000"));
+
+            Assert.Contains("binariesSourceTextView TextView \"Source: Cloud\"", After(output, "item importSourcesListView 0"));
+            Assert.Contains("-- toast \"Select the controllers whose binaries to import.\"", After(output, "click binariesImportButton"));
+            Assert.Contains("[1/2] CheckBox[x] ItemNameTextView=\"FCU-1\"", After(output, "item plantsExpandableListView 1/2"));
+            Assert.Contains("information TextView \"There are no binaries for the selected controllers.\"", After(output, "wait 1000"));
+            Assert.Contains("binariesSelectedCountTextView TextView \"2 controllers selected\"", After(output, "click plantsDoneButton", 2));
+            Assert.Contains("information TextView \"The binaries were imported.\"", Phone.Last(output));
+            Assert.True(File.Exists(Path.Combine(data, "files", "Sample&sp&Building", "AHU-1&sp&Controller", "AHU-1.mod")));
+            Assert.False(Directory.Exists(Path.Combine(data, "files", "Sample&sp&Building", "FCU-1")));
+        }
+
+        [Fact]
+        public void Job19_Studio_binaries_come_from_the_details_screen_with_address_and_passcode()
+        {
+            var data = _cloud.TwoProjects();
+            string[] FromDetails(string passcode) => Commands("click projectlayout", "item list 0", "menu project_details", "click btn_import_backup",
+                Studio(passcode), "item binariesSubnetListView 0", "check IsSelectedCheckBox", "click plantsDoneButton", "click binariesImportButton", "wait 1000");
+
+            Phone.Run(data, null, Open(0));
+            var refused = Phone.Run(data, null, Commands("menu home", FromDetails("4321")));
+            var output = Phone.Run(data, null, Commands("menu home", FromDetails(TestServers.Passcode)));
+
+            Assert.Contains("binariesSourceTextView TextView \"Source: Studio\"", After(refused, "wait 1000"));
+            Assert.Contains("information TextView \"The binaries could not be imported.\"", Phone.Last(refused));
+            Assert.Contains("information TextView \"The binaries were imported.\"", Phone.Last(output));
+            Assert.True(File.Exists(Path.Combine(data, "files", "Sample&sp&Building", "AHU-1&sp&Controller", "AHU-1.mod")));
+            Assert.Equal(1, Count(data, "select count(*) from Controller where LastBinaryGenerated = ?", "2024-03-05 14:30:00"));
         }
     }
 }

@@ -478,17 +478,34 @@ namespace Android.App
             {
                 var spec = _buttons[which];
                 var button = new Button(Context) { Text = spec.Item1, Id = 16908312 - which };
-                button.Click += (sender, e) =>
+                // The dialog's own listener; Click handlers the app adds to the button replace it.
+                button.SetOnClickListener(new ButtonListener(() =>
                 {
+                    if (button.HasClickHandlers)
+                    {
+                        return;
+                    }
                     spec.Item2?.Invoke(this, new DialogClickEventArgs(which));
                     spec.Item3?.OnClick(this, which);
                     Dismiss();
-                };
+                }));
                 _buttonViews[which] = button;
                 bar.AddView(button);
             }
             content.AddView(bar);
             SetContentView(content);
+        }
+
+        private sealed class ButtonListener : Java.Lang.Object, View.IOnClickListener
+        {
+            private readonly Action _onClick;
+
+            public ButtonListener(Action onClick)
+            {
+                _onClick = onClick;
+            }
+
+            public void OnClick(View v) => _onClick();
         }
 
         public class Builder : Java.Lang.Object

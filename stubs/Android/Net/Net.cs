@@ -1,6 +1,6 @@
 // Stand-in for Android.Net and Android.Net.Wifi (Mono.Android). The device's Wi-Fi is this
-// machine's loopback network: address 127.0.0.1 (its interface's prefix gives the mask), always
-// connected.
+// machine's loopback network: address 127.0.0.1 (its interface's prefix gives the mask), while
+// Android.Runtime.Device.WifiConnected; disconnected, the address is 0.
 using System.Net;
 using Android.OS;
 
@@ -54,7 +54,7 @@ namespace Android.Net
     {
         public NetworkInfo GetNetworkInfo(ConnectivityType networkType)
         {
-            return new NetworkInfo(networkType == ConnectivityType.Wifi ? NetworkInfo.State.Connected : NetworkInfo.State.Disconnected);
+            return new NetworkInfo(networkType == ConnectivityType.Wifi && Runtime.Device.WifiConnected ? NetworkInfo.State.Connected : NetworkInfo.State.Disconnected);
         }
     }
 }
@@ -64,12 +64,12 @@ namespace Android.Net.Wifi
     public sealed class WifiInfo : Java.Lang.Object
     {
         /// <summary>The IPv4 address as Android packs it: first byte in the lowest bits.</summary>
-        public int IpAddress => WifiManager.Pack(IPAddress.Loopback);
+        public int IpAddress => Runtime.Device.WifiConnected ? WifiManager.Pack(IPAddress.Loopback) : 0;
     }
 
     public sealed class DhcpInfo : Java.Lang.Object
     {
-        public int IpAddress => WifiManager.Pack(IPAddress.Loopback);
+        public int IpAddress => Runtime.Device.WifiConnected ? WifiManager.Pack(IPAddress.Loopback) : 0;
     }
 
     public sealed class WifiManager : Java.Lang.Object

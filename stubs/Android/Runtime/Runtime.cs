@@ -97,6 +97,9 @@ namespace Android.Runtime
         /// <summary>The app's Assets folder, read by Context.Assets. Defaults to ./Assets.</summary>
         public static string AssetsDirectory { get; set; } = "Assets";
 
+        /// <summary>Whether the device is connected to its Wi-Fi network; the device program switches it.</summary>
+        public static bool WifiConnected { get; set; } = true;
+
         internal static IDeviceHost RequireHost()
         {
             return Host ?? throw new InvalidOperationException("No device program is attached (Android.Runtime.Device.Host is null).");

@@ -203,7 +203,14 @@ namespace Android.Views
 
         public ViewTreeObserver ViewTreeObserver => RootView == this ? _viewTreeObserver ?? (_viewTreeObserver = new ViewTreeObserver()) : RootView.ViewTreeObserver;
 
-        public event EventHandler Click;
+        private EventHandler _click;
+
+        /// <summary>A handler makes the view clickable, as a click listener does.</summary>
+        public event EventHandler Click
+        {
+            add { _click += value; Clickable = true; }
+            remove { _click -= value; }
+        }
 
         public event EventHandler<LongClickEventArgs> LongClick;
 
@@ -211,7 +218,10 @@ namespace Android.Views
 
         public event EventHandler<TouchEventArgs> Touch;
 
-        public bool HasOnClickListeners => _onClickListener != null || Click != null;
+        public bool HasOnClickListeners => _onClickListener != null || _click != null;
+
+        /// <summary>Whether app code subscribed to Click, which on a phone replaces the view's click listener.</summary>
+        internal bool HasClickHandlers => _click != null;
 
         public void SetOnClickListener(IOnClickListener l)
         {
@@ -264,7 +274,7 @@ namespace Android.Views
         {
             var handled = HasOnClickListeners;
             _onClickListener?.OnClick(this);
-            Click?.Invoke(this, EventArgs.Empty);
+            _click?.Invoke(this, EventArgs.Empty);
             return handled;
         }
 

@@ -286,7 +286,7 @@ namespace Android.Widget
                 _view = view;
             }
 
-            public override void OnChanged() => _view.RequestLayout();
+            public override void OnChanged() => _view.OnDataChanged();
 
             public override void OnInvalidated() => _view.RequestLayout();
         }
@@ -334,6 +334,9 @@ namespace Android.Widget
                 ViewTreeObserver.DispatchOnGlobalLayout();
             }, 0);
         }
+
+        /// <summary>The adapter's data changed: the rows are laid out again.</summary>
+        internal virtual void OnDataChanged() => RequestLayout();
 
         /// <summary>Rebuilds the children from the adapter's rows.</summary>
         internal abstract void LayoutRows();
@@ -480,6 +483,13 @@ namespace Android.Widget
         }
 
         public void SetGroupIndicator(Drawable groupIndicator) => GroupIndicator = groupIndicator;
+
+        /// <summary>The group count is read at once, as the list's connector to the adapter does, then the rows are laid out.</summary>
+        internal override void OnDataChanged()
+        {
+            _ = _expandableAdapter?.GroupCount;
+            base.OnDataChanged();
+        }
 
         public bool IsGroupExpanded(int groupPosition) => _expanded.Contains(groupPosition);
 

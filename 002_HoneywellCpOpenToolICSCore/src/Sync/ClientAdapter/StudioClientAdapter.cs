@@ -239,7 +239,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.ClientAdapter
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     Stream stream = response.Content.ReadAsStreamAsync().Result;
-                    var binaryDetails = _fileManager.DecompressGZipToDirectory(stream,Path.Combine(_fileManager.PersonalDirPath, _projectService.GetById(projectId).ProjectName));
+                    var binaryDetails = _fileManager.DecompressGZipToDirectory(stream,Path.Combine(_fileManager.PersonalDirPath, Utilities.FilePathHelper.EscapeFilePathPart(_projectService.GetById(projectId).ProjectName)));
                     importBinaryFileOperationResult.ImportBinariesOperationStatus = ImportFileOperationStatus.Successful;
                     importBinaryFileOperationResult.BinaryDetails = binaryDetails;
                     return importBinaryFileOperationResult;

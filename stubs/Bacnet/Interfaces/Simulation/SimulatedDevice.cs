@@ -106,7 +106,7 @@ namespace Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Simulation
 
         private const uint AckedTransitions = 0, ApplicationSoftwareVersion = 12, EventState = 36, FirmwareRevision = 44,
                            ModelName = 70, NumberOfStates = 74, ObjectIdentifier = 75, ObjectType = 79, OutOfService = 81,
-                           PresentValue = 85, PriorityArray = 87, RelinquishDefault = 104, StatusFlags = 111,
+                           PresentValue = 85, PriorityArray = 87, RelinquishDefault = 104, StateText = 110, StatusFlags = 111,
                            SystemStatus = 112, EventTimeStamps = 130, SerialNumber = 372;
 
         private static readonly HashSet<uint> ReadOnlyProperties = new HashSet<uint>
@@ -202,8 +202,9 @@ namespace Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Simulation
                 return value;
             }
 
+            // A whole array reads as its elements joined by commas; state texts by semicolons, as the app splits them.
             List<string> elements;
-            return this._arrays.TryGetValue(propertyId, out elements) ? string.Join(",", elements) : null;
+            return this._arrays.TryGetValue(propertyId, out elements) ? string.Join(propertyId == StateText ? ";" : ",", elements) : null;
         }
 
         public void SetValue(uint propertyId, string value)
