@@ -178,7 +178,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             {
                 // All three boxes are sent together as one value, so one click writes the whole
                 // set of transition flags.
-                _action.Invoke(_bindingPropertyName, GetEventEnableValue(ToOffNormalCheckBox.Checked, ToFaultCheckBox.Checked, ToNormalCheckBox.Checked));
+                _action?.Invoke(_bindingPropertyName, GetEventEnableValue(ToOffNormalCheckBox.Checked, ToFaultCheckBox.Checked, ToNormalCheckBox.Checked));
             }
         }
 
