@@ -26,7 +26,12 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
         /// <summary>
         /// Packed object identifier of the point's event enrollment.
         /// </summary>
-        public int EventEnrollmentObjectId { get => Get<int>(); set => Set(value); }
+        public int EventEnrollmentObjectId { get => Get<int>(); set { Set(value); EventEnrollment = value != 0 ? 1 : 0; } }
+
+        /// <summary>
+        /// 1 while the point has an event enrollment: its advanced-properties row then opens it.
+        /// </summary>
+        public int EventEnrollment { get => Get<int>(); private set => Set(value); }
 
         public LimitEnable LimitEnable { get => Get<LimitEnable>(); set => Set(value); }
 

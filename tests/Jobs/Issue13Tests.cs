@@ -254,5 +254,21 @@ namespace Tests
             var properties = Phone.Last(output);
             Assert.Contains("spinner_advanced_property_value=\"\"True\"\" tv_label=\"Out of service\"", properties);
         }
+
+        [Fact]
+        public void Job45_a_set_event_enrollment_row_opens_the_enrollment_read_from_the_controller()
+        {
+            var output = OnAhuPoints("item viewPointRecyclerView 7", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName 2", "wait 1500", "back", "back",
+                "item viewPointRecyclerView 15", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName 1", "wait 1500", "back", "back",
+                "item viewPointRecyclerView 12", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName 1");
+
+            var changeOfStateCount = After(output, "wait 1500");
+            Assert.Contains("Toolbar \"Event Enrollment\"", changeOfStateCount);
+            Assert.Contains("tv_ap_label_title=\"Name\" tv_ap_label_value=\"Fan Starts\"", changeOfStateCount);
+            Assert.Contains("tv_ap_label_title=\"Name\" tv_ap_label_value=\"Energy Limit\"", After(output, "wait 1500", 1));
+            var noEnrollment = Phone.Last(output);
+            Assert.Contains("cb_apCheckBoxPropertyValue[ ](disabled) txt_apCheckBoxPropertyName=\"Elapsed time\"", noEnrollment);
+            Assert.Contains("Toolbar \"Occupied\"", noEnrollment);
+        }
     }
 }

@@ -137,7 +137,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Adapter.AdvancedProperties
 				var item = _data[position];
 
 				// Only the types below are bound here; Dropdown, EventState, TextField,
-				// StatusFlags, BasicInfo, OutOfService, EnableAlarm and Coselection rows reach the
+				// StatusFlags, OutOfService, EnableAlarm and Coselection rows reach the
 				// default and throw, even though OnCreateViewHolder builds views for them.
 				switch (item.Type)
 				{
@@ -161,7 +161,9 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Adapter.AdvancedProperties
 						(holder as APSectionHeaderViewHolder).SetData(item.Title);
 						break;
 
-					// Separators show no data, so there is nothing to bind.
+					// Separators show no data, and the header's point fields are not those of an
+					// event enrollment, so there is nothing to bind.
+					case AdvancedPropertyType.BasicInfo:
 					case AdvancedPropertyType.Separator:
 						break;
 

@@ -69,6 +69,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Utility.AdvancedProperties
             // Acked transitions is editable in this list when online and not inhibited; in the
             // other three lists it is always read-only.
             resultList.Add(GenerateProperty(AdvancedPropertyType.TransitionEvents, nameof(_pointViewModel.AckedTransitions), _isControllerOnline && _pointViewModel.EventInhibit == 0, InputTypes.NumberFlagDecimal));
+            resultList.Add(GenerateProperty(AdvancedPropertyType.CB_TYPE3, nameof(_pointViewModel.EventEnrollment)));
             return resultList;
         }
     }

@@ -75,6 +75,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Utility.AdvancedProperties
             advancedProperties.Add(GenerateProperty(Presentation.Enums.AdvancedPropertyType.Dropdown, nameof(AoPointCheckoutViewModel.NotifyType), GetDropdownValues(Presentation.Enums.AdvancedPropertyDropdownType.NotifyType), Presentation.Enums.AdvancedPropertyDropdownType.NotifyType, _isControllerOnline && _pointViewModel.EventInhibit == 0));
             advancedProperties.Add(GenerateProperty(Presentation.Enums.AdvancedPropertyType.Text, nameof(AoPointCheckoutViewModel.EventTimeStamps), false, InputTypes.NumberFlagDecimal));
             advancedProperties.Add(GenerateProperty(Presentation.Enums.AdvancedPropertyType.Checkboxes, nameof(AoPointCheckoutViewModel.AckedTransitions), false, InputTypes.NumberFlagDecimal));
+            advancedProperties.Add(GenerateProperty(Presentation.Enums.AdvancedPropertyType.CB_TYPE3, nameof(BiPointCheckoutViewModel.ElapsedTimeEE)));
+            advancedProperties.Add(GenerateProperty(Presentation.Enums.AdvancedPropertyType.CB_TYPE3, nameof(BiPointCheckoutViewModel.ChangeOfStateCountEE)));
 
             // A new list is built on every call, so a change to EventInhibit needs a rebuild to
             // take effect.
