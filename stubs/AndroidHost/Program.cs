@@ -182,9 +182,7 @@ namespace AndroidHost
                 case "show":
                     break;
                 case "click":
-                    // "click ID N" taps the Nth shown view with that id (0 first), e.g. a button in row N of a list.
-                    var clicked = rest == null ? FindView(argument)
-                        : Roots().SelectMany(Screen.ShownViews).Where(v => v.Id == Id(argument)).ElementAtOrDefault(Number(rest)) ?? throw new CommandException("no view " + argument + " " + rest + " shown");
+                    var clicked = FindView(argument);
                     if (!clicked.Enabled)
                     {
                         Console.WriteLine("! " + argument + " is disabled");

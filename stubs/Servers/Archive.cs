@@ -6,6 +6,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using Honeywell.CPOpen.Tool.ICS.Core.Utilities;
 using Honeywell.CPOpen.Tool.Server.Interfaces.Common;
 using Honeywell.CPOpen.Tool.Server.Interfaces.Models.Sync;
 using Newtonsoft.Json;
@@ -76,35 +77,10 @@ namespace Servers
             };
             foreach (var controller in controllers)
             {
-                var folder = EscapeFilePathPart(controller.ControllerName);
+                var folder = FilePathHelper.EscapeFilePathPart(controller.ControllerName);
                 entries.AddRange(controller.Binary.Files.Select(f => new KeyValuePair<string, byte[]>(folder + "/" + f.Key, f.Value)));
             }
             return Write(entries);
-        }
-
-        /// <summary>
-        /// The app's rule for turning a name into one path part (FilePathHelper.EscapeFilePathPart),
-        /// so the files land where the app looks for them.
-        /// </summary>
-        public static string EscapeFilePathPart(string name)
-        {
-            if (string.IsNullOrEmpty(name))
-            {
-                return name;
-            }
-            return new StringBuilder(name)
-                .Replace("/", "&fsl&")
-                .Replace(@"\", "&bsl&")
-                .Replace("?", "&qu&")
-                .Replace("*", "&ast&")
-                .Replace("|", "vbr")
-                .Replace(":", "&col&")
-                .Replace("\'", "&sq&")
-                .Replace("\"", "&dq&")
-                .Replace(" ", "&sp&")
-                .Replace(",", "&prd&")
-                .Replace(">", "&gt&")
-                .Replace("<", "&lt&").ToString();
         }
 
         private static KeyValuePair<string, byte[]> Text(string name, string content)

@@ -185,10 +185,10 @@ namespace Tests
             var data = _cloud.TwoProjects();
             var riversideId = Count(data, "select Id from Project where ProjectName = ?", "Riverside Clinic");
 
-            var output = Phone.Run(data, null, "click projectlayout", "click optionMenu 1", "menu delete", "click directMappingButton",
-                "click optionMenu 1", "menu delete", "click okButton", "back", "menu home");
+            var output = Phone.Run(data, null, "click projectlayout", "click optionMenu#1", "menu delete", "click directMappingButton",
+                "click optionMenu#1", "menu delete", "click okButton", "back", "menu home");
 
-            Assert.Contains("-- popup on optionMenu: sync \"Sync\" | delete \"Delete\"", After(output, "click optionMenu 1"));
+            Assert.Contains("-- popup on optionMenu: sync \"Sync\" | delete \"Delete\"", After(output, "click optionMenu#1"));
             Assert.Contains("information TextView \"The project and all its data will be removed from this device. Changes not synced are lost.\"",
                 After(output, "menu delete"));
             Assert.Contains("list ListView 2 rows", After(output, "click directMappingButton"));
@@ -240,12 +240,12 @@ namespace Tests
         {
             var phone = _cloud.TwoProjects();
             var other = _cloud.TwoProjects();
-            Phone.Run(other, null, Commands(Open(0), "tab 1", "click plantControllerLayout 1", "check checkbox_installed_network",
-                "text edittxt_network Patched to switch 3", "back", "menu home", "click projectlayout", "click optionMenu 0", "menu sync",
+            Phone.Run(other, null, Commands(Open(0), "tab 1", "click plantControllerLayout#1", "check checkbox_installed_network",
+                "text edittxt_network Patched to switch 3", "back", "menu home", "click projectlayout", "click optionMenu#0", "menu sync",
                 "item importSourcesListView 0", "wait 2000"));
 
             var output = Phone.Run(phone, null, Commands("click importLayout", "item importSourcesListView 0", "wait 500",
-                "item cloudProjectsListView 0", "wait 2000", "click continueButton", "back", "menu home", Open(0), "tab 1", "click plantControllerLayout 1"));
+                "item cloudProjectsListView 0", "wait 2000", "click continueButton", "back", "menu home", Open(0), "tab 1", "click plantControllerLayout#1"));
 
             Assert.Contains("information TextView \"Sync complete\"", After(output, "wait 2000"));
             Assert.Contains("Toolbar \"Install checklist: Boiler Controller\"", Phone.Last(output));
@@ -278,7 +278,7 @@ namespace Tests
             var data = _cloud.TwoProjects();
 
             var output = Phone.Run(data, null, Commands(Open(0), "tab 1", "click plantControllerLayout", "check checkbox_installed_controller",
-                "text edittxt_controller Mounted in plant room", "back", "menu home", "click projectlayout", "click optionMenu 0", "menu sync",
+                "text edittxt_controller Mounted in plant room", "back", "menu home", "click projectlayout", "click optionMenu#0", "menu sync",
                 "item importSourcesListView 0", "wait 2000"));
             var second = Phone.Run(_cloud.SignedIn(), null, Commands("click importLayout", "item importSourcesListView 0", "wait 500",
                 "item cloudProjectsListView 0", "wait 2000", "click continueButton", "back", "menu home", Open(0), "tab 1", "click plantControllerLayout"));
@@ -296,8 +296,8 @@ namespace Tests
         public void Job16_a_Studio_sync_pushes_the_open_project_and_refuses_another()
         {
             var output = Phone.Run(_cloud.TwoProjects(), null, Commands(Open(0), "tab 1", "click plantControllerLayout", "check checkbox_point_wired",
-                "back", "menu home", "click projectlayout", "click optionMenu 1", "menu sync", "item importSourcesListView 1", Studio(TestServers.Passcode),
-                "click continueButton", "back", "click optionMenu 0", "menu sync", "item importSourcesListView 1", Studio(TestServers.Passcode)));
+                "back", "menu home", "click projectlayout", "click optionMenu#1", "menu sync", "item importSourcesListView 1", Studio(TestServers.Passcode),
+                "click continueButton", "back", "click optionMenu#0", "menu sync", "item importSourcesListView 1", Studio(TestServers.Passcode)));
             var second = Phone.Run(Phone.SignedIn(_servers), _servers, Commands("click importLayout", "item importSourcesListView 1",
                 Studio(TestServers.Passcode), "click continueButton", "back", "menu home", Open(0), "tab 1", "click plantControllerLayout"));
 

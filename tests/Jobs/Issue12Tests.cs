@@ -140,7 +140,7 @@ namespace Tests
         public void Job23_a_channel_discovers_the_instance_range_of_its_unitary_controllers()
         {
             var output = Run(Phone.WithProject(_servers), "tab 1", "item networkViewExpandableListView 0", "item networkViewExpandableListView 1",
-                "click channelDiscoverIcon 0", "wait 1000");
+                "click channelDiscoverIcon#0", "wait 1000");
 
             var found = Phone.Last(output);
             Assert.Contains("TextView \"Discovering devices: 2 found\"", found);
@@ -155,8 +155,8 @@ namespace Tests
         [Fact]
         public void Job24_a_controller_discovers_only_its_own_instance()
         {
-            var output = Run(Phone.WithProject(_servers), "tab 1", "item networkViewExpandableListView 0", "click plantDiscoverIcon 1",
-                "wait 1000", "click controllerDiscoverIcon 1", "wait 1000", "click controllerDiscoverIcon 0", "wait 1000");
+            var output = Run(Phone.WithProject(_servers), "tab 1", "item networkViewExpandableListView 0", "click plantDiscoverIcon#1",
+                "wait 1000", "click controllerDiscoverIcon#1", "wait 1000", "click controllerDiscoverIcon#0", "wait 1000");
 
             var boiler = After(output, "wait 1000", 1);
             Assert.Contains(Online + "plant" + Row("Boiler Controller"), boiler);
@@ -191,9 +191,9 @@ namespace Tests
         {
             var output = Run(Phone.WithProject(_servers), "tab 1", "menu action_filter", "click LinearLayout_SelectPlants", "click Button_SetFilters",
                 "item ExpandableListView_Filters 2", "click tv_select_all", "click Button_SetFilters",
-                "menu action_filter", "click LinearLayout_SelectPlants", "item ExpandableListView_Filters 2", "click cb_isSelected 0", "back", "back",
-                "menu action_filter", "click LinearLayout_SelectPlants", "item ExpandableListView_Filters 2", "click cb_isSelected 0", "click Button_SetFilters",
-                "menu action_filter", "click Linearlayout_SelectSubnets", "item ExpandableListView_Filters 1", "click cb_isSelected 0", "click Button_SetFilters",
+                "menu action_filter", "click LinearLayout_SelectPlants", "item ExpandableListView_Filters 2", "click cb_isSelected#0", "back", "back",
+                "menu action_filter", "click LinearLayout_SelectPlants", "item ExpandableListView_Filters 2", "click cb_isSelected#0", "click Button_SetFilters",
+                "menu action_filter", "click Linearlayout_SelectSubnets", "item ExpandableListView_Filters 1", "click cb_isSelected#0", "click Button_SetFilters",
                 "click cancelFilterButton", "menu action_filter");
 
             Assert.Contains("== FiltersActivity", After(output, "click Button_SetFilters", 1));
@@ -204,7 +204,7 @@ namespace Tests
             var boiler = After(output, "click Button_SetFilters", 3);
             Assert.Contains("filteredControllersTextView TextView \"2 results\"", boiler);
             Assert.Contains("networkViewExpandableListView ExpandableListView 1 rows\n          [0] channelNameTextView=\"Channel 2 (1)\"", boiler);
-            Assert.Contains("[1/1] cb_isSelected[x] tv_childName=\"Subnet 1\"", After(output, "click cb_isSelected 0", 3));
+            Assert.Contains("[1/1] cb_isSelected[x] tv_childName=\"Subnet 1\"", After(output, "click cb_isSelected#0", 3));
             var subnet = After(output, "click Button_SetFilters", 4);
             Assert.Contains("filteredControllersTextView TextView \"5 results\"", subnet);
             Assert.Contains("networkViewExpandableListView ExpandableListView 2 rows", subnet);
@@ -217,9 +217,9 @@ namespace Tests
         [Fact]
         public void Job28_properties_show_the_stored_record_and_what_the_online_device_reports()
         {
-            var output = Run(Phone.WithProject(_servers), "tab 1", "click plantThreeDotsMenuLayout 0", "menu properties_sub_menu", "click btnCloseView",
-                "menu action_streamline", "wait 3000", "click plantThreeDotsMenuLayout 0", "menu properties_sub_menu", "wait 500", "click btnCloseView",
-                "item networkViewExpandableListView 1", "click unitaryThreeDotsMenuLayout 0", "menu properties_sub_menu", "wait 500");
+            var output = Run(Phone.WithProject(_servers), "tab 1", "click plantThreeDotsMenuLayout#0", "menu properties_sub_menu", "click btnCloseView",
+                "menu action_streamline", "wait 3000", "click plantThreeDotsMenuLayout#0", "menu properties_sub_menu", "wait 500", "click btnCloseView",
+                "item networkViewExpandableListView 1", "click unitaryThreeDotsMenuLayout#0", "menu properties_sub_menu", "wait 500");
 
             var stored = After(output, "menu properties_sub_menu", 1);
             Assert.Contains("txtControllerName TextView \"AHU-1 Controller\"", stored);
@@ -242,8 +242,8 @@ namespace Tests
             var data = Phone.WithProject(_servers);
 
             var output = RunOnSite(data, "tab 1", "menu action_streamline", "wait 3000", "item networkViewExpandableListView 0",
-                "click unitaryThreeDotsMenuLayout 1", "menu uid_mapping_sub_menu", "click uidMappingMapButton", "text uidMappingSearchEditText vav-4",
-                "click rdoMapController 0", "click uidMappingMapButton", "click unitaryThreeDotsMenuLayout 1", "menu properties_sub_menu");
+                "click unitaryThreeDotsMenuLayout#1", "menu uid_mapping_sub_menu", "click uidMappingMapButton", "text uidMappingSearchEditText vav-4",
+                "click rdoMapController#0", "click uidMappingMapButton", "click unitaryThreeDotsMenuLayout#1", "menu properties_sub_menu");
 
             var dialog = After(output, "menu uid_mapping_sub_menu");
             Assert.Contains("uidMappingControllerName TextView \"VAV-2\"", dialog);
@@ -276,10 +276,10 @@ namespace Tests
                 File.Copy(file, Path.Combine(project, "FCU-1", Path.GetFileName(file)));
             }
 
-            var output = Run(data, "tab 1", "click plantThreeDotsMenuLayout 0", "menu download_favorite_sub_menu", "click continueButton",
-                "menu action_streamline", "wait 3000", "click plantThreeDotsMenuLayout 0", "menu download_favorite_sub_menu", "wait 5000",
-                "click continueButton", "click plantThreeDotsMenuLayout 1", "menu download_favorite_sub_menu", "click continueButton",
-                "item networkViewExpandableListView 1", "click unitaryThreeDotsMenuLayout 0", "menu download_favorite_sub_menu");
+            var output = Run(data, "tab 1", "click plantThreeDotsMenuLayout#0", "menu download_favorite_sub_menu", "click continueButton",
+                "menu action_streamline", "wait 3000", "click plantThreeDotsMenuLayout#0", "menu download_favorite_sub_menu", "wait 5000",
+                "click continueButton", "click plantThreeDotsMenuLayout#1", "menu download_favorite_sub_menu", "click continueButton",
+                "item networkViewExpandableListView 1", "click unitaryThreeDotsMenuLayout#0", "menu download_favorite_sub_menu");
 
             Assert.Contains("information TextView \"The controller AHU-1 Controller does not answer. Check that it is online and try again.\"",
                 After(output, "menu download_favorite_sub_menu", 1));
@@ -296,7 +296,7 @@ namespace Tests
 
             var output = RunOnSite(data, "tab 1", "item networkViewExpandableListView 0", "menu action_settings", "text bacnetPortEditText 70000",
                 "dialog positive", "text bacnetPortEditText 47809", "dialog positive", "menu action_streamline", "wait 3000");
-            var again = RunOnSite(data, "tab 1", "item networkViewExpandableListView 0", "click controllerDiscoverIcon 1", "wait 1000", "menu action_settings");
+            var again = RunOnSite(data, "tab 1", "item networkViewExpandableListView 0", "click controllerDiscoverIcon#1", "wait 1000", "menu action_settings");
 
             Assert.Contains("bacnetPortEditText EditText \"47808\"", After(output, "menu action_settings"));
             var refused = After(output, "dialog positive", 1);
@@ -316,7 +316,7 @@ namespace Tests
         public void Job32_communication_stops_when_the_Wi_Fi_drops_and_starts_when_it_returns()
         {
             var output = Run(Phone.WithProject(_servers), "tab 1", "item networkViewExpandableListView 0", "menu action_streamline", "wait 3000",
-                "wifi off", "click channelDiscoverIcon 0", "wait 1000", "wifi on", "click channelDiscoverIcon 0", "wait 1000");
+                "wifi off", "click channelDiscoverIcon#0", "wait 1000", "wifi on", "click channelDiscoverIcon#0", "wait 1000");
 
             Assert.Contains(Online + "unitary" + Row("VAV-1"), After(output, "wait 3000"));
             var dropped = After(output, "wifi off");

@@ -13,7 +13,7 @@ namespace Tests
     public class Issue13Tests : IClassFixture<TestServers>
     {
         // The BACnet objects tab, after "Discover all" brought the controllers online: AHU-1's points.
-        private static readonly string[] AhuPoints = { "tab 2", "menu action_streamline", "wait 2000", "click plantControllerLayout 0", "wait 1000" };
+        private static readonly string[] AhuPoints = { "tab 2", "menu action_streamline", "wait 2000", "click plantControllerLayout#0", "wait 1000" };
 
         private readonly TestServers _servers;
 
@@ -57,17 +57,17 @@ namespace Tests
         public void Job33_the_install_checklist_is_kept_and_the_site_list_shows_it()
         {
             var data = Phone.WithProject(_servers);
-            var output = Phone.Run(data, _servers, "tab 1", "click plantControllerLayout 1", "back", "click plantControllerLayout 0",
+            var output = Phone.Run(data, _servers, "tab 1", "click plantControllerLayout#1", "back", "click plantControllerLayout#0",
                 "check checkbox_installed_controller", "check checkbox_installed_power", "check checkbox_installed_network", "check checkbox_point_wired",
                 "text edittxt_controller Mounted in panel B", "back", "wait 500");
-            var again = Phone.Run(data, _servers, "tab 1", "wait 500", "click plantControllerLayout 1", "back", "click plantControllerLayout 0", "wait 500");
+            var again = Phone.Run(data, _servers, "tab 1", "wait 500", "click plantControllerLayout#1", "back", "click plantControllerLayout#0", "wait 500");
 
             Assert.DoesNotContain("!! the app stopped", output + again);
             var site = After(again, "wait 500");
             Assert.Contains("installationCompletionStatusImageView=@drawable/LeftConnectionWiring", Row(site, "AHU-1 Controller"));
             // The boiler's checklist was left empty, so nothing was saved for it.
             Assert.DoesNotContain("LeftConnectionWiring", Row(site, "Boiler Controller"));
-            Assert.Contains("checkbox_installed_controller CheckBox \"Controller installed\" [ ]", After(again, "click plantControllerLayout 1"));
+            Assert.Contains("checkbox_installed_controller CheckBox \"Controller installed\" [ ]", After(again, "click plantControllerLayout#1"));
             var kept = Phone.Last(again);
             Assert.Contains("Toolbar \"Install checklist: AHU-1 Controller\"", kept);
             Assert.Contains("checkbox_point_wired CheckBox \"Points wired\" [x]", kept);
@@ -77,7 +77,7 @@ namespace Tests
         [Fact]
         public void Job34_the_wiring_checkout_sets_the_points_wiring_status_and_the_controllers_percentage()
         {
-            var output = Run("tab 1", "click plantControllerLayout 0", "click btn_wiring_checkout", "wait 1000", "item viewPointRecyclerView 2", "wait 500",
+            var output = Run("tab 1", "click plantControllerLayout#0", "click btn_wiring_checkout", "wait 1000", "item viewPointRecyclerView 2", "wait 500",
                 "click pointCheckoutPassedNavigationTabLL", "wait 500", "back", "wait 500", "item viewPointRecyclerView 1", "wait 500",
                 "click pointCheckoutFailedNavigationTabLL", "wait 500", "click doneButton", "item reasonsRecyclerView 2", "click doneButton", "wait 500",
                 "back", "wait 500", "back", "back", "wait 500");
@@ -96,8 +96,8 @@ namespace Tests
         [Fact]
         public void Job35_the_points_of_a_controller_show_live_values_units_modes_and_states()
         {
-            var output = Run("tab 2", "click plantControllerLayout 0", "wait 1000", "back", "menu action_streamline", "wait 2000",
-                "click plantControllerLayout 0", "wait 1000");
+            var output = Run("tab 2", "click plantControllerLayout#0", "wait 1000", "back", "menu action_streamline", "wait 2000",
+                "click plantControllerLayout#0", "wait 1000");
 
             // Offline, nothing is read from the controller.
             var offline = After(output, "wait 1000");
@@ -215,10 +215,10 @@ namespace Tests
         public void Job42_leaving_a_controller_relinquishes_its_overrides_as_the_setting_says()
         {
             var output = OnAhuPoints("item viewPointRecyclerView 3", "wait 1000", "click PointCheckout_AnalogInput_EngUnitVal_100", "wait 500", "back",
-                "back", "wait 1000", "click plantControllerLayout 0", "wait 1000", "pref AutoRelinquish false", "item viewPointRecyclerView 3", "wait 1000",
-                "click PointCheckout_AnalogInput_EngUnitVal_100", "wait 500", "back", "back", "click directMappingButton", "wait 1000", "click plantControllerLayout 0", "wait 1000");
+                "back", "wait 1000", "click plantControllerLayout#0", "wait 1000", "pref AutoRelinquish false", "item viewPointRecyclerView 3", "wait 1000",
+                "click PointCheckout_AnalogInput_EngUnitVal_100", "wait 500", "back", "back", "click directMappingButton", "wait 1000", "click plantControllerLayout#0", "wait 1000");
 
-            var again = After(output, "click plantControllerLayout 0", 1);
+            var again = After(output, "click plantControllerLayout#0", 1);
             Assert.Contains("tv_datapoint_name=\"Cooling Valve\" tv_datapoint_unit=\" %\" tv_datapoint_value=\"0\" tv_event_state=\"Normal\" txtPointType=\"AO\"", again);
             Assert.Contains("tv_datapoint_name=\"Heating Valve\" tv_datapoint_unit=\" %\" tv_datapoint_value=\"0\"", again);
             Assert.Contains("textDescription TextView \"Release the manual commands of this controller's points?\"", After(output, "back", 3));
@@ -229,12 +229,12 @@ namespace Tests
         public void Job43_and_46_a_failed_checkout_keeps_its_reason_and_comment_in_the_history()
         {
             var output = OnAhuPoints("item viewPointRecyclerView 1", "wait 1000", "click pointCheckoutFailedNavigationTabLL", "wait 500", "click doneButton",
-                "item reasonsRecyclerView 13", "item reasonsRecyclerView 19", "click commentImageView 19", "text commentEditText Probe reads open circuit",
+                "item reasonsRecyclerView 13", "item reasonsRecyclerView 19", "click commentImageView#19", "text commentEditText Probe reads open circuit",
                 "click doneButton", "wait 500", "tab 1", "item pointTestHistoryRecyclerView 0");
 
             Assert.Contains("! doneButton is not clickable", After(output, "click doneButton"));
             Assert.Contains("[13] reasonCheckBox[ ] reasonTextView=\"Equipment failure\"", After(output, "item reasonsRecyclerView 19"));
-            Assert.Contains("Toolbar \"Sensor failure\"", After(output, "click commentImageView 19"));
+            Assert.Contains("Toolbar \"Sensor failure\"", After(output, "click commentImageView#19"));
             Assert.Contains("commentTextView=\"Probe reads open circuit\"", After(output, "text commentEditText Probe reads open circuit"));
             Assert.Contains("pointCheckoutCommentsET EditText \"Probe reads open circuit\"", After(output, "click doneButton", 1));
             Assert.Contains("history_item_status_change=\"Fail\" history_item_value_change=\"Present value: 22.1\"", After(output, "tab 1"));
@@ -258,9 +258,9 @@ namespace Tests
         [Fact]
         public void Job45_a_set_event_enrollment_row_opens_the_enrollment_read_from_the_controller()
         {
-            var output = OnAhuPoints("item viewPointRecyclerView 7", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName 2", "wait 1500", "back", "back",
-                "item viewPointRecyclerView 15", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName 1", "wait 1500", "back", "back",
-                "item viewPointRecyclerView 12", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName 1");
+            var output = OnAhuPoints("item viewPointRecyclerView 7", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName#2", "wait 1500", "back", "back",
+                "item viewPointRecyclerView 15", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName#1", "wait 1500", "back", "back",
+                "item viewPointRecyclerView 12", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName#1");
 
             var changeOfStateCount = After(output, "wait 1500");
             Assert.Contains("Toolbar \"Event Enrollment\"", changeOfStateCount);
