@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Android.Support.V7.Widget;
+using Android.Graphics;
 using Android.Views;
+using Android.Widget;
 using GalaSoft.MvvmLight.Helpers;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Enums;
 using Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels;
@@ -52,6 +54,37 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         {
             ReleaseData();
             SetTypeface();
+        }
+
+        /// <summary>
+        /// Gives each of the views the medium font.
+        /// </summary>
+        protected static void SetMediumTypeface(params TextView[] views)
+        {
+            using (var typeface = Typeface.CreateFromAsset(global::Android.App.Application.Context.Assets, "fonts/HoneywellSans-Medium.otf"))
+            {
+                foreach (var view in views)
+                {
+                    view.Typeface = typeface;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Keeps the action and the template's point type and property name, shows the title, and
+        /// binds the named property one way to the value view's text through the converter.
+        /// </summary>
+        protected void BindText(AdvancedPropertyTemplate template, object viewModel, Action<string, object> action, TextView titleView, TextView valueView, Func<object, string> convert)
+        {
+            _action = action;
+            _pointType = template.PointType;
+            _bindingPropertyName = template.PropertyName;
+            titleView.Text = template.Title;
+            if (!string.IsNullOrEmpty(template.PropertyName))
+            {
+                _binding = new Binding<object, string>(viewModel, template.PropertyName, valueView, nameof(valueView.Text), BindingMode.OneWay);
+                _binding.ConvertSourceToTarget(convert);
+            }
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
 using System;
-using Android.Graphics;
 using Android.Views;
 using Android.Widget;
-using GalaSoft.MvvmLight.Helpers;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
 using Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels;
 
@@ -25,14 +23,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             PropertyValueTextView = itemView.FindViewById<TextView>(Resource.Id.tv_ap_label_value);
         }
 
-        protected override void SetTypeface()
-        {
-            using (var typeface = Typeface.CreateFromAsset(global::Android.App.Application.Context.Assets, "fonts/HoneywellSans-Medium.otf"))
-            {
-                PropertyNameTextView.Typeface = typeface;
-                PropertyValueTextView.Typeface = typeface;
-            }
-        }
+        protected override void SetTypeface() => SetMediumTypeface(PropertyNameTextView, PropertyValueTextView);
 
         public override void SetData(AdvancedPropertyTemplate template, PointCheckoutBase pointViewModel, Action<string, object> action = null)
         {
@@ -48,17 +39,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 
         private void Bind(AdvancedPropertyTemplate template, object viewModel, Action<string, object> action)
         {
-            _action = action;
-            _pointType = template.PointType;
-            _bindingPropertyName = template.PropertyName;
-            PropertyNameTextView.Text = template.Title;
             PropertyValueTextView.Text = string.Empty;
-
-            if (!string.IsNullOrEmpty(template.PropertyName))
-            {
-                _binding = new Binding<object, string>(viewModel, template.PropertyName, PropertyValueTextView, nameof(PropertyValueTextView.Text), BindingMode.OneWay);
-                _binding.ConvertSourceToTarget(value => TypeCast.ToString(value));
-            }
+            BindText(template, viewModel, action, PropertyNameTextView, PropertyValueTextView, value => TypeCast.ToString(value));
 
             // Removing before adding keeps one handler however often a recycled row is bound.
             ItemView.Click -= OnRowClick;

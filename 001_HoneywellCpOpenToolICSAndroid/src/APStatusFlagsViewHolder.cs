@@ -1,8 +1,6 @@
 using System;
-using Android.Graphics;
 using Android.Views;
 using Android.Widget;
-using GalaSoft.MvvmLight.Helpers;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
 using Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels;
 
@@ -34,40 +32,22 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             OutOfServiceCheckBox = itemView.FindViewById<CheckBox>(Resource.Id.cb_ap_status_out_of_service);
         }
 
-        protected override void SetTypeface()
-        {
-            using (var typeface = Typeface.CreateFromAsset(global::Android.App.Application.Context.Assets, "fonts/HoneywellSans-Medium.otf"))
-            {
-                PropertyNameTextView.Typeface = typeface;
-                InAlarmCheckBox.Typeface = typeface;
-                FaultCheckBox.Typeface = typeface;
-                OverriddenCheckBox.Typeface = typeface;
-                OutOfServiceCheckBox.Typeface = typeface;
-            }
-        }
+        protected override void SetTypeface() => SetMediumTypeface(PropertyNameTextView, InAlarmCheckBox, FaultCheckBox, OverriddenCheckBox, OutOfServiceCheckBox);
 
         public override void SetData(AdvancedPropertyTemplate template, PointCheckoutBase pointViewModel, Action<string, object> action = null)
         {
             base.SetData(template, pointViewModel, action);
-            _pointType = template.PointType;
-            _bindingPropertyName = template.PropertyName;
-            PropertyNameTextView.Text = template.Title;
-
-            if (!string.IsNullOrEmpty(template.PropertyName))
+            // The binding only drives the checkboxes through its converter; the text it writes is
+            // the template title.
+            BindText(template, pointViewModel, null, PropertyNameTextView, PropertyNameTextView, value =>
             {
-                // The binding only drives the checkboxes through its converter; the text it
-                // writes is the template title.
-                _binding = new Binding<object, string>(pointViewModel, template.PropertyName, PropertyNameTextView, nameof(PropertyNameTextView.Text), BindingMode.OneWay);
-                _binding.ConvertSourceToTarget(value =>
-                {
-                    var flags = value.ToByte().ByteToBoolArray();
-                    InAlarmCheckBox.Checked = flags[4];
-                    FaultCheckBox.Checked = flags[5];
-                    OverriddenCheckBox.Checked = flags[6];
-                    OutOfServiceCheckBox.Checked = flags[7];
-                    return template.Title;
-                });
-            }
+                var flags = value.ToByte().ByteToBoolArray();
+                InAlarmCheckBox.Checked = flags[4];
+                FaultCheckBox.Checked = flags[5];
+                OverriddenCheckBox.Checked = flags[6];
+                OutOfServiceCheckBox.Checked = flags[7];
+                return template.Title;
+            });
         }
     }
 }

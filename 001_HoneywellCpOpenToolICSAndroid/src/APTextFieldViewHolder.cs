@@ -1,9 +1,7 @@
 using System;
-using Android.Graphics;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using GalaSoft.MvvmLight.Helpers;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
 using Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels;
 
@@ -26,32 +24,15 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             PropertyValueEditText = itemView.FindViewById<EditText>(Resource.Id.et_ap_text_field_value);
         }
 
-        protected override void SetTypeface()
-        {
-            using (var typeface = Typeface.CreateFromAsset(global::Android.App.Application.Context.Assets, "fonts/HoneywellSans-Medium.otf"))
-            {
-                PropertyNameTextView.Typeface = typeface;
-                PropertyValueEditText.Typeface = typeface;
-            }
-        }
+        protected override void SetTypeface() => SetMediumTypeface(PropertyNameTextView, PropertyValueEditText);
 
         public override void SetData(AdvancedPropertyTemplate template, PointCheckoutBase pointViewModel, Action<string, object> action = null)
         {
             base.SetData(template, pointViewModel, action);
-            _action = action;
-            _pointType = template.PointType;
-            _bindingPropertyName = template.PropertyName;
-            PropertyNameTextView.Text = template.Title;
-
             PropertyValueEditText.InputType = template.KeyboardType;
             PropertyValueEditText.ImeOptions = ImeAction.Done;
             PropertyValueEditText.Enabled = template.IsEditable;
-
-            if (!string.IsNullOrEmpty(template.PropertyName))
-            {
-                _binding = new Binding<object, string>(pointViewModel, template.PropertyName, PropertyValueEditText, nameof(PropertyValueEditText.Text), BindingMode.OneWay);
-                _binding.ConvertSourceToTarget(value => TypeCast.ToString(value));
-            }
+            BindText(template, pointViewModel, action, PropertyNameTextView, PropertyValueEditText, value => TypeCast.ToString(value));
 
             // Removing before adding keeps one handler however often a recycled row is bound.
             PropertyValueEditText.EditorAction -= OnEditorAction;

@@ -21,13 +21,42 @@ namespace Honeywell.CpOpen.Tool.ICS.DAL.Models
         public int DataPointId { get; set; }
     }
 
-    [TrackedAs(EntityType.Accumulator)]
-    public class Accumulator : PointDetailEntity
+    /// <summary>
+    /// Details of a point that reports events: its notification class, notify type, time delay
+    /// and the enabled event transitions.
+    /// </summary>
+    public abstract class AlarmPointDetailEntity : PointDetailEntity
+    {
+        public int NotificationClass { get; set; }
+
+        public int NotifyType { get; set; }
+
+        public int TimeDelay { get; set; }
+
+        public int ToFault { get; set; }
+
+        public int ToNormal { get; set; }
+
+        public int ToOff { get; set; }
+    }
+
+    /// <summary>
+    /// Details of a point that also reports leaving its high and low limits.
+    /// </summary>
+    public abstract class LimitAlarmPointDetailEntity : AlarmPointDetailEntity
     {
         public float HighLimit { get; set; }
 
         public float LowLimit { get; set; }
 
+        public int HighLimitEnable { get; set; }
+
+        public int LowLimitEnable { get; set; }
+    }
+
+    [TrackedAs(EntityType.Accumulator)]
+    public class Accumulator : LimitAlarmPointDetailEntity
+    {
         public float MaxPresentValue { get; set; }
 
         public float Scale { get; set; }
@@ -36,23 +65,7 @@ namespace Honeywell.CpOpen.Tool.ICS.DAL.Models
 
         public int PreScaleDivider { get; set; }
 
-        public int HighLimitEnable { get; set; }
-
-        public int LowLimitEnable { get; set; }
-
-        public int ToFault { get; set; }
-
-        public int ToNormal { get; set; }
-
-        public int ToOff { get; set; }
-
         public int LimitMonitoringInterval { get; set; }
-
-        public int NotificationClass { get; set; }
-
-        public int NotifyType { get; set; }
-
-        public int TimeDelay { get; set; }
 
         public string TechnicalAddress { get; set; }
     }
@@ -64,49 +77,25 @@ namespace Honeywell.CpOpen.Tool.ICS.DAL.Models
     }
 
     [TrackedAs(EntityType.AnalogInput)]
-    public class AnalogInput : PointDetailEntity
+    public class AnalogInput : LimitAlarmPointDetailEntity
     {
         public float CovIncrement { get; set; }
 
         public float Deadband { get; set; }
-
-        public float HighLimit { get; set; }
-
-        public float LowLimit { get; set; }
 
         public float SensorOffset { get; set; }
 
         public float RecordTestValue { get; set; }
 
-        public int HighLimitEnable { get; set; }
-
-        public int LowLimitEnable { get; set; }
-
-        public int ToFault { get; set; }
-
-        public int ToNormal { get; set; }
-
-        public int ToOff { get; set; }
-
-        public int NotificationClass { get; set; }
-
-        public int NotifyType { get; set; }
-
-        public int TimeDelay { get; set; }
-
         public string TerminalAddress { get; set; }
     }
 
     [TrackedAs(EntityType.AnalogOutput)]
-    public class AnalogOutput : PointDetailEntity
+    public class AnalogOutput : LimitAlarmPointDetailEntity
     {
         public float CovIncrement { get; set; }
 
         public float Deadband { get; set; }
-
-        public float HighLimit { get; set; }
-
-        public float LowLimit { get; set; }
 
         public float Hysterisis { get; set; }
 
@@ -128,53 +117,17 @@ namespace Honeywell.CpOpen.Tool.ICS.DAL.Models
 
         public int SafetyPosition { get; set; }
 
-        public int HighLimitEnable { get; set; }
-
-        public int LowLimitEnable { get; set; }
-
-        public int ToFault { get; set; }
-
-        public int ToNormal { get; set; }
-
-        public int ToOff { get; set; }
-
-        public int NotificationClass { get; set; }
-
-        public int NotifyType { get; set; }
-
-        public int TimeDelay { get; set; }
-
         public string TerminalAddress { get; set; }
     }
 
     [TrackedAs(EntityType.AnalogValue)]
-    public class AnalogValue : PointDetailEntity
+    public class AnalogValue : LimitAlarmPointDetailEntity
     {
         public float CovIncrement { get; set; }
 
         public float Deadband { get; set; }
 
-        public float HighLimit { get; set; }
-
-        public float LowLimit { get; set; }
-
         public float RelinquishDefault { get; set; }
-
-        public int HighLimitEnable { get; set; }
-
-        public int LowLimitEnable { get; set; }
-
-        public int ToFault { get; set; }
-
-        public int ToNormal { get; set; }
-
-        public int ToOff { get; set; }
-
-        public int NotificationClass { get; set; }
-
-        public int NotifyType { get; set; }
-
-        public int TimeDelay { get; set; }
     }
 
     [TrackedAs(EntityType.BF)]
@@ -184,29 +137,17 @@ namespace Honeywell.CpOpen.Tool.ICS.DAL.Models
     }
 
     [TrackedAs(EntityType.BI)]
-    public class BinaryInput : PointDetailEntity
+    public class BinaryInput : AlarmPointDetailEntity
     {
         public int AlarmValue { get; set; }
 
         public int Polarity { get; set; }
 
-        public int NotificationClass { get; set; }
-
-        public int NotifyType { get; set; }
-
-        public int TimeDelay { get; set; }
-
-        public int ToFault { get; set; }
-
-        public int ToNormal { get; set; }
-
-        public int ToOff { get; set; }
-
         public string TerminalAddress { get; set; }
     }
 
     [TrackedAs(EntityType.BO)]
-    public class BinaryOutput : PointDetailEntity
+    public class BinaryOutput : AlarmPointDetailEntity
     {
         public int AlarmValue { get; set; }
 
@@ -216,46 +157,22 @@ namespace Honeywell.CpOpen.Tool.ICS.DAL.Models
 
         public int SafetyPosition { get; set; }
 
-        public int NotificationClass { get; set; }
-
-        public int NotifyType { get; set; }
-
-        public int TimeDelay { get; set; }
-
-        public int ToFault { get; set; }
-
-        public int ToNormal { get; set; }
-
-        public int ToOff { get; set; }
-
         public string TerminalAddress { get; set; }
     }
 
     [TrackedAs(EntityType.BV)]
-    public class BinaryValue : PointDetailEntity
+    public class BinaryValue : AlarmPointDetailEntity
     {
         public int AlarmValue { get; set; }
 
         public int RelinquishDefault { get; set; }
-
-        public int NotificationClass { get; set; }
-
-        public int NotifyType { get; set; }
-
-        public int TimeDelay { get; set; }
-
-        public int ToFault { get; set; }
-
-        public int ToNormal { get; set; }
-
-        public int ToOff { get; set; }
     }
 
     /// <summary>
     /// Details of a multi-state input, output or value point.
     /// </summary>
     [TrackedAs(EntityType.MultistateValue)]
-    public class MultiStateValue : PointDetailEntity
+    public class MultiStateValue : AlarmPointDetailEntity
     {
         public string AlarmValue { get; set; }
 
@@ -264,17 +181,5 @@ namespace Honeywell.CpOpen.Tool.ICS.DAL.Models
         public int NoOfStates { get; set; }
 
         public int RelinquishDefault { get; set; }
-
-        public int NotificationClass { get; set; }
-
-        public int NotifyType { get; set; }
-
-        public int TimeDelay { get; set; }
-
-        public int ToFault { get; set; }
-
-        public int ToNormal { get; set; }
-
-        public int ToOff { get; set; }
     }
 }

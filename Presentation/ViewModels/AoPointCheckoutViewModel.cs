@@ -1,19 +1,14 @@
-using System;
-using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
-
 namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
 {
     /// <summary>
     /// Checkout view of an analog output point.
     /// </summary>
-    public class AoPointCheckoutViewModel : PointCheckoutBase
+    public class AoPointCheckoutViewModel : CommandablePointCheckoutBase
     {
         public AoPointCheckoutViewModel()
         {
             LimitEnable = new LimitEnable(0);
         }
-
-        public string PresentValue { get => Get<string>(); set => Set(value); }
 
         public string EngineeringUnit { get => Get<string>(); set => Set(value); }
 
@@ -50,30 +45,12 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
 
         public int PowerupSynchronization { get => Get<int>(); set => Set(value); }
 
-        public string PriorityArray { get => Get<string>(); set => Set(value); }
-
         public float PwmPeriod { get => Get<float>(); set => Set(value); }
-
-        public string RelinquishDefault { get => Get<string>(); set => Set(value); }
 
         public int Synchronization { get => Get<int>(); set => Set(value); }
 
         public int UnderdriveRepeatCount { get => Get<int>(); set => Set(value); }
 
         public int UnderdriveRepeatTime { get => Get<int>(); set => Set(value); }
-
-        /// <summary>
-        /// Called on the UI thread with the priority array whenever it is received.
-        /// </summary>
-        public EventHandler<EventArgs<string>> PriorityArrayChanged { get; set; }
-
-        protected override void OnPropertyUpdated(string propertyName)
-        {
-            base.OnPropertyUpdated(propertyName);
-            if (propertyName == nameof(PriorityArray))
-            {
-                RaiseOnUIThread(() => PriorityArrayChanged, PriorityArray);
-            }
-        }
     }
 }

@@ -1,19 +1,14 @@
-using System;
-using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
-
 namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
 {
     /// <summary>
     /// Checkout view of an analog value point.
     /// </summary>
-    public class AvPointCheckoutViewModel : PointCheckoutBase
+    public class AvPointCheckoutViewModel : CommandablePointCheckoutBase
     {
         public AvPointCheckoutViewModel()
         {
             LimitEnable = new LimitEnable(0);
         }
-
-        public string PresentValue { get => Get<string>(); set => Set(value); }
 
         public string EngineeringUnit { get => Get<string>(); set => Set(value); }
 
@@ -42,23 +37,5 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
         public float MaxPresentValue { get => Get<float>(); set => Set(value); }
 
         public float MinPresentValue { get => Get<float>(); set => Set(value); }
-
-        public string PriorityArray { get => Get<string>(); set => Set(value); }
-
-        public string RelinquishDefault { get => Get<string>(); set => Set(value); }
-
-        /// <summary>
-        /// Called on the UI thread with the priority array whenever it is received.
-        /// </summary>
-        public EventHandler<EventArgs<string>> PriorityArrayChanged { get; set; }
-
-        protected override void OnPropertyUpdated(string propertyName)
-        {
-            base.OnPropertyUpdated(propertyName);
-            if (propertyName == nameof(PriorityArray))
-            {
-                RaiseOnUIThread(() => PriorityArrayChanged, PriorityArray);
-            }
-        }
     }
 }

@@ -49,7 +49,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
         public int ChangeOfStateCountEEObjectId { get => Get<int>(); set { Set(value); ChangeOfStateCountEE = value != 0 ? 1 : 0; } }
 
         /// <summary>
-        /// 1 while the point has an change-of-state-count event enrollment: its advanced-properties row then opens it.
+        /// 1 while the point has a change-of-state-count event enrollment: its advanced-properties row then opens it.
         /// </summary>
         public int ChangeOfStateCountEE { get => Get<int>(); private set => Set(value); }
 

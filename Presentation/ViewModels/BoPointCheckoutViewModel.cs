@@ -1,22 +1,14 @@
-using System;
-using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
-
 namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
 {
     /// <summary>
     /// Checkout view of a binary output point.
     /// </summary>
-    public class BoPointCheckoutViewModel : PointCheckoutBase
+    public class BoPointCheckoutViewModel : CommandablePointCheckoutBase
     {
         public BoPointCheckoutViewModel()
         {
             StateText = string.Empty;
         }
-
-        /// <summary>
-        /// State number, "0" or "1".
-        /// </summary>
-        public string PresentValue { get => Get<string>(); set => Set(value); }
 
         public string Polarity { get => Get<string>(); set => Set(value); }
 
@@ -26,8 +18,6 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
         /// State names separated by ';'.
         /// </summary>
         public string StateText { get => Get<string>(); set => Set(value); }
-
-        public string RelinquishDefault { get => Get<string>(); set => Set(value); }
 
         /// <summary>
         /// Safety position by number: 0 hold, 1 off, 2 on.
@@ -50,7 +40,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
         public int ChangeOfStateCountEEObjectId { get => Get<int>(); set { Set(value); ChangeOfStateCountEE = value != 0 ? 1 : 0; } }
 
         /// <summary>
-        /// 1 while the point has an change-of-state-count event enrollment: its advanced-properties row then opens it.
+        /// 1 while the point has a change-of-state-count event enrollment: its advanced-properties row then opens it.
         /// </summary>
         public int ChangeOfStateCountEE { get => Get<int>(); private set => Set(value); }
 
@@ -61,31 +51,5 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
         public string MinOffTime { get => Get<string>(); set => Set(value); }
 
         public string MinOnTime { get => Get<string>(); set => Set(value); }
-
-        public string PriorityArray { get => Get<string>(); set => Set(value); }
-
-        /// <summary>
-        /// Called on the UI thread with the priority array whenever it is received.
-        /// </summary>
-        public EventHandler<EventArgs<string>> PriorityArrayChanged { get; set; }
-
-        /// <summary>
-        /// Called on the UI thread with the present value whenever it is received.
-        /// </summary>
-        public EventHandler<EventArgs<string>> PresentValueReceived { get; set; }
-
-        protected override void OnPropertyUpdated(string propertyName)
-        {
-            base.OnPropertyUpdated(propertyName);
-            if (propertyName == nameof(PriorityArray))
-            {
-                RaiseOnUIThread(() => PriorityArrayChanged, PriorityArray);
-            }
-
-            if (propertyName == nameof(PresentValue))
-            {
-                RaiseOnUIThread(() => PresentValueReceived, PresentValue);
-            }
-        }
     }
 }

@@ -28,6 +28,20 @@ namespace Android.Database
         {
         }
     }
+
+    /// <summary>An adapter's observers; a change or invalidation is told to each one registered when it happens.</summary>
+    internal sealed class DataSetObservable
+    {
+        private readonly List<DataSetObserver> _observers = new List<DataSetObserver>();
+
+        public void RegisterObserver(DataSetObserver observer) => _observers.Add(observer);
+
+        public void UnregisterObserver(DataSetObserver observer) => _observers.Remove(observer);
+
+        public void NotifyChanged() => _observers.ToList().ForEach(observer => observer.OnChanged());
+
+        public void NotifyInvalidated() => _observers.ToList().ForEach(observer => observer.OnInvalidated());
+    }
 }
 
 namespace Android.Widget
@@ -63,7 +77,7 @@ namespace Android.Widget
 
     public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
     {
-        private readonly List<DataSetObserver> _observers = new List<DataSetObserver>();
+        private readonly DataSetObservable _observers = new DataSetObservable();
 
         public abstract int Count { get; }
 
@@ -77,25 +91,13 @@ namespace Android.Widget
 
         public virtual bool HasStableIds => false;
 
-        public void RegisterDataSetObserver(DataSetObserver observer) => _observers.Add(observer);
+        public void RegisterDataSetObserver(DataSetObserver observer) => _observers.RegisterObserver(observer);
 
-        public void UnregisterDataSetObserver(DataSetObserver observer) => _observers.Remove(observer);
+        public void UnregisterDataSetObserver(DataSetObserver observer) => _observers.UnregisterObserver(observer);
 
-        public virtual void NotifyDataSetChanged()
-        {
-            foreach (var observer in _observers.ToList())
-            {
-                observer.OnChanged();
-            }
-        }
+        public virtual void NotifyDataSetChanged() => _observers.NotifyChanged();
 
-        public virtual void NotifyDataSetInvalidated()
-        {
-            foreach (var observer in _observers.ToList())
-            {
-                observer.OnInvalidated();
-            }
-        }
+        public virtual void NotifyDataSetInvalidated() => _observers.NotifyInvalidated();
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -186,7 +188,7 @@ namespace Android.Widget
 
     public abstract class BaseExpandableListAdapter : Java.Lang.Object, IExpandableListAdapter
     {
-        private readonly List<DataSetObserver> _observers = new List<DataSetObserver>();
+        private readonly DataSetObservable _observers = new DataSetObservable();
 
         public abstract int GroupCount { get; }
 
@@ -208,25 +210,13 @@ namespace Android.Widget
 
         public abstract bool IsChildSelectable(int groupPosition, int childPosition);
 
-        public void RegisterDataSetObserver(DataSetObserver observer) => _observers.Add(observer);
+        public void RegisterDataSetObserver(DataSetObserver observer) => _observers.RegisterObserver(observer);
 
-        public void UnregisterDataSetObserver(DataSetObserver observer) => _observers.Remove(observer);
+        public void UnregisterDataSetObserver(DataSetObserver observer) => _observers.UnregisterObserver(observer);
 
-        public virtual void NotifyDataSetChanged()
-        {
-            foreach (var observer in _observers.ToList())
-            {
-                observer.OnChanged();
-            }
-        }
+        public virtual void NotifyDataSetChanged() => _observers.NotifyChanged();
 
-        public virtual void NotifyDataSetInvalidated()
-        {
-            foreach (var observer in _observers.ToList())
-            {
-                observer.OnInvalidated();
-            }
-        }
+        public virtual void NotifyDataSetInvalidated() => _observers.NotifyInvalidated();
     }
 
     /// <summary>A view whose children are rows its adapter makes; the rows are laid out on the UI thread.</summary>
