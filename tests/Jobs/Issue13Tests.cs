@@ -246,13 +246,14 @@ namespace Tests
         }
 
         [Fact]
-        public void Job44_an_advanced_property_written_reaches_the_controller()
+        public void Job44_an_advanced_property_written_reaches_the_controller_and_a_refused_one_is_told()
         {
             var output = OnAhuPoints("item viewPointRecyclerView 10", "wait 1000", "tab 2", "item spinner_advanced_property_value 0", "wait 1000", "back",
-                "wait 500", "item viewPointRecyclerView 10", "wait 1000", "tab 2");
+                "wait 500", "item viewPointRecyclerView 10", "wait 1000", "tab 2", "back", "wait 500", "item viewPointRecyclerView 11", "wait 1000", "tab 2",
+                "text et_ap_text_field_value#2 1,Null", "wait 1000");
 
-            var properties = Phone.Last(output);
-            Assert.Contains("spinner_advanced_property_value=\"\"True\"\" tv_label=\"Out of service\"", properties);
+            Assert.Contains("spinner_advanced_property_value=\"\"True\"\" tv_label=\"Out of service\"", After(output, "tab 2", 2));
+            Assert.Contains("-- toast \"Value set failed:PriorityArray - point read failed\"", After(output, "text et_ap_text_field_value#2 1,Null"));
         }
 
         [Fact]
