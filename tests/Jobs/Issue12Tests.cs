@@ -80,7 +80,7 @@ namespace Tests
         private static string Row(string name) => "ControllerNameTextView=\"" + name + "\"";
 
         /// <summary>Ticks items of a plant controller's install checklist and comes back to Home.</summary>
-        private static string[] Install(int row, params string[] items) => new[] { "click plantControllerLayout " + row }
+        private static string[] Install(int row, params string[] items) => new[] { "click plantControllerLayout#" + row }
             .Concat(items.Select(item => "check checkbox_" + item)).Concat(new[] { "back" }).ToArray();
 
         [Fact]
