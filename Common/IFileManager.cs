@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using Honeywell.CPOpen.Tool.Server.Interfaces.Common;
 using Honeywell.CPOpen.Tool.Server.Interfaces.Models.Sync;
 
@@ -16,21 +15,13 @@ namespace Honeywell.CPOpen.Tool.ICS.Interfaces.Common
 
         byte[] CompressString(string s);
 
-        bool DecompressFile(string directory, GZipStream zipStream);
-
         ChangesetFromStudio GetChangesetFromStudio(Stream inFile);
 
         IList<BinaryDetails> DecompressGZipToDirectory(Stream inFile, string dirPath);
 
         void WriteLines(string filePath, params string[] data);
 
-        long FileSize(string filePath);
-
-        void DeleteFile(string filePath);
-
         string CompressFile(string source, string destinationFile);
-
-        string[] ListOfFiles(string folderPath);
 
         void CopyAssetFile(string sourcePath, string destinationPath);
     }

@@ -20,8 +20,6 @@ namespace Honeywell.CPOpen.Tool.ICS.Interfaces.Common
 
         IEnumerable<T> GetAll();
 
-        IEnumerable<T> GetAll(int pageNum, int pageSize);
-
         T GetById(int id);
 
         T GetByGuid(Guid guid);

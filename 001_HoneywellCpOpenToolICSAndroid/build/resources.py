@@ -10,19 +10,8 @@ becomes a nested class of int constants (Resource.Layout, Resource.Id, Resource.
 """
 import os, re, shutil, subprocess, sys
 
-CLASS_NAMES = {
-    'anim': 'Animation', 'animator': 'Animator', 'array': 'Array', 'attr': 'Attribute', 'bool': 'Boolean',
-    'color': 'Color', 'dimen': 'Dimension', 'drawable': 'Drawable', 'font': 'Font', 'id': 'Id',
-    'integer': 'Integer', 'interpolator': 'Interpolator', 'layout': 'Layout', 'menu': 'Menu',
-    'mipmap': 'Mipmap', 'plurals': 'Plurals', 'raw': 'Raw', 'string': 'String', 'style': 'Style',
-    'xml': 'Xml',
-}
-CS_KEYWORDS = set('abstract as base bool break byte case catch char checked class const continue decimal default '
-                  'delegate do double else enum event explicit extern false finally fixed float for foreach goto if '
-                  'implicit in int interface internal is lock long namespace new null object operator out override '
-                  'params private protected public readonly ref return sbyte sealed short sizeof stackalloc static '
-                  'string struct switch this throw true try typeof uint ulong unchecked unsafe ushort using virtual '
-                  'void volatile while'.split())
+# Resource types whose class is not the type name capitalized.
+CLASS_NAMES = {'anim': 'Animation', 'bool': 'Boolean', 'dimen': 'Dimension'}
 
 
 def main(project_dir, work_dir, namespace, output_cs, framework='/usr/share/android-framework-res/framework-res.apk'):
@@ -68,8 +57,6 @@ def main(project_dir, work_dir, namespace, output_cs, framework='/usr/share/andr
                 continue
             _, kind, name, value = parts
             name = original.get((kind, name), name)
-            if name in CS_KEYWORDS:
-                name = '@' + name
             classes.setdefault(CLASS_NAMES.get(kind, kind.capitalize()), []).append((name, value))
 
     lines = ['// Generated at build time by build/resources.py from aapt\'s R.txt. Do not edit.',

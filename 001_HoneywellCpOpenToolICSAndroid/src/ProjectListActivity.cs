@@ -1,3 +1,4 @@
+using System;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -92,30 +93,40 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         }
 
         /// <summary>
-        /// Asks first; the project and all its data are then removed from the device. Deleting the
-        /// open project leaves no project open.
+        /// Asks first, then removes the project.
         /// </summary>
         public void DeleteProject(int projectId)
         {
-            DialogHelper.DisplayQuestion(this, GetString(Resource.String.delete_project_title), GetString(Resource.String.delete_project_question), ok =>
+            DialogHelper.DisplayQuestion(this, GetString(Resource.String.delete_project_title), GetString(Resource.String.delete_project_question), ok => RemoveProject(projectId));
+        }
+
+        /// <summary>
+        /// Removes the project and all its data from the device, off the UI thread as it clears
+        /// every table of the project; deleting the open project leaves no project open. The list
+        /// is then reloaded and done runs.
+        /// </summary>
+        public void RemoveProject(int projectId, Action done = null)
+        {
+            BackgroundTaskExecutor.Execute(() =>
             {
-                BackgroundTaskExecutor.Execute(() =>
+                try
                 {
-                    try
+                    _projectService.Delete(projectId);
+                    if (_openProjectManager.GetOpenProjectId() == projectId)
                     {
-                        _projectService.Delete(projectId);
-                        if (_openProjectManager.GetOpenProjectId() == projectId)
-                        {
-                            _openProjectManager.SetProjectId(0);
-                        }
-                        UITaskExecutor.Execute(() => _projectListFragment.Notify());
+                        _openProjectManager.SetProjectId(0);
                     }
-                    catch (BaseException ex)
+                    UITaskExecutor.Execute(() =>
                     {
-                        Logger.Fatal("Exception", () => $"Message: {ex.Message}\n Stacktrace: {ex.StackTrace} at time {TimeProvider.GetCurrentTime()}");
-                        UITaskExecutor.Execute(() => DisplayExceptionMessage(ex.UserMessage));
-                    }
-                });
+                        _projectListFragment.Notify();
+                        done?.Invoke();
+                    });
+                }
+                catch (BaseException ex)
+                {
+                    Logger.Fatal("Exception", () => $"Message: {ex.Message}\n Stacktrace: {ex.StackTrace} at time {TimeProvider.GetCurrentTime()}");
+                    UITaskExecutor.Execute(() => DisplayExceptionMessage(ex.UserMessage));
+                }
             });
         }
     }

@@ -4,10 +4,6 @@ using Android.Views;
 using Android.Widget;
 using Honeywell.CpOpen.Tool.ICS.Android.Utility;
 using Honeywell.CpOpen.Tool.ICS.Core.Model;
-using Honeywell.CPOpen.Tool.ICS.Core;
-using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services;
-using Honeywell.CPOpen.Tool.ICS.Interfaces.Common;
-using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util.IoC;
 
 namespace Honeywell.CpOpen.Tool.ICS.Android
 {
@@ -20,8 +16,6 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
     {
         private int _position;
         private ProjectListFragment _projectListFragment;
-        private IProjectService _projectService;
-        private IOpenProjectManager _openProjectManager;
 
         /// <summary>
         /// The project list passes the tag as the transaction tag before the fragment is added,
@@ -41,8 +35,6 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var view = inflater.Inflate(Resource.Layout.fragment_project_remove, container, false);
-            _projectService = InversionOfControlWrapper.GetInstance().Create<IProjectService>();
-            _openProjectManager = InversionOfControlWrapper.GetInstance().Create<IOpenProjectManager>();
 
             var project = ((ProjectListAdapter)_projectListFragment.ListAdapter)[_position];
             view.FindViewById<TextView>(Resource.Id.projectRemoveMessage).Text = string.Format(GetString(Resource.String.project_remove_question), project.ProjectName);
@@ -52,24 +44,12 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         }
 
         /// <summary>
-        /// The delete runs off the UI thread, as it clears every table of the project.
+        /// The host, the project list screen, removes the project and reloads the list.
         /// </summary>
         private void RemoveProject(ProjectCoreModel project)
         {
             AnalyticsManager.TagEvent(AnalyticsManager._projectDeleteEvent, AnalyticsManager._projectNameAttribute, project.ProjectName);
-            BackgroundTaskExecutor.Execute(() =>
-            {
-                _projectService.Delete(project.Id);
-                if (_openProjectManager.GetOpenProjectId() == project.Id)
-                {
-                    _openProjectManager.SetProjectId(0);
-                }
-                UITaskExecutor.Execute(() =>
-                {
-                    _projectListFragment.Notify();
-                    FragmentManager.PopBackStackImmediate();
-                });
-            });
+            ((ProjectListActivity)Activity).RemoveProject(project.Id, () => FragmentManager.PopBackStackImmediate());
         }
     }
 }

@@ -13,13 +13,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util
 
         bool UpdateObject<T>(IDictionary<string, string> propertyValues, T obj);
 
-        IEnumerable<PropertyInfo> GetTypePropertiesForAttribute<T, TAttribute>() where TAttribute : Attribute;
-
-        IEnumerable<PropertyInfo> GetEntityPropertiesForAttribute<T, TAttribute>(T entity) where TAttribute : Attribute;
-
         IEnumerable<PropertyInfo> GetEntityProperties<T>(T entity);
-
-        IEnumerable<PropertyInfo> GetTypeProperties<T>();
     }
 
     /// <summary>

@@ -24,8 +24,6 @@ namespace Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util
     /// </summary>
     public interface IObjectSwitcher<TFirst, TSecond>
     {
-        bool ContainsFirstKey(TFirst first);
-
         bool ContainsSecondKey(TSecond second);
 
         TSecond SwitchToSecond(TFirst first);
@@ -44,15 +42,10 @@ namespace Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util
         private readonly Dictionary<TSecond, Entry> _bySecond = new Dictionary<TSecond, Entry>();
 
         /// <summary>
-        /// Setting replaces any entry that has either key.
+        /// Stores the value under both keys, replacing any entry that has either key.
         /// </summary>
         public TValue this[TFirst first, TSecond second]
         {
-            get
-            {
-                Entry entry;
-                return _byFirst.TryGetValue(first, out entry) && Equals(entry.Second, second) ? entry.Value : null;
-            }
             set
             {
                 RemoveByFirst(first);

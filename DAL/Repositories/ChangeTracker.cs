@@ -10,8 +10,8 @@ namespace Honeywell.CPOpen.Tool.ICS.DAL.Repositories
     /// <summary>
     /// Writes the ChangeTracking rows for tracked repository writes: one row per entity and
     /// property, holding the newest value. An added entity gets a row for every column but its
-    /// key, an edited one for each column that differs from the stored original, and a removed
-    /// one replaces its rows with a single Remove row.
+    /// generated key, an edited one for each column that differs from the stored original, and
+    /// a removed one replaces its rows with a single Remove row.
     /// </summary>
     public class ChangeTracker : IChangeTrackerSubscriber
     {

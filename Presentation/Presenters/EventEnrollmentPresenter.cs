@@ -22,11 +22,6 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
         private readonly IDataPointService _dataPointService;
         private PointEntityCommon _request;
 
-        /// <summary>
-        /// The coordinator of the last read; kept so its answers keep arriving.
-        /// </summary>
-        private object _coordinator;
-
         public EventEnrollmentPresenter(IDataPointService dataPointService)
         {
             _dataPointService = dataPointService;
@@ -78,7 +73,6 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
         {
             var coordinator = InversionOfControlWrapper.GetInstance().Create<IEventEnrollmentCoordinator<TCore>>();
             coordinator.PointCheckoutPropertiesRecieved += OnPropertiesReceived;
-            _coordinator = coordinator;
             PointEntityModel request = coordinator.GetPointCheckoutProperties(pointId, checkoutType, false, objectId);
             _request = request.PointEntityCommonData;
             PointCheckoutViewModel.Update(new PointEntityModel { PointEntityCommonData = _request });

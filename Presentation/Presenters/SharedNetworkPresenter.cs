@@ -135,8 +135,9 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.Presenters
         /// </summary>
         public List<ControllerViewModel> GetUnmappedOnlineControllers()
         {
-            var mapped = GetAllControllers().Where(c => c.MappedDeviceInstance > 0).Select(c => c.MappedDeviceInstance).ToList();
-            var uniqueIds = GetAllControllers().Where(c => !string.IsNullOrEmpty(c.UniqueId)).Select(c => c.UniqueId).ToList();
+            IEnumerable<ControllerViewModel> controllers = GetAllControllers();
+            var mapped = controllers.Where(c => c.MappedDeviceInstance > 0).Select(c => c.MappedDeviceInstance).ToList();
+            var uniqueIds = controllers.Where(c => !string.IsNullOrEmpty(c.UniqueId)).Select(c => c.UniqueId).ToList();
             lock (_lock)
             {
                 return _discoveredControllers.Values

@@ -24,13 +24,12 @@ namespace Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels
         /// <summary>
         /// Groups the network data per channel, plant controller by plant controller (channels by
         /// number), so the channels of one plant controller follow each other. A plant controller
-        /// without channels gets one unnamed, empty channel, so it is still listed. Controllers that
-        /// belong to a plant controller are listed only under its channels.
+        /// without channels gets one unnamed, empty channel, so it is still listed.
         /// </summary>
         public static List<ChannelDataWithListOfUnitaryControllersViewModel> From(NetworkCoreModel network)
         {
             var result = new List<ChannelDataWithListOfUnitaryControllersViewModel>();
-            foreach (ControllerCoreModel plantController in network.ListOfPlantControllerCoreModels.Where(c => c.PlantControllerId <= 0))
+            foreach (ControllerCoreModel plantController in network.ListOfPlantControllerCoreModels)
             {
                 ControllerViewModel plantControllerViewModel = ControllerViewModel.From(plantController);
                 List<ChannelCoreModel> channels = network.ListOfChannelCoreModels

@@ -7,8 +7,8 @@
 //
 // Commands, one per line (from FILE or standard input): show, click ID, longclick ID,
 // text ID VALUE, check ID, item ID N (item ID G or G/C in an expandable list), menu ID (home is
-// the up button), back, dialog positive|negative|neutral|N, tab N, wait MS, pref KEY VALUE, quit.
-// ID#N names the Nth (from 0) shown view of that id.
+// the up button), back, dialog positive|negative|neutral|N, tab N, wait MS, pref KEY VALUE,
+// wifi off|on, quit. ID#N names the Nth (from 0) shown view of that id.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

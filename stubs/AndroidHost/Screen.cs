@@ -194,10 +194,9 @@ namespace AndroidHost
             {
                 parts.Add(compound.Checked ? "[x]" : "[ ]");
             }
-            // An image view shows its image, else the drawable set as its background (status icons).
-            if (view is ImageView image && (image.Drawable ?? image.Background) != null)
+            if (Image(view) is string shown)
             {
-                parts.Add("@" + ResourceRegistry.GetEntry((image.Drawable ?? image.Background).ResourceId));
+                parts.Add(shown);
             }
             if (view is ProgressBar progress)
             {
@@ -208,6 +207,13 @@ namespace AndroidHost
                 parts.Add(web.Url);
             }
             return string.Join(" ", parts);
+        }
+
+        /// <summary>"@name" of what an image view shows: its image, else the drawable set as its background (status icons); null for none.</summary>
+        private static string Image(View view)
+        {
+            var drawable = view is ImageView image ? image.Drawable ?? image.Background : null;
+            return drawable != null ? "@" + ResourceRegistry.GetEntry(drawable.ResourceId) : null;
         }
 
         /// <summary>What a view shows as text: a text view's text, a toolbar's title, a search query, a web page's text.</summary>
@@ -243,7 +249,7 @@ namespace AndroidHost
                 var text = view is Spinner spinner ? Summary(spinner.GetChildAt(spinner.SelectedItemPosition)) : Text(view);
                 var token = view is CompoundButton compound ? (name ?? "") + (compound.Checked ? "[x]" : "[ ]") + (string.IsNullOrEmpty(text) ? "" : Quote(text))
                     : !string.IsNullOrEmpty(text) ? (name != null ? name + "=" : "") + Quote(text)
-                    : view is ImageView image && (image.Drawable ?? image.Background) != null && name != null ? name + "=@" + ResourceRegistry.GetEntry((image.Drawable ?? image.Background).ResourceId)
+                    : name != null && Image(view) is string shown ? name + "=" + shown
                     : null;
                 if (token != null)
                 {

@@ -1,5 +1,5 @@
 // Stands in for the single sign-on server (OAuth 2 authorization-code flow): the authorization
-// page, the token endpoint (code and refresh grants), userinfo, and the redirect page.
+// page, the token endpoint (code and refresh grants) and userinfo.
 using System;
 using System.Collections.Concurrent;
 using System.Net;
@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
-using Newtonsoft.Json;
 
 namespace Servers
 {
@@ -136,9 +135,6 @@ namespace Servers
                                         + "&state=" + Uri.EscapeDataString(query["state"].ToString()));
             });
 
-            routes.MapGet("/admin/OauthResponse.jsp", () =>
-                Results.Content("<html><body>Signed in. You can close this page.</body></html>", "text/html"));
-
             routes.MapPost("/as/token.oauth2", async (HttpRequest request) =>
             {
                 var form = await request.ReadFormAsync();
@@ -153,28 +149,22 @@ namespace Servers
                         answer = tokens.Refresh(form["refresh_token"], clientId);
                         break;
                     default:
-                        return Json(new { error = "unsupported_grant_type" }, StatusCodes.Status400BadRequest);
+                        return CloudService.Json(new { error = "unsupported_grant_type" }, StatusCodes.Status400BadRequest);
                 }
                 return answer == null
-                    ? Json(new { error = "invalid_grant" }, StatusCodes.Status400BadRequest)
-                    : Json(answer, StatusCodes.Status200OK);
+                    ? CloudService.Json(new { error = "invalid_grant" }, StatusCodes.Status400BadRequest)
+                    : CloudService.Json(answer, StatusCodes.Status200OK);
             });
 
-            // The token comes as the access_token query value or as a Bearer header.
+            // The token comes as the access_token query value.
             routes.MapGet("/idp/userinfo.openid", (HttpRequest request) =>
             {
-                string token = request.Query["access_token"];
-                var header = request.Headers.Authorization.ToString();
-                if (string.IsNullOrEmpty(token) && header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
-                {
-                    token = header.Substring("Bearer ".Length).Trim();
-                }
-                var user = tokens.UserOf(token);
+                var user = tokens.UserOf(request.Query["access_token"]);
                 if (user == null)
                 {
-                    return Json(new { error = "invalid_token" }, StatusCodes.Status401Unauthorized);
+                    return CloudService.Json(new { error = "invalid_token" }, StatusCodes.Status401Unauthorized);
                 }
-                return Json(new
+                return CloudService.Json(new
                 {
                     sub = user.Email,
                     email = user.Email,
@@ -182,11 +172,6 @@ namespace Servers
                     family_name = user.FamilyName
                 }, StatusCodes.Status200OK);
             });
-        }
-
-        private static IResult Json(object value, int status)
-        {
-            return Results.Content(JsonConvert.SerializeObject(value), "application/json", null, status);
         }
 
         /// <summary>

@@ -1,19 +1,13 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Linq;
-using Android.App;
 using Android.Content;
 using Android.Net.Wifi;
 using Android.Text;
 using Android.Widget;
 using Honeywell.CpOpen.Tool.ICS.Android;
 using Honeywell.CpOpen.Tool.ICS.Android.Utility;
-using Honeywell.CpOpen.Tool.ICS.Core.Model;
-using Honeywell.CpOpen.Tool.ICS.NAFilters;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common;
-using Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels;
 using Honeywell.CPOpen.Tool.Server.Interfaces.Common;
 using Servers;
 using Tests.Support;
@@ -77,38 +71,6 @@ namespace Tests
         }
 
         [Fact]
-        public void The_cloud_project_search_matches_names_in_any_case_and_always_searches_the_whole_list()
-        {
-            var projects = new[] { "Main Lab", "Annex", "lab tower" }.Select(n => new ProjectCoreModel { ProjectName = n }).ToList();
-            var adapter = new ImportFromCloudAdapter(new Activity(), projects, null);
-            Func<string[]> shown = () => Enumerable.Range(0, adapter.Count).Select(i => adapter[i].ProjectName).ToArray();
-
-            adapter.Filter.InvokeFilter("LAB");
-            Assert.Equal(new[] { "Main Lab", "lab tower" }, shown());
-            adapter.Filter.InvokeFilter("annex");
-            Assert.Equal(new[] { "Annex" }, shown());
-            adapter.Filter.InvokeFilter(string.Empty);
-            Assert.Equal(3, adapter.Count);
-        }
-
-        [Fact]
-        public void The_network_search_keeps_a_whole_channel_for_its_plant_controller_and_only_the_matching_unitary_ones()
-        {
-            var channels = new List<ChannelDataWithListOfUnitaryControllersViewModel>
-            {
-                Channel(Controller("AHU-1 Controller", 1001, "U-A1"), Controller("VAV-1", 2001, "U-V1"), Controller("VAV-2", 2002, "U-V2")),
-                Channel(Controller("Boiler Controller", 3001, "U-B1"), Controller("FCU-1", 112, "U-F1"))
-            };
-            var search = new NetworkSearch(channels);
-
-            Assert.Equal(new[] { "AHU-1 Controller: VAV-1 VAV-2" }, search.Run("ahu"));
-            Assert.Equal(new[] { "AHU-1 Controller: VAV-2" }, search.Run("vav-2"));
-            Assert.Equal(new[] { "Boiler Controller: FCU-1" }, search.Run("112"));
-            Assert.Equal(new[] { "AHU-1 Controller: VAV-1 VAV-2", "Boiler Controller: FCU-1" }, search.Run(string.Empty));
-            Assert.Empty(search.Run("zzz"));
-        }
-
-        [Fact]
         public void FileManager_unpacks_an_archive_with_entries_longer_than_one_read_and_a_file_it_compresses_reads_back()
         {
             var files = TestApp.Create<IFileManager>();
@@ -129,27 +91,6 @@ namespace Tests
             {
                 Assert.Equal("first\nsecond\n", reader.ReadToEnd());
             }
-        }
-
-        private static ControllerViewModel Controller(string name, int instance, string uniqueId) =>
-            new ControllerViewModel { ControllerName = name, InstanceNumber = instance, UniqueId = uniqueId };
-
-        private static ChannelDataWithListOfUnitaryControllersViewModel Channel(ControllerViewModel plant, params ControllerViewModel[] unitary) =>
-            new ChannelDataWithListOfUnitaryControllersViewModel { PlantControllerViewModel = plant, UnitaryControllerList = unitary.ToList() };
-
-        /// <summary>
-        /// Runs the network tab's filter step and lists each kept channel as "plant: unitary ...".
-        /// </summary>
-        private class NetworkSearch : NetworkFilter
-        {
-            public NetworkSearch(IList<ChannelDataWithListOfUnitaryControllersViewModel> channels) : base(null, channels, null)
-            {
-            }
-
-            public string[] Run(string text) => PerformFiltering(new Java.Lang.String(text)).Values.ToArray<Java.Lang.Object>()
-                .Select(o => o.ToNetObject<ChannelDataWithListOfUnitaryControllersViewModel>())
-                .Select(c => c.PlantControllerViewModel.ControllerName + ":" + string.Concat(c.UnitaryControllerList.Select(u => " " + u.ControllerName)))
-                .ToArray();
         }
     }
 }

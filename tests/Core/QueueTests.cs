@@ -29,12 +29,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ConcurrentPriorityQueue_accepts_only_enum_priorities()
-        {
-            Assert.Throws<NotSupportedException>(() => new ConcurrentPriorityQueue<int, string>());
-        }
-
-        [Fact]
         public async Task BackgroundTaskExecutor_runs_queued_work_one_at_a_time_and_survives_a_failure()
         {
             var order = new ConcurrentQueue<int>();

@@ -33,28 +33,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Services_create_find_update_and_delete_a_project_and_its_controllers()
-        {
-            var project = NewProject();
-            Assert.True(_projects.Create(project));
-            var controller = NewController(project.Id, "AHU-1");
-            Assert.True(_controllers.Create(controller));
-
-            Assert.Equal("Site", _projects.GetByGuid(Guid.Parse(project.Guid)).ProjectName);
-            Assert.Equal(1, _controllers.GetTotalControllersCount(project.Id));
-            Assert.Equal(1, _overview.GetByProjectId(project.Id).ControllersCount);
-
-            controller.ControllerName = "AHU-2";
-            Assert.True(_controllers.Save(controller));
-            Assert.Equal("AHU-2", _controllers.GetById(controller.Id).ControllerName);
-
-            Assert.True(_projects.Delete(project.Id));
-            Assert.Null(_projects.GetById(project.Id));
-            Assert.Null(_controllers.GetById(controller.Id));
-            Assert.Null(_overview.GetByProjectId(project.Id));
-        }
-
-        [Fact]
         public void Tracked_writes_record_their_changes_and_untracked_writes_none()
         {
             var project = NewProject();

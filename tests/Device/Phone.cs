@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Xunit;
 
 namespace Tests.Support
 {
@@ -126,6 +127,25 @@ namespace Tests.Support
                 File.Copy(file, target);
             }
             return copy;
+        }
+
+        /// <summary>Commands and arrays of commands flattened into one list, in order.</summary>
+        public static string[] Commands(params object[] parts)
+        {
+            return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
+        }
+
+        /// <summary>What the screen showed after the Nth (1 first) run of the command, from its "> " line up to the next command.</summary>
+        public static string After(string output, string command, int occurrence = 1)
+        {
+            var at = -1;
+            for (var i = 0; i < occurrence; i++)
+            {
+                at = output.IndexOf("\n> " + command + "\n", at + 1, StringComparison.Ordinal);
+                Assert.True(at >= 0, "no command " + command);
+            }
+            var end = output.IndexOf("\n> ", at + 3, StringComparison.Ordinal);
+            return end < 0 ? output.Substring(at + 1) : output.Substring(at + 1, end - at - 1);
         }
 
         /// <summary>The screens printed after the last command, from its "> " line on.</summary>

@@ -35,20 +35,6 @@ namespace Tests
             };
         }
 
-        private static string[] Commands(params object[] parts)
-        {
-            return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
-        }
-
-        /// <summary>What the screen showed after the command given, up to the next command.</summary>
-        private static string After(string output, string command)
-        {
-            var at = output.IndexOf("\n> " + command + "\n", StringComparison.Ordinal);
-            Assert.True(at >= 0, "no command " + command);
-            var end = output.IndexOf("\n> ", at + 3, StringComparison.Ordinal);
-            return end < 0 ? output.Substring(at + 1) : output.Substring(at + 1, end - at - 1);
-        }
-
         /// <summary>The tokens the device keeps for the signed-in account (empty when none).</summary>
         private static string Account(string data)
         {
@@ -79,17 +65,17 @@ namespace Tests
         {
             var first = Phone.Run(Phone.NewDataFolder(), _servers, "click Button_EulaDecline", "click Button_EulaAccept", "wait 1000");
 
-            Assert.Contains("== EULAActivity  (stack: SplashActivity > EULAActivity)", After(first, "click Button_EulaDecline"));
+            Assert.Contains("== EULAActivity  (stack: SplashActivity > EULAActivity)", Phone.After(first, "click Button_EulaDecline"));
             Assert.Contains("== WebAuthenticatorActivity", Phone.Last(first));
 
             var output = Phone.Run(Phone.SignedIn(_servers), _servers, "click settingsLayout", "click btn_eula", "click Button_EulaDecline",
                 "click loginButton", "click Button_EulaAccept");
 
-            var login = After(output, "click Button_EulaDecline");
+            var login = Phone.After(output, "click Button_EulaDecline");
             Assert.Contains("== LoginActivity", login);
             Assert.Contains("loginButton TextView \"Accept terms\"", login);
             Assert.DoesNotContain("userSpinner", login);
-            Assert.Contains("== EULAActivity  (stack: LoginActivity > EULAActivity)", After(output, "click loginButton"));
+            Assert.Contains("== EULAActivity  (stack: LoginActivity > EULAActivity)", Phone.After(output, "click loginButton"));
             Assert.Contains("loginButton TextView \"Log in\"", Phone.Last(output));
             Assert.Contains("options: 0:\"Ada Tech\"", Phone.Last(output));
         }
@@ -97,10 +83,10 @@ namespace Tests
         [Fact]
         public void Job2_a_first_sign_in_needs_the_code_s_e_mail_then_creates_the_technician()
         {
-            var output = Phone.Run(Phone.NewDataFolder(), _servers, Commands("click Button_EulaAccept", "wait 1000",
+            var output = Phone.Run(Phone.NewDataFolder(), _servers, Phone.Commands("click Button_EulaAccept", "wait 1000",
                 SignIn("bob@example.com", "Bob", "Smith"), SignIn("Grace.Hopper@HONEYWELL.example", "Grace", "Hopper")));
 
-            var refused = After(output, "click signin_submit");
+            var refused = Phone.After(output, "click signin_submit");
             Assert.Contains("-- toast \"For first time sign in please use Honeywell EID\"", refused);
             Assert.Contains("== WebAuthenticatorActivity", refused);
             Assert.Contains("signin_email EditText hint=\"email\"", refused);
@@ -116,8 +102,8 @@ namespace Tests
                 "click addUserButton", "text firstname Alan", "text lastname Turing", "click addButton",
                 "item userSpinner 1", "click loginButton", "click signoutButton", "dialog positive", "item userSpinner 0", "click loginButton");
 
-            Assert.Contains("options: 0:\"Ada Tech\" | 1:\"Alan Turing\"", After(output, "click addButton"));
-            var alan = After(output, "click loginButton");
+            Assert.Contains("options: 0:\"Ada Tech\" | 1:\"Alan Turing\"", Phone.After(output, "click addButton"));
+            var alan = Phone.After(output, "click loginButton");
             Assert.Contains("== HomeActivity", alan);
             Assert.Contains("userFullName TextView \"Alan Turing\"", alan);
             var ada = Phone.Last(output);
@@ -133,7 +119,7 @@ namespace Tests
                 "click addUserButton", "click addButton", "click continueButton", "text firstname Grace", "click addButton",
                 "click continueButton", "text lastname Hopper", "check continueCheckbox", "click addButton");
 
-            var blank = After(output, "click addButton");
+            var blank = Phone.After(output, "click addButton");
             Assert.Contains("== UserActivity", blank);
             Assert.Contains("information TextView \"First and last name cannot be blank\"", blank);
             Assert.Equal(2, output.Split("First and last name cannot be blank").Length - 1);
@@ -152,7 +138,7 @@ namespace Tests
             var later = Phone.Run(data, _servers, "show", "click signoutButton", "dialog positive");
             var afterSignOut = Phone.Run(data, _servers, "show");
 
-            var home = After(later, "show");
+            var home = Phone.After(later, "show");
             Assert.StartsWith("> show\n== HomeActivity\n", home);
             Assert.Contains("userFullName TextView \"Alan Turing\"", home);
             Assert.StartsWith("> show\n== LoginActivity\n", Phone.Last(afterSignOut));
@@ -168,9 +154,9 @@ namespace Tests
             var output = Phone.Run(data, _servers, "click signoutButton", "dialog negative", "click signoutButton", "dialog positive",
                 "click loginButton", "click importLayout", "item importSourcesListView 0", "wait 1000");
 
-            Assert.Contains("TextView \"Do you want to sign out?\"", After(output, "click signoutButton"));
-            Assert.Contains("== HomeActivity", After(output, "dialog negative"));
-            var login = After(output, "dialog positive");
+            Assert.Contains("TextView \"Do you want to sign out?\"", Phone.After(output, "click signoutButton"));
+            Assert.Contains("== HomeActivity", Phone.After(output, "dialog negative"));
+            var login = Phone.After(output, "dialog positive");
             Assert.Contains("== LoginActivity\n", login);
             Assert.Contains("options: 0:\"Ada Tech\"", login);
             // Without tokens the cloud asks for a sign-in first.
@@ -186,7 +172,7 @@ namespace Tests
             var ending = StartServers(4, out var shortCloudUrl, out var shortSignInUrl);
             try
             {
-                string[] FirstStart(string cloud, string signIn) => Commands("pref CloudUrl " + cloud, "pref SsoBaseUrl " + signIn,
+                string[] FirstStart(string cloud, string signIn) => Phone.Commands("pref CloudUrl " + cloud, "pref SsoBaseUrl " + signIn,
                     "click Button_EulaAccept", "wait 1000", SignIn(Phone.Email, "Ada", "Tech"), "click loginButton");
 
                 var data = Phone.NewDataFolder();
@@ -201,11 +187,11 @@ namespace Tests
 
                 var ended = Phone.NewDataFolder();
                 Phone.Run(ended, null, FirstStart(shortCloudUrl, shortSignInUrl));
-                var output = Phone.Run(ended, null, Commands("wait 5000", "click importLayout", "item importSourcesListView 0", "wait 1000",
+                var output = Phone.Run(ended, null, Phone.Commands("wait 5000", "click importLayout", "item importSourcesListView 0", "wait 1000",
                     SignIn("ada@example.com", "Ada", "Tech")));
 
                 Assert.Contains("== WebAuthenticatorActivity  (stack: HomeActivity > ImportProjectSourceActivity > WebAuthenticatorActivity)",
-                    After(output, "wait 1000"));
+                    Phone.After(output, "wait 1000"));
                 Assert.Contains("== ImportFromCloudActivity", Phone.Last(output));
                 Assert.Contains("tv_cloud_name=\"Sample Building\"", Phone.Last(output));
             }
@@ -223,19 +209,19 @@ namespace Tests
             try
             {
                 // This cloud does not know the token signed in with; the sign-in it trusts gives one it knows.
-                var renewed = Phone.Run(Phone.SignedIn(_servers), _servers, Commands("pref CloudUrl " + otherCloudUrl,
+                var renewed = Phone.Run(Phone.SignedIn(_servers), _servers, Phone.Commands("pref CloudUrl " + otherCloudUrl,
                     "pref SsoBaseUrl " + otherSignInUrl, "click importLayout", "item importSourcesListView 0", "wait 1500",
                     SignIn(Phone.Email, "Ada", "Tech"), "wait 500"));
 
-                Assert.Contains("== WebAuthenticatorActivity", After(renewed, "wait 1500"));
+                Assert.Contains("== WebAuthenticatorActivity", Phone.After(renewed, "wait 1500"));
                 Assert.Contains("(stack: HomeActivity > ImportProjectSourceActivity > ImportFromCloudActivity)", Phone.Last(renewed));
                 Assert.Contains("tv_cloud_name=\"Sample Building\"", Phone.Last(renewed));
 
                 // Tokens of a sign-in it does not trust are refused again after the new sign-in.
-                var refused = Phone.Run(Phone.SignedIn(_servers), _servers, Commands("pref CloudUrl " + otherCloudUrl,
+                var refused = Phone.Run(Phone.SignedIn(_servers), _servers, Phone.Commands("pref CloudUrl " + otherCloudUrl,
                     "click importLayout", "item importSourcesListView 0", "wait 1500", SignIn(Phone.Email, "Ada", "Tech"), "wait 500"));
 
-                Assert.Contains("== WebAuthenticatorActivity", After(refused, "wait 1500"));
+                Assert.Contains("== WebAuthenticatorActivity", Phone.After(refused, "wait 1500"));
                 var message = Phone.Last(refused);
                 Assert.Contains("== ImportProjectSourceActivity  (stack: HomeActivity > ImportProjectSourceActivity)", message);
                 Assert.Contains("dialogContent TextView \"" + Unauthorized + "\"", message);

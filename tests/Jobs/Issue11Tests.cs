@@ -121,24 +121,6 @@ namespace Tests
             _cloud = cloud;
         }
 
-        private static string[] Commands(params object[] parts)
-        {
-            return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
-        }
-
-        /// <summary>What the screen showed after the Nth (1 first) run of the command, up to the next command.</summary>
-        private static string After(string output, string command, int occurrence = 1)
-        {
-            var at = -1;
-            for (var i = 0; i < occurrence; i++)
-            {
-                at = output.IndexOf("\n> " + command + "\n", at + 1, StringComparison.Ordinal);
-                Assert.True(at >= 0, "no command " + command);
-            }
-            var end = output.IndexOf("\n> ", at + 3, StringComparison.Ordinal);
-            return end < 0 ? output.Substring(at + 1) : output.Substring(at + 1, end - at - 1);
-        }
-
         private static int Count(string data, string sql, params object[] values)
         {
             using (var database = new SQLiteConnection(Path.Combine(data, "files", "Master.db")))
@@ -153,11 +135,11 @@ namespace Tests
             var output = Phone.Run(_cloud.TwoProjects(), null, "click projectlayout", "item list 1", "click menu_check", "back");
 
             Assert.Contains("textViewProjectList TextView \"Projects (2)\"", output);
-            var list = After(output, "click projectlayout");
+            var list = Phone.After(output, "click projectlayout");
             Assert.Matches("\\[0\\] textView2a=\"Sample Building\" lastSyncedDate=\"Last Synced: \\d\\d-\\w{3}-\\d{4} \\d\\d:\\d\\d:\\d\\d\"", list);
             Assert.Contains("[1] textView2a=\"Riverside Clinic\" lastSyncedDate=\"Last Synced: ", list);
             Assert.DoesNotContain("IsSelected", list);
-            Assert.Contains("commonMessage TextView \"The chosen project is now open.\"", After(output, "click menu_check"));
+            Assert.Contains("commonMessage TextView \"The chosen project is now open.\"", Phone.After(output, "click menu_check"));
             Assert.Contains("[1] IsSelected=@drawable/ic_complete textView2a=\"Riverside Clinic\"", Phone.Last(output));
             Assert.Contains("[0] textView2a=\"Sample Building\"", Phone.Last(output));
         }
@@ -165,12 +147,12 @@ namespace Tests
         [Fact]
         public void Job9_an_opened_project_shows_its_name_overview_and_controllers()
         {
-            var output = Phone.Run(_cloud.TwoProjects(), null, Commands(Open(1), "tab 1", "menu home", Open(0), "tab 1"));
+            var output = Phone.Run(_cloud.TwoProjects(), null, Phone.Commands(Open(1), "tab 1", "menu home", Open(0), "tab 1"));
 
-            var riverside = After(output, "tab 1");
+            var riverside = Phone.After(output, "tab 1");
             Assert.Contains("Toolbar \"Riverside Clinic\"", riverside);
             Assert.Contains("plantControllerNameTextView=\"RTU-1 Controller\"", riverside);
-            Assert.Contains("overview_rectangle_total_number_text_view TextView \"5\"", After(output, "back", 2));
+            Assert.Contains("overview_rectangle_total_number_text_view TextView \"5\"", Phone.After(output, "back", 2));
             Assert.Contains("Toolbar \"Sample Building\"", Phone.Last(output));
             Assert.Contains("plantControllerNameTextView=\"AHU-1 Controller\"", Phone.Last(output));
 
@@ -188,11 +170,11 @@ namespace Tests
             var output = Phone.Run(data, null, "click projectlayout", "click optionMenu#1", "menu delete", "click directMappingButton",
                 "click optionMenu#1", "menu delete", "click okButton", "back", "menu home");
 
-            Assert.Contains("-- popup on optionMenu: sync \"Sync\" | delete \"Delete\"", After(output, "click optionMenu#1"));
+            Assert.Contains("-- popup on optionMenu: sync \"Sync\" | delete \"Delete\"", Phone.After(output, "click optionMenu#1"));
             Assert.Contains("information TextView \"The project and all its data will be removed from this device. Changes not synced are lost.\"",
-                After(output, "menu delete"));
-            Assert.Contains("list ListView 2 rows", After(output, "click directMappingButton"));
-            var list = After(output, "click okButton");
+                Phone.After(output, "menu delete"));
+            Assert.Contains("list ListView 2 rows", Phone.After(output, "click directMappingButton"));
+            var list = Phone.After(output, "click okButton");
             Assert.Contains("list ListView 1 rows", list);
             Assert.DoesNotContain("Riverside Clinic", list);
             Assert.Contains("textViewProjectList TextView \"Projects (1)\"", Phone.Last(output));
@@ -210,12 +192,12 @@ namespace Tests
             var output = Phone.Run(data, null, "click importLayout", "item importSourcesListView 0", "wait 500", "item cloudProjectsListView 1",
                 "wait 2000", "click continueButton", "item importSourcesListView 0", "wait 500", "back", "back", "menu home", "click projectlayout");
 
-            var cloud = After(output, "wait 500");
+            var cloud = Phone.After(output, "wait 500");
             Assert.Contains("== ImportFromCloudActivity", cloud);
             Assert.Contains("[0] tv_cloud_name=\"Sample Building\" tv_cloud_lastSyncedDate=\"Mar. 05 2024 02:30\" iv_cloud_download_layout=@drawable/down_arrow_icon", cloud);
             Assert.Contains("[1] tv_cloud_name=\"Riverside Clinic\" tv_cloud_lastSyncedDate=\"Mar. 05 2024 02:30\" iv_cloud_download_layout", cloud);
-            Assert.Contains("information TextView \"The project was imported.\"", After(output, "wait 2000"));
-            var again = After(output, "wait 500", 2);
+            Assert.Contains("information TextView \"The project was imported.\"", Phone.After(output, "wait 2000"));
+            var again = Phone.After(output, "wait 500", 2);
             Assert.Contains("[0] tv_cloud_name=\"Sample Building\" tv_cloud_lastSyncedDate=\"Mar. 05 2024 02:30\" iv_cloud_download_layout", again);
             Assert.Matches("\\[1\\] tv_cloud_name=\"Riverside Clinic\" tv_cloud_lastSyncedDate=\"\\w{3}\\. \\d\\d \\d{4} \\d\\d:\\d\\d\" tv_cloud_update_layout=\"Update\"", again);
             Assert.Contains("list ListView 1 rows\n      [0] textView2a=\"Riverside Clinic\"", Phone.Last(output));
@@ -228,10 +210,10 @@ namespace Tests
             var output = Phone.Run(_cloud.SignedIn(), null, "click importLayout", "item importSourcesListView 0", "wait 500",
                 "text cloudSearchEditText RIVER", "text cloudSearchEditText zzz", "text cloudSearchEditText", "text cloudSearchEditText ing");
 
-            var found = After(output, "text cloudSearchEditText RIVER");
+            var found = Phone.After(output, "text cloudSearchEditText RIVER");
             Assert.Contains("cloudProjectsListView ListView 1 rows\n    [0] tv_cloud_name=\"Riverside Clinic\"", found);
-            Assert.Contains("cloudProjectsListView ListView 0 rows", After(output, "text cloudSearchEditText zzz"));
-            Assert.Contains("cloudProjectsListView ListView 2 rows", After(output, "text cloudSearchEditText"));
+            Assert.Contains("cloudProjectsListView ListView 0 rows", Phone.After(output, "text cloudSearchEditText zzz"));
+            Assert.Contains("cloudProjectsListView ListView 2 rows", Phone.After(output, "text cloudSearchEditText"));
             Assert.Contains("cloudProjectsListView ListView 1 rows\n    [0] tv_cloud_name=\"Sample Building\"", Phone.Last(output));
         }
 
@@ -240,14 +222,14 @@ namespace Tests
         {
             var phone = _cloud.TwoProjects();
             var other = _cloud.TwoProjects();
-            Phone.Run(other, null, Commands(Open(0), "tab 1", "click plantControllerLayout#1", "check checkbox_installed_network",
+            Phone.Run(other, null, Phone.Commands(Open(0), "tab 1", "click plantControllerLayout#1", "check checkbox_installed_network",
                 "text edittxt_network Patched to switch 3", "back", "menu home", "click projectlayout", "click optionMenu#0", "menu sync",
                 "item importSourcesListView 0", "wait 2000"));
 
-            var output = Phone.Run(phone, null, Commands("click importLayout", "item importSourcesListView 0", "wait 500",
+            var output = Phone.Run(phone, null, Phone.Commands("click importLayout", "item importSourcesListView 0", "wait 500",
                 "item cloudProjectsListView 0", "wait 2000", "click continueButton", "back", "menu home", Open(0), "tab 1", "click plantControllerLayout#1"));
 
-            Assert.Contains("information TextView \"Sync complete\"", After(output, "wait 2000"));
+            Assert.Contains("information TextView \"Sync complete\"", Phone.After(output, "wait 2000"));
             Assert.Contains("Toolbar \"Install checklist: Boiler Controller\"", Phone.Last(output));
             var checklist = Phone.Last(output);
             Assert.Contains("checkbox_installed_network CheckBox \"Network installed\" [x]", checklist);
@@ -259,15 +241,15 @@ namespace Tests
         {
             var data = Phone.SignedIn(_servers);
 
-            var output = Phone.Run(data, _servers, Commands("click importLayout", "item importSourcesListView 1", "text studioIpAddressEditText 127.0.0.2",
+            var output = Phone.Run(data, _servers, Phone.Commands("click importLayout", "item importSourcesListView 1", "text studioIpAddressEditText 127.0.0.2",
                 "click studioFindButton", "wait 500", Studio("4321"), "click continueButton", Studio(TestServers.Passcode), "click continueButton",
                 "back", "menu home", "click projectlayout"));
 
-            Assert.Contains("== ImportCPOStudio", After(output, "item importSourcesListView 1"));
-            Assert.Contains("-- toast \"Connection not established : 127.0.0.2\"", After(output, "click studioFindButton"));
-            Assert.Contains("[0] textIPAddress=\"127.0.0.1\"", After(output, "click studioFindButton", 2));
-            Assert.Contains("information TextView \"Passcode does not match\"", After(output, "wait 1000"));
-            Assert.Contains("information TextView \"The project was imported.\"", After(output, "wait 1000", 2));
+            Assert.Contains("== ImportCPOStudio", Phone.After(output, "item importSourcesListView 1"));
+            Assert.Contains("-- toast \"Connection not established : 127.0.0.2\"", Phone.After(output, "click studioFindButton"));
+            Assert.Contains("[0] textIPAddress=\"127.0.0.1\"", Phone.After(output, "click studioFindButton", 2));
+            Assert.Contains("information TextView \"Passcode does not match\"", Phone.After(output, "wait 1000"));
+            Assert.Contains("information TextView \"The project was imported.\"", Phone.After(output, "wait 1000", 2));
             Assert.Contains("list ListView 1 rows\n      [0] textView2a=\"Sample Building\"", Phone.Last(output));
             Assert.Equal(85, Count(data, "select count(*) from DataPoint"));
         }
@@ -277,14 +259,14 @@ namespace Tests
         {
             var data = _cloud.TwoProjects();
 
-            var output = Phone.Run(data, null, Commands(Open(0), "tab 1", "click plantControllerLayout", "check checkbox_installed_controller",
+            var output = Phone.Run(data, null, Phone.Commands(Open(0), "tab 1", "click plantControllerLayout", "check checkbox_installed_controller",
                 "text edittxt_controller Mounted in plant room", "back", "menu home", "click projectlayout", "click optionMenu#0", "menu sync",
                 "item importSourcesListView 0", "wait 2000"));
-            var second = Phone.Run(_cloud.SignedIn(), null, Commands("click importLayout", "item importSourcesListView 0", "wait 500",
+            var second = Phone.Run(_cloud.SignedIn(), null, Phone.Commands("click importLayout", "item importSourcesListView 0", "wait 500",
                 "item cloudProjectsListView 0", "wait 2000", "click continueButton", "back", "menu home", Open(0), "tab 1", "click plantControllerLayout"));
 
-            Assert.Contains("== ImportProjectSourceActivity", After(output, "menu sync"));
-            Assert.Contains("Toolbar \"Sync project\"", After(output, "menu sync"));
+            Assert.Contains("== ImportProjectSourceActivity", Phone.After(output, "menu sync"));
+            Assert.Contains("Toolbar \"Sync project\"", Phone.After(output, "menu sync"));
             Assert.Contains("dialogContent TextView \"Sync complete\"", Phone.Last(output));
             Assert.Equal(0, Count(data, "select count(*) from ChangeTracking"));
             var checklist = Phone.Last(second);
@@ -295,15 +277,15 @@ namespace Tests
         [Fact]
         public void Job16_a_Studio_sync_pushes_the_open_project_and_refuses_another()
         {
-            var output = Phone.Run(_cloud.TwoProjects(), null, Commands(Open(0), "tab 1", "click plantControllerLayout", "check checkbox_point_wired",
+            var output = Phone.Run(_cloud.TwoProjects(), null, Phone.Commands(Open(0), "tab 1", "click plantControllerLayout", "check checkbox_point_wired",
                 "back", "menu home", "click projectlayout", "click optionMenu#1", "menu sync", "item importSourcesListView 1", Studio(TestServers.Passcode),
                 "click continueButton", "back", "click optionMenu#0", "menu sync", "item importSourcesListView 1", Studio(TestServers.Passcode)));
-            var second = Phone.Run(Phone.SignedIn(_servers), _servers, Commands("click importLayout", "item importSourcesListView 1",
+            var second = Phone.Run(Phone.SignedIn(_servers), _servers, Phone.Commands("click importLayout", "item importSourcesListView 1",
                 Studio(TestServers.Passcode), "click continueButton", "back", "menu home", Open(0), "tab 1", "click plantControllerLayout"));
 
-            Assert.Contains("== SyncCPOStudio", After(output, "item importSourcesListView 1"));
-            Assert.Contains("information TextView \"The sync with Studio failed.\"", After(output, "wait 1000"));
-            Assert.Contains("information TextView \"Sync complete\"", After(output, "wait 1000", 2));
+            Assert.Contains("== SyncCPOStudio", Phone.After(output, "item importSourcesListView 1"));
+            Assert.Contains("information TextView \"The sync with Studio failed.\"", Phone.After(output, "wait 1000"));
+            Assert.Contains("information TextView \"Sync complete\"", Phone.After(output, "wait 1000", 2));
             Assert.Contains("checkbox_point_wired CheckBox \"Points wired\" [x]", Phone.Last(second));
         }
 
@@ -313,8 +295,8 @@ namespace Tests
             var output = Phone.Run(_cloud.TwoProjects(), null, "click projectlayout", "item list 1", "item list 1", "menu project_details", "item list 1",
                 "menu project_details", "back", "item list 0", "menu project_details");
 
-            Assert.Contains("== ProjectListActivity", After(output, "menu project_details"));
-            var riverside = After(output, "menu project_details", 2);
+            Assert.Contains("== ProjectListActivity", Phone.After(output, "menu project_details"));
+            var riverside = Phone.After(output, "menu project_details", 2);
             Assert.Contains("== DetailsBinaryActivity", riverside);
             Assert.Contains("detail_binaries_desc TextView \"Riverside Clinic\"", riverside);
             Assert.Matches("last_synced_val TextView \"\\d\\d/\\d\\d/\\d{4} ", riverside);
@@ -327,16 +309,16 @@ namespace Tests
         {
             var data = _cloud.TwoProjects();
 
-            var output = Phone.Run(data, null, Commands(Open(0), "tab 1", "menu action_import", "item importSourcesListView 0", "click binariesImportButton",
+            var output = Phone.Run(data, null, Phone.Commands(Open(0), "tab 1", "menu action_import", "item importSourcesListView 0", "click binariesImportButton",
                 "item binariesSubnetListView 0", "item plantsExpandableListView 1", "item plantsExpandableListView 1/2", "click plantsDoneButton",
                 "click binariesImportButton", "wait 1000", "click continueButton", "item binariesSubnetListView 0", "check IsSelectedCheckBox",
                 "click plantsDoneButton", "click binariesImportButton", "wait 1000"));
 
-            Assert.Contains("binariesSourceTextView TextView \"Source: Cloud\"", After(output, "item importSourcesListView 0"));
-            Assert.Contains("-- toast \"Select the controllers whose binaries to import.\"", After(output, "click binariesImportButton"));
-            Assert.Contains("[1/2] CheckBox[x] ItemNameTextView=\"FCU-1\"", After(output, "item plantsExpandableListView 1/2"));
-            Assert.Contains("information TextView \"There are no binaries for the selected controllers.\"", After(output, "wait 1000"));
-            Assert.Contains("binariesSelectedCountTextView TextView \"2 controllers selected\"", After(output, "click plantsDoneButton", 2));
+            Assert.Contains("binariesSourceTextView TextView \"Source: Cloud\"", Phone.After(output, "item importSourcesListView 0"));
+            Assert.Contains("-- toast \"Select the controllers whose binaries to import.\"", Phone.After(output, "click binariesImportButton"));
+            Assert.Contains("[1/2] CheckBox[x] ItemNameTextView=\"FCU-1\"", Phone.After(output, "item plantsExpandableListView 1/2"));
+            Assert.Contains("information TextView \"There are no binaries for the selected controllers.\"", Phone.After(output, "wait 1000"));
+            Assert.Contains("binariesSelectedCountTextView TextView \"2 controllers selected\"", Phone.After(output, "click plantsDoneButton", 2));
             Assert.Contains("information TextView \"The binaries were imported.\"", Phone.Last(output));
             Assert.True(File.Exists(Path.Combine(data, "files", "Sample&sp&Building", "AHU-1&sp&Controller", "AHU-1.mod")));
             Assert.False(Directory.Exists(Path.Combine(data, "files", "Sample&sp&Building", "FCU-1")));
@@ -346,14 +328,14 @@ namespace Tests
         public void Job19_Studio_binaries_come_from_the_details_screen_with_address_and_passcode()
         {
             var data = _cloud.TwoProjects();
-            string[] FromDetails(string passcode) => Commands("click projectlayout", "item list 0", "menu project_details", "click btn_import_backup",
+            string[] FromDetails(string passcode) => Phone.Commands("click projectlayout", "item list 0", "menu project_details", "click btn_import_backup",
                 Studio(passcode), "item binariesSubnetListView 0", "check IsSelectedCheckBox", "click plantsDoneButton", "click binariesImportButton", "wait 1000");
 
             Phone.Run(data, null, Open(0));
-            var refused = Phone.Run(data, null, Commands("menu home", FromDetails("4321")));
-            var output = Phone.Run(data, null, Commands("menu home", FromDetails(TestServers.Passcode)));
+            var refused = Phone.Run(data, null, Phone.Commands("menu home", FromDetails("4321")));
+            var output = Phone.Run(data, null, Phone.Commands("menu home", FromDetails(TestServers.Passcode)));
 
-            Assert.Contains("binariesSourceTextView TextView \"Source: Studio\"", After(refused, "wait 1000"));
+            Assert.Contains("binariesSourceTextView TextView \"Source: Studio\"", Phone.After(refused, "wait 1000"));
             Assert.Contains("information TextView \"The binaries could not be imported.\"", Phone.Last(refused));
             Assert.Contains("information TextView \"The binaries were imported.\"", Phone.Last(output));
             Assert.True(File.Exists(Path.Combine(data, "files", "Sample&sp&Building", "AHU-1&sp&Controller", "AHU-1.mod")));

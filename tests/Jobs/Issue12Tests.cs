@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Simulation;
 using Newtonsoft.Json.Linq;
 using SQLite;
 using Tests.Support;
@@ -29,7 +30,7 @@ namespace Tests
 
         private string Run(string data, params object[] parts)
         {
-            return Phone.Run(data, _servers, parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray());
+            return Phone.Run(data, _servers, Phone.Commands(parts));
         }
 
         /// <summary>
@@ -53,28 +54,15 @@ namespace Tests
             vav2["port"] = 47809;
             var file = Path.Combine(data, "..", Path.GetFileName(data) + ".devices.json");
             File.WriteAllText(file, devices.ToString());
-            Environment.SetEnvironmentVariable("BACNET_DEVICES_FILE", file);
+            Environment.SetEnvironmentVariable(SimulatedBacnetNetwork.DevicesFileVariable, file);
             try
             {
                 return Run(data, parts);
             }
             finally
             {
-                Environment.SetEnvironmentVariable("BACNET_DEVICES_FILE", null);
+                Environment.SetEnvironmentVariable(SimulatedBacnetNetwork.DevicesFileVariable, null);
             }
-        }
-
-        /// <summary>What the screen showed after the Nth (1 first) run of the command, up to the next command.</summary>
-        private static string After(string output, string command, int occurrence = 1)
-        {
-            var at = -1;
-            for (var i = 0; i < occurrence; i++)
-            {
-                at = output.IndexOf("\n> " + command + "\n", at + 1, StringComparison.Ordinal);
-                Assert.True(at >= 0, "no command " + command);
-            }
-            var end = output.IndexOf("\n> ", at + 3, StringComparison.Ordinal);
-            return end < 0 ? output.Substring(at + 1) : output.Substring(at + 1, end - at - 1);
         }
 
         private static string Row(string name) => "ControllerNameTextView=\"" + name + "\"";
@@ -90,14 +78,14 @@ namespace Tests
                 "point_wired"), "tab 0", "tab 1", Install(1, "installed_controller", "installed_power", "installed_network"), "tab 0", "tab 1",
                 Install(1, "point_wired"), "tab 0");
 
-            var first = After(output, "show");
+            var first = Phone.After(output, "show");
             Assert.Contains("overview_rectangle_total_number_text_view TextView \"5\"", first);
             Assert.Contains("overview_rectangle_plants_number_text_view TextView \"2\"", first);
             Assert.Contains("overview_rectangle_unitary_number_text_view TextView \"3\"", first);
             Assert.Contains("tvCheckoutName=\"Install checkout\" tvCheckoutPercentage=\"0\" tvInstallPercent=\"0% installed\"", first);
-            Assert.Contains("tvInstallPercent=\"20% installed\"", After(output, "tab 0", 1));
-            Assert.Contains("tvInstallPercent=\"20% installed\"", After(output, "tab 0", 2));
-            Assert.Contains("tvInstallPercent=\"40% installed\"", After(output, "tab 0", 3));
+            Assert.Contains("tvInstallPercent=\"20% installed\"", Phone.After(output, "tab 0", 1));
+            Assert.Contains("tvInstallPercent=\"20% installed\"", Phone.After(output, "tab 0", 2));
+            Assert.Contains("tvInstallPercent=\"40% installed\"", Phone.After(output, "tab 0", 3));
         }
 
         [Fact]
@@ -105,15 +93,15 @@ namespace Tests
         {
             var output = Run(Phone.WithProject(_servers), "tab 1", "item networkViewExpandableListView 0", "tab 2", "tab 3");
 
-            var site = After(output, "item networkViewExpandableListView 0");
+            var site = Phone.After(output, "item networkViewExpandableListView 0");
             Assert.Contains("[0+] channelNameTextView=\"Channel 1 (2)\" expansionArrowImageView=@drawable/GreenExpansionArrow " + Offline
                             + "plantControllerNameTextView=\"AHU-1 Controller\" plantDeviceInstanceTextView=\"1001\" plantWiringCheckoutPercentageTextView=\"0%\"", site);
             Assert.Contains("[0/0] " + Offline + "unitary" + Row("VAV-1") + " unitaryDeviceInstanceTextView=\"2001\"", site);
             Assert.Contains("[0/1] " + Offline + "unitary" + Row("VAV-2") + " unitaryDeviceInstanceTextView=\"2003\"", site);
             Assert.Contains("[1] channelNameTextView=\"Channel 2 (1)\" expansionArrowImageView=@drawable/GrayExpansionArrow", site);
             Assert.DoesNotContain("unmappedTextView", site);
-            Assert.Contains("plantWiringCheckoutPercentageTextView=\"0%\" plantPointCheckoutPercentageTextView=\"0%\"", After(output, "tab 2"));
-            var datasource = After(output, "tab 3");
+            Assert.Contains("plantWiringCheckoutPercentageTextView=\"0%\" plantPointCheckoutPercentageTextView=\"0%\"", Phone.After(output, "tab 2"));
+            var datasource = Phone.After(output, "tab 3");
             Assert.Contains("plantDeviceInstanceTextView=\"1002\" plantFunctionalCheckoutPercentageTextView=\"0%\"", datasource);
             Assert.DoesNotContain("plantWiringCheckoutPercentageTextView", datasource);
         }
@@ -124,7 +112,7 @@ namespace Tests
             var output = Run(Phone.WithProject(_servers), "tab 1", "item networkViewExpandableListView 1", "item networkViewExpandableListView 0",
                 "wifi off", "menu action_streamline", "wait 3000", "wifi on", "menu action_streamline", "wait 3000");
 
-            var refused = After(output, "wait 3000");
+            var refused = Phone.After(output, "wait 3000");
             Assert.Contains("-- toast \"Cannot find the IP address of this device\"", refused);
             Assert.Contains(Offline + "plant" + Row("AHU-1 Controller"), refused);
             var found = Phone.Last(output);
@@ -158,11 +146,11 @@ namespace Tests
             var output = Run(Phone.WithProject(_servers), "tab 1", "item networkViewExpandableListView 0", "click plantDiscoverIcon#1",
                 "wait 1000", "click controllerDiscoverIcon#1", "wait 1000", "click controllerDiscoverIcon#0", "wait 1000");
 
-            var boiler = After(output, "wait 1000", 1);
+            var boiler = Phone.After(output, "wait 1000", 1);
             Assert.Contains(Online + "plant" + Row("Boiler Controller"), boiler);
             Assert.Contains(Offline + "plant" + Row("AHU-1 Controller"), boiler);
             Assert.Contains(Offline + "unitary" + Row("VAV-1"), boiler);
-            Assert.Contains(Offline + "unitary" + Row("VAV-2"), After(output, "wait 1000", 2));
+            Assert.Contains(Offline + "unitary" + Row("VAV-2"), Phone.After(output, "wait 1000", 2));
             var vav1 = Phone.Last(output);
             Assert.Contains(Online + "unitary" + Row("VAV-1"), vav1);
             Assert.Contains(Offline + "unitary" + Row("VAV-2"), vav1);
@@ -175,14 +163,14 @@ namespace Tests
             var output = Run(Phone.WithProject(_servers), "tab 1", "text action_search vav", "text action_search 1002", "text action_search 5a04",
                 "text action_search zzz", "text action_search");
 
-            var vav = After(output, "text action_search vav");
+            var vav = Phone.After(output, "text action_search vav");
             Assert.Contains("networkViewExpandableListView ExpandableListView 3 rows", vav);
             Assert.Contains("[0/1] " + Offline + "unitary" + Row("VAV-2"), vav);
-            var boiler = After(output, "text action_search 1002");
+            var boiler = Phone.After(output, "text action_search 1002");
             Assert.Contains("networkViewExpandableListView ExpandableListView 2 rows", boiler);
             Assert.Contains("[0/0] " + Offline + "unitary" + Row("FCU-1"), boiler);
-            Assert.Contains("[0/0] " + Offline + "unitary" + Row("FCU-1"), After(output, "text action_search 5a04"));
-            Assert.Contains("networkViewExpandableListView ExpandableListView 0 rows", After(output, "text action_search zzz"));
+            Assert.Contains("[0/0] " + Offline + "unitary" + Row("FCU-1"), Phone.After(output, "text action_search 5a04"));
+            Assert.Contains("networkViewExpandableListView ExpandableListView 0 rows", Phone.After(output, "text action_search zzz"));
             Assert.Contains("networkViewExpandableListView ExpandableListView 5 rows", Phone.Last(output));
         }
 
@@ -196,19 +184,19 @@ namespace Tests
                 "menu action_filter", "click Linearlayout_SelectSubnets", "item ExpandableListView_Filters 1", "click cb_isSelected#0", "click Button_SetFilters",
                 "click cancelFilterButton", "menu action_filter");
 
-            Assert.Contains("== FiltersActivity", After(output, "click Button_SetFilters", 1));
-            var all = After(output, "click Button_SetFilters", 2);
+            Assert.Contains("== FiltersActivity", Phone.After(output, "click Button_SetFilters", 1));
+            var all = Phone.After(output, "click Button_SetFilters", 2);
             Assert.Contains("filteredControllersTextView TextView \"5 results\"", all);
             Assert.Contains("networkViewExpandableListView ExpandableListView 2 rows", all);
-            Assert.Contains("filteredControllersTextView TextView \"5 results\"", After(output, "back", 2));
-            var boiler = After(output, "click Button_SetFilters", 3);
+            Assert.Contains("filteredControllersTextView TextView \"5 results\"", Phone.After(output, "back", 2));
+            var boiler = Phone.After(output, "click Button_SetFilters", 3);
             Assert.Contains("filteredControllersTextView TextView \"2 results\"", boiler);
             Assert.Contains("networkViewExpandableListView ExpandableListView 1 rows\n          [0] channelNameTextView=\"Channel 2 (1)\"", boiler);
-            Assert.Contains("[1/1] cb_isSelected[x] tv_childName=\"Subnet 1\"", After(output, "click cb_isSelected#0", 3));
-            var subnet = After(output, "click Button_SetFilters", 4);
+            Assert.Contains("[1/1] cb_isSelected[x] tv_childName=\"Subnet 1\"", Phone.After(output, "click cb_isSelected#0", 3));
+            var subnet = Phone.After(output, "click Button_SetFilters", 4);
             Assert.Contains("filteredControllersTextView TextView \"5 results\"", subnet);
             Assert.Contains("networkViewExpandableListView ExpandableListView 2 rows", subnet);
-            var cleared = After(output, "click cancelFilterButton");
+            var cleared = Phone.After(output, "click cancelFilterButton");
             Assert.DoesNotContain("filteredResultsRL", cleared);
             Assert.Contains("networkViewExpandableListView ExpandableListView 2 rows", cleared);
             Assert.DoesNotContain("TextView_Filtered", Phone.Last(output));
@@ -221,11 +209,11 @@ namespace Tests
                 "menu action_streamline", "wait 3000", "click plantThreeDotsMenuLayout#0", "menu properties_sub_menu", "wait 500", "click btnCloseView",
                 "item networkViewExpandableListView 1", "click unitaryThreeDotsMenuLayout#0", "menu properties_sub_menu", "wait 500");
 
-            var stored = After(output, "menu properties_sub_menu", 1);
+            var stored = Phone.After(output, "menu properties_sub_menu", 1);
             Assert.Contains("txtControllerName TextView \"AHU-1 Controller\"", stored);
             Assert.Contains("txtUniqueId TextView \"6f1c2a9e-3b4d-4e5f-8a7b-1c2d3e4f5a01\"", stored);
             Assert.Contains("txtModelName TextView\n", stored);
-            var ahu = After(output, "wait 500", 1);
+            var ahu = Phone.After(output, "wait 500", 1);
             Assert.Contains("txtModelName TextView \"CP-IPC\"", ahu);
             Assert.Contains("txtFirmwareRevision TextView \"CP-IPC 2.1.0\"", ahu);
             Assert.Contains("txtMacAddress TextView \"00:40:84:00:03:E9\"", ahu);
@@ -245,14 +233,14 @@ namespace Tests
                 "click unitaryThreeDotsMenuLayout#1", "menu uid_mapping_sub_menu", "click uidMappingMapButton", "text uidMappingSearchEditText vav-4",
                 "click rdoMapController#0", "click uidMappingMapButton", "click unitaryThreeDotsMenuLayout#1", "menu properties_sub_menu");
 
-            var dialog = After(output, "menu uid_mapping_sub_menu");
+            var dialog = Phone.After(output, "menu uid_mapping_sub_menu");
             Assert.Contains("uidMappingControllerName TextView \"VAV-2\"", dialog);
             Assert.Contains("uidMappingListView ListView 2 rows", dialog);
             Assert.Contains("txtControllerNameValue=\"VAV-3\" txtdeviceInstance=\"Device instance\" txtDvInstanceValue=\"2010\"", dialog);
             Assert.Contains("txtControllerNameValue=\"VAV-4\" txtdeviceInstance=\"Device instance\" txtDvInstanceValue=\"2011\"", dialog);
-            Assert.Contains("-- toast \"Choose the controller to map.\"", After(output, "click uidMappingMapButton", 1));
-            Assert.Contains("uidMappingListView ListView 1 rows\n    [0] rdoMapController[ ] txtControllerNameValue=\"VAV-4\"", After(output, "text uidMappingSearchEditText vav-4"));
-            Assert.DoesNotContain("uidMappingTitle", After(output, "click uidMappingMapButton", 2));
+            Assert.Contains("-- toast \"Choose the controller to map.\"", Phone.After(output, "click uidMappingMapButton", 1));
+            Assert.Contains("uidMappingListView ListView 1 rows\n    [0] rdoMapController[ ] txtControllerNameValue=\"VAV-4\"", Phone.After(output, "text uidMappingSearchEditText vav-4"));
+            Assert.DoesNotContain("uidMappingTitle", Phone.After(output, "click uidMappingMapButton", 2));
             Assert.Contains("txtUniqueId TextView \"6f1c2a9e-3b4d-4e5f-8a7b-1c2d3e4f5a11\"", Phone.Last(output));
             using (var database = new SQLiteConnection(Path.Combine(data, "files", "Master.db")))
             {
@@ -282,10 +270,10 @@ namespace Tests
                 "item networkViewExpandableListView 1", "click unitaryThreeDotsMenuLayout#0", "menu download_favorite_sub_menu");
 
             Assert.Contains("information TextView \"The controller AHU-1 Controller does not answer. Check that it is online and try again.\"",
-                After(output, "menu download_favorite_sub_menu", 1));
-            Assert.Matches("txtDownloadProgress TextView \"Downloading MOD \\( \\d+% \\)\"", After(output, "menu download_favorite_sub_menu", 2));
-            Assert.Contains("information TextView \"Download complete\"", After(output, "wait 5000"));
-            Assert.Contains("information TextView \"Download failed: the application files were not found\"", After(output, "menu download_favorite_sub_menu", 3));
+                Phone.After(output, "menu download_favorite_sub_menu", 1));
+            Assert.Matches("txtDownloadProgress TextView \"Downloading MOD \\( \\d+% \\)\"", Phone.After(output, "menu download_favorite_sub_menu", 2));
+            Assert.Contains("information TextView \"Download complete\"", Phone.After(output, "wait 5000"));
+            Assert.Contains("information TextView \"Download failed: the application files were not found\"", Phone.After(output, "menu download_favorite_sub_menu", 3));
             Assert.Contains("information TextView \"Unable to download the application to the device. Please check the device status\"", Phone.Last(output));
         }
 
@@ -298,17 +286,17 @@ namespace Tests
                 "dialog positive", "text bacnetPortEditText 47809", "dialog positive", "menu action_streamline", "wait 3000");
             var again = RunOnSite(data, "tab 1", "item networkViewExpandableListView 0", "click controllerDiscoverIcon#1", "wait 1000", "menu action_settings");
 
-            Assert.Contains("bacnetPortEditText EditText \"47808\"", After(output, "menu action_settings"));
-            var refused = After(output, "dialog positive", 1);
+            Assert.Contains("bacnetPortEditText EditText \"47808\"", Phone.After(output, "menu action_settings"));
+            var refused = Phone.After(output, "dialog positive", 1);
             Assert.Contains("-- toast \"Enter a valid port number\"", refused);
             Assert.Contains("bacnetPortEditText EditText \"70000\"", refused);
-            Assert.DoesNotContain("bacnetPortEditText", After(output, "dialog positive", 2));
+            Assert.DoesNotContain("bacnetPortEditText", Phone.After(output, "dialog positive", 2));
             var found = Phone.Last(output);
             Assert.Contains(Online + "unitary" + Row("VAV-2"), found);
             Assert.Contains(Offline + "unitary" + Row("VAV-1"), found);
             Assert.Contains(Offline + "plant" + Row("AHU-1 Controller"), found);
             Assert.Contains("<int name=\"BACNET_PORT\" value=\"47809\" />", File.ReadAllText(Directory.GetFiles(Path.Combine(data, "shared_prefs"), "*_preferences.xml").Single()));
-            Assert.Contains(Online + "unitary" + Row("VAV-2"), After(again, "wait 1000"));
+            Assert.Contains(Online + "unitary" + Row("VAV-2"), Phone.After(again, "wait 1000"));
             Assert.Contains("bacnetPortEditText EditText \"47809\"", Phone.Last(again));
         }
 
@@ -318,11 +306,11 @@ namespace Tests
             var output = Run(Phone.WithProject(_servers), "tab 1", "item networkViewExpandableListView 0", "menu action_streamline", "wait 3000",
                 "wifi off", "click channelDiscoverIcon#0", "wait 1000", "wifi on", "click channelDiscoverIcon#0", "wait 1000");
 
-            Assert.Contains(Online + "unitary" + Row("VAV-1"), After(output, "wait 3000"));
-            var dropped = After(output, "wifi off");
+            Assert.Contains(Online + "unitary" + Row("VAV-1"), Phone.After(output, "wait 3000"));
+            var dropped = Phone.After(output, "wifi off");
             Assert.Contains(Offline + "plant" + Row("AHU-1 Controller"), dropped);
             Assert.Contains(Offline + "unitary" + Row("VAV-1"), dropped);
-            Assert.Contains(Offline + "unitary" + Row("VAV-1"), After(output, "wait 1000", 1));
+            Assert.Contains(Offline + "unitary" + Row("VAV-1"), Phone.After(output, "wait 1000", 1));
             Assert.Contains(Online + "unitary" + Row("VAV-1"), Phone.Last(output));
         }
     }

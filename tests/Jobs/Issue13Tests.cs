@@ -34,19 +34,6 @@ namespace Tests
             return Run(AhuPoints.Concat(commands).ToArray());
         }
 
-        /// <summary>The screen printed after the Nth (0 first) run of a command.</summary>
-        private static string After(string output, string command, int occurrence = 0)
-        {
-            var at = -1;
-            for (var i = 0; i <= occurrence; i++)
-            {
-                at = output.IndexOf("\n> " + command + "\n", at + 1, StringComparison.Ordinal);
-                Assert.True(at >= 0, "no command " + command);
-            }
-            var end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-            return end < 0 ? output.Substring(at) : output.Substring(at, end - at);
-        }
-
         /// <summary>The list row that shows the name.</summary>
         private static string Row(string screen, string name)
         {
@@ -63,11 +50,11 @@ namespace Tests
             var again = Phone.Run(data, _servers, "tab 1", "wait 500", "click plantControllerLayout#1", "back", "click plantControllerLayout#0", "wait 500");
 
             Assert.DoesNotContain("!! the app stopped", output + again);
-            var site = After(again, "wait 500");
+            var site = Phone.After(again, "wait 500");
             Assert.Contains("installationCompletionStatusImageView=@drawable/LeftConnectionWiring", Row(site, "AHU-1 Controller"));
             // The boiler's checklist was left empty, so nothing was saved for it.
             Assert.DoesNotContain("LeftConnectionWiring", Row(site, "Boiler Controller"));
-            Assert.Contains("checkbox_installed_controller CheckBox \"Controller installed\" [ ]", After(again, "click plantControllerLayout#1"));
+            Assert.Contains("checkbox_installed_controller CheckBox \"Controller installed\" [ ]", Phone.After(again, "click plantControllerLayout#1"));
             var kept = Phone.Last(again);
             Assert.Contains("Toolbar \"Install checklist: AHU-1 Controller\"", kept);
             Assert.Contains("checkbox_point_wired CheckBox \"Points wired\" [x]", kept);
@@ -82,13 +69,13 @@ namespace Tests
                 "click pointCheckoutFailedNavigationTabLL", "wait 500", "click doneButton", "item reasonsRecyclerView 2", "click doneButton", "wait 500",
                 "back", "wait 500", "back", "back", "wait 500");
 
-            var checkout = After(output, "item viewPointRecyclerView 2");
+            var checkout = Phone.After(output, "item viewPointRecyclerView 2");
             Assert.Contains("pointCheckoutTabLayout TabLayout 0:\"Checkout\"* 1:\"History (0)\"\n", checkout);
-            Assert.Contains("pointCheckoutResultTV TextView \"Passed\"", After(output, "click pointCheckoutPassedNavigationTabLL"));
-            Assert.Contains("img_wiring_status=@drawable/ic_complete tv_datapoint_name=\"Supply Air Temp\"", After(output, "back"));
+            Assert.Contains("pointCheckoutResultTV TextView \"Passed\"", Phone.After(output, "click pointCheckoutPassedNavigationTabLL"));
+            Assert.Contains("img_wiring_status=@drawable/ic_complete tv_datapoint_name=\"Supply Air Temp\"", Phone.After(output, "back"));
             // Done stays shut until a reason is chosen.
-            Assert.Contains("! doneButton is not clickable", After(output, "click doneButton"));
-            Assert.Contains("img_wiring_status=@drawable/ic_error tv_datapoint_name=\"Return Air Temp\"", After(output, "back", 1));
+            Assert.Contains("! doneButton is not clickable", Phone.After(output, "click doneButton"));
+            Assert.Contains("img_wiring_status=@drawable/ic_error tv_datapoint_name=\"Return Air Temp\"", Phone.After(output, "back", 2));
             // One of the twelve hardware points passed its wiring check: 8 %.
             Assert.Contains("plantWiringCheckoutPercentageTextView=\"8%\"", Row(Phone.Last(output), "AHU-1 Controller"));
         }
@@ -100,7 +87,7 @@ namespace Tests
                 "click plantControllerLayout#0", "wait 1000");
 
             // Offline, nothing is read from the controller.
-            var offline = After(output, "wait 1000");
+            var offline = Phone.After(output, "wait 1000");
             Assert.Contains("ImageView_ConnectionType ImageView @drawable/Lan_Red", offline);
             Assert.Contains("tv_datapoint_name=\"Supply Air Temp\" tv_datapoint_unit=\" °C\" tv_datapoint_value=\"0\"", offline);
             var list = Phone.Last(output);
@@ -119,11 +106,11 @@ namespace Tests
         {
             var output = OnAhuPoints("text action_search Fan", "text action_search zzz", "text action_search", "menu action_filter");
 
-            var found = After(output, "text action_search Fan");
+            var found = Phone.After(output, "text action_search Fan");
             Assert.Contains("viewPointRecyclerView RecyclerView 3 rows", found);
             Assert.Contains("tv_datapoint_name=\"Supply Fan\"", found);
-            Assert.Contains("viewPointRecyclerView RecyclerView 0 rows", After(output, "text action_search zzz"));
-            Assert.Contains("viewPointRecyclerView RecyclerView 17 rows", After(output, "text action_search"));
+            Assert.Contains("viewPointRecyclerView RecyclerView 0 rows", Phone.After(output, "text action_search zzz"));
+            Assert.Contains("viewPointRecyclerView RecyclerView 17 rows", Phone.After(output, "text action_search"));
             var filters = Phone.Last(output);
             Assert.Contains("== FiltersActivity", filters);
             Assert.Contains("tv_filterName=\"Point type\"", filters);
@@ -137,14 +124,14 @@ namespace Tests
                 "click doneButton", "wait 500", "back", "wait 500", "item viewPointRecyclerView 0", "wait 500", "click pointCheckoutPassedNavigationTabLL",
                 "wait 500", "back", "wait 500", "back", "wait 1000");
 
-            Assert.Contains("pointCheckoutStatusTV TextView \"Status: Passed\"", After(output, "click pointCheckoutPassedNavigationTabLL"));
-            Assert.Contains("pointCheckoutStatusTV TextView \"Status: NotTested\"", After(output, "click pointCheckoutTestAgainButton"));
-            var unable = After(output, "click doneButton");
+            Assert.Contains("pointCheckoutStatusTV TextView \"Status: Passed\"", Phone.After(output, "click pointCheckoutPassedNavigationTabLL"));
+            Assert.Contains("pointCheckoutStatusTV TextView \"Status: NotTested\"", Phone.After(output, "click pointCheckoutTestAgainButton"));
+            var unable = Phone.After(output, "click doneButton");
             Assert.Contains("pointCheckoutResultTV TextView \"Unable to test\"", unable);
             Assert.Contains("1:\"History (3)\"", unable);
-            var list = After(output, "back");
+            var list = Phone.After(output, "back");
             Assert.Contains("img_status_checkout=@drawable/ic_partial_checkout tv_datapoint_name=\"Supply Air Temp\"", list);
-            Assert.Contains("img_status_checkout=@drawable/ic_complete tv_datapoint_name=\"Outside Air Temp\"", After(output, "back", 1));
+            Assert.Contains("img_status_checkout=@drawable/ic_complete tv_datapoint_name=\"Outside Air Temp\"", Phone.After(output, "back", 2));
             // One of the seventeen points passed: 5 %.
             Assert.Contains("plantPointCheckoutPercentageTextView=\"5%\"", Row(Phone.Last(output), "AHU-1 Controller"));
         }
@@ -157,12 +144,12 @@ namespace Tests
                 "wait 1000", "tab 0", "click layout_presentvalue_ai", "text input_current_value_io_test 25.5", "wait 1000", "back", "wait 500");
 
             // In service, a tap on the present value opens no field.
-            Assert.DoesNotContain("input_current_value_io_test EditText \"", After(output, "click layout_presentvalue_ai"));
-            var recorded = After(output, "text input_recorded_value_io_test 19.3");
+            Assert.DoesNotContain("input_current_value_io_test EditText \"", Phone.After(output, "click layout_presentvalue_ai"));
+            var recorded = Phone.After(output, "text input_recorded_value_io_test 19.3");
             Assert.Contains("textview_value_recording_io_test AutofitTextView \"19.3\"", recorded);
             Assert.Contains("input_offset_ai EditText \"0.8\"", recorded);
-            Assert.Contains("input_offset_ai EditText \"1.5\"", After(output, "text input_offset_ai 1.5"));
-            Assert.Contains("textview_value_io_test AutofitTextView \"25.5\"", After(output, "wait 1000", 3));
+            Assert.Contains("input_offset_ai EditText \"1.5\"", Phone.After(output, "text input_offset_ai 1.5"));
+            Assert.Contains("textview_value_io_test AutofitTextView \"25.5\"", Phone.After(output, "wait 1000", 4));
             Assert.Contains("tv_datapoint_name=\"Supply Air Temp\" tv_datapoint_unit=\" °C\" tv_datapoint_value=\"25.5\"", Phone.Last(output));
         }
 
@@ -175,13 +162,13 @@ namespace Tests
                 "wait 500", "back", "wait 500", "item viewPointRecyclerView 3", "wait 1000", "click PointCheckout_Forced_Override_Txt", "wait 500", "back",
                 "wait 500");
 
-            var half = After(output, "click PointCheckout_AnalogInput_EngUnitVal_10");
+            var half = Phone.After(output, "click PointCheckout_AnalogInput_EngUnitVal_10");
             Assert.Contains("PointCheckout_AnalogInput_PresntValue TextView \"50.0\"", half);
             Assert.Contains("pointCheckoutModeTV TextView \"Mode: Manual\"", half);
             // An empty entry sends nothing.
-            Assert.Contains("PointCheckout_AnalogInput_PresntValue TextView \"50.0\"", After(output, "text PointCheckout_AnalogInput_PresentValBox"));
-            Assert.Contains("tv_datapoint_name=\"Cooling Valve\" tv_datapoint_unit=\" %\" tv_datapoint_value=\"72\" tv_event_state=\"Normal\" txt_manual_mode=\"Manual\"", After(output, "back"));
-            Assert.Contains("pointCheckoutModeTV TextView \"Mode: Auto\"", After(output, "click PointCheckout_Forced_Override_Txt"));
+            Assert.Contains("PointCheckout_AnalogInput_PresntValue TextView \"50.0\"", Phone.After(output, "text PointCheckout_AnalogInput_PresentValBox"));
+            Assert.Contains("tv_datapoint_name=\"Cooling Valve\" tv_datapoint_unit=\" %\" tv_datapoint_value=\"72\" tv_event_state=\"Normal\" txt_manual_mode=\"Manual\"", Phone.After(output, "back"));
+            Assert.Contains("pointCheckoutModeTV TextView \"Mode: Auto\"", Phone.After(output, "click PointCheckout_Forced_Override_Txt"));
             Assert.Contains("tv_datapoint_name=\"Cooling Valve\" tv_datapoint_unit=\" %\" tv_datapoint_value=\"0\" tv_event_state=\"Normal\" txtPointType=\"AO\"", Phone.Last(output));
         }
 
@@ -192,10 +179,10 @@ namespace Tests
                 "item viewPointRecyclerView 10", "wait 1000", "click txtRelinquish", "wait 1000", "back", "wait 500", "item viewPointRecyclerView 13", "wait 1000",
                 "item recyclerViewStates 2", "wait 1000", "back", "wait 500");
 
-            Assert.Contains("bibobvmv_state_description_textView=\"Off\"", After(output, "item viewPointRecyclerView 10"));
-            Assert.Contains("tv_datapoint_name=\"Supply Fan\" tv_datapoint_unit=\"(1)\" tv_datapoint_value=\"On\" tv_event_state=\"Normal\" txt_manual_mode=\"Manual\"", After(output, "back"));
-            Assert.Contains("tv_datapoint_name=\"Supply Fan\" tv_datapoint_unit=\"(0)\" tv_datapoint_value=\"Off\" tv_event_state=\"Normal\" txtPointType=\"BO\"", After(output, "back", 1));
-            Assert.Contains("bibobvmv_state_description_textView=\"Cool\"", After(output, "item viewPointRecyclerView 13"));
+            Assert.Contains("bibobvmv_state_description_textView=\"Off\"", Phone.After(output, "item viewPointRecyclerView 10"));
+            Assert.Contains("tv_datapoint_name=\"Supply Fan\" tv_datapoint_unit=\"(1)\" tv_datapoint_value=\"On\" tv_event_state=\"Normal\" txt_manual_mode=\"Manual\"", Phone.After(output, "back"));
+            Assert.Contains("tv_datapoint_name=\"Supply Fan\" tv_datapoint_unit=\"(0)\" tv_datapoint_value=\"Off\" tv_event_state=\"Normal\" txtPointType=\"BO\"", Phone.After(output, "back", 2));
+            Assert.Contains("bibobvmv_state_description_textView=\"Cool\"", Phone.After(output, "item viewPointRecyclerView 13"));
             Assert.Contains("tv_datapoint_name=\"Plant Mode\" tv_datapoint_unit=\"(3)\" tv_datapoint_value=\"Cool\"", Phone.Last(output));
         }
 
@@ -207,7 +194,7 @@ namespace Tests
                 "wait 1000");
 
             // In service the controller refuses the value and keeps its count.
-            Assert.Contains("textview_present_value TextView \"1523\"", After(output, "wait 1000", 2));
+            Assert.Contains("textview_present_value TextView \"1523\"", Phone.After(output, "wait 1000", 3));
             Assert.Contains("textview_present_value TextView \"2000\"", Phone.Last(output));
         }
 
@@ -218,10 +205,10 @@ namespace Tests
                 "back", "wait 1000", "click plantControllerLayout#0", "wait 1000", "pref AutoRelinquish false", "item viewPointRecyclerView 3", "wait 1000",
                 "click PointCheckout_AnalogInput_EngUnitVal_100", "wait 500", "back", "back", "click directMappingButton", "wait 1000", "click plantControllerLayout#0", "wait 1000");
 
-            var again = After(output, "click plantControllerLayout#0", 1);
+            var again = Phone.After(output, "click plantControllerLayout#0", 2);
             Assert.Contains("tv_datapoint_name=\"Cooling Valve\" tv_datapoint_unit=\" %\" tv_datapoint_value=\"0\" tv_event_state=\"Normal\" txtPointType=\"AO\"", again);
             Assert.Contains("tv_datapoint_name=\"Heating Valve\" tv_datapoint_unit=\" %\" tv_datapoint_value=\"0\"", again);
-            Assert.Contains("textDescription TextView \"Release the manual commands of this controller's points?\"", After(output, "back", 3));
+            Assert.Contains("textDescription TextView \"Release the manual commands of this controller's points?\"", Phone.After(output, "back", 4));
             Assert.Contains("tv_datapoint_name=\"Cooling Valve\" tv_datapoint_unit=\" %\" tv_datapoint_value=\"100\" tv_event_state=\"Normal\" txt_manual_mode=\"Manual\"", Phone.Last(output));
         }
 
@@ -232,12 +219,12 @@ namespace Tests
                 "item reasonsRecyclerView 13", "item reasonsRecyclerView 19", "click commentImageView#19", "text commentEditText Probe reads open circuit",
                 "click doneButton", "wait 500", "tab 1", "item pointTestHistoryRecyclerView 0");
 
-            Assert.Contains("! doneButton is not clickable", After(output, "click doneButton"));
-            Assert.Contains("[13] reasonCheckBox[ ] reasonTextView=\"Equipment failure\"", After(output, "item reasonsRecyclerView 19"));
-            Assert.Contains("Toolbar \"Sensor failure\"", After(output, "click commentImageView#19"));
-            Assert.Contains("commentTextView=\"Probe reads open circuit\"", After(output, "text commentEditText Probe reads open circuit"));
-            Assert.Contains("pointCheckoutCommentsET EditText \"Probe reads open circuit\"", After(output, "click doneButton", 1));
-            Assert.Contains("history_item_status_change=\"Fail\" history_item_value_change=\"Present value: 22.1\"", After(output, "tab 1"));
+            Assert.Contains("! doneButton is not clickable", Phone.After(output, "click doneButton"));
+            Assert.Contains("[13] reasonCheckBox[ ] reasonTextView=\"Equipment failure\"", Phone.After(output, "item reasonsRecyclerView 19"));
+            Assert.Contains("Toolbar \"Sensor failure\"", Phone.After(output, "click commentImageView#19"));
+            Assert.Contains("commentTextView=\"Probe reads open circuit\"", Phone.After(output, "text commentEditText Probe reads open circuit"));
+            Assert.Contains("pointCheckoutCommentsET EditText \"Probe reads open circuit\"", Phone.After(output, "click doneButton", 2));
+            Assert.Contains("history_item_status_change=\"Fail\" history_item_value_change=\"Present value: 22.1\"", Phone.After(output, "tab 1"));
             var details = Phone.Last(output);
             Assert.Contains("historyDetailsStatus TextView \"Fail\"", details);
             Assert.Contains("historyDetailsPv TextView \"22.1\"", details);
@@ -252,8 +239,8 @@ namespace Tests
                 "wait 500", "item viewPointRecyclerView 10", "wait 1000", "tab 2", "back", "wait 500", "item viewPointRecyclerView 11", "wait 1000", "tab 2",
                 "text et_ap_text_field_value#2 1,Null", "wait 1000");
 
-            Assert.Contains("spinner_advanced_property_value=\"\"True\"\" tv_label=\"Out of service\"", After(output, "tab 2", 2));
-            Assert.Contains("-- toast \"Value set failed:PriorityArray - point read failed\"", After(output, "text et_ap_text_field_value#2 1,Null"));
+            Assert.Contains("spinner_advanced_property_value=\"\"True\"\" tv_label=\"Out of service\"", Phone.After(output, "tab 2", 3));
+            Assert.Contains("-- toast \"Value set failed:PriorityArray - point read failed\"", Phone.After(output, "text et_ap_text_field_value#2 1,Null"));
         }
 
         [Fact]
@@ -263,10 +250,10 @@ namespace Tests
                 "item viewPointRecyclerView 15", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName#1", "wait 1500", "back", "back",
                 "item viewPointRecyclerView 12", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName#1");
 
-            var changeOfStateCount = After(output, "wait 1500");
+            var changeOfStateCount = Phone.After(output, "wait 1500");
             Assert.Contains("Toolbar \"Event Enrollment\"", changeOfStateCount);
             Assert.Contains("tv_ap_label_title=\"Name\" tv_ap_label_value=\"Fan Starts\"", changeOfStateCount);
-            Assert.Contains("tv_ap_label_title=\"Name\" tv_ap_label_value=\"Energy Limit\"", After(output, "wait 1500", 1));
+            Assert.Contains("tv_ap_label_title=\"Name\" tv_ap_label_value=\"Energy Limit\"", Phone.After(output, "wait 1500", 2));
             var noEnrollment = Phone.Last(output);
             Assert.Contains("cb_apCheckBoxPropertyValue[ ](disabled) txt_apCheckBoxPropertyName=\"Elapsed time\"", noEnrollment);
             Assert.Contains("Toolbar \"Occupied\"", noEnrollment);

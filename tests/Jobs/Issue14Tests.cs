@@ -29,15 +29,6 @@ namespace Tests
             _servers = servers;
         }
 
-        /// <summary>The screen printed after the command (a distinct "wait N" serves as a marker).</summary>
-        private static string After(string output, string command)
-        {
-            var at = output.IndexOf("\n> " + command + "\n", StringComparison.Ordinal);
-            Assert.True(at >= 0, "no command " + command);
-            var end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-            return end < 0 ? output.Substring(at) : output.Substring(at, end - at);
-        }
-
         /// <summary>Checks that the screen shows every one of the texts.</summary>
         private static void Shows(string screen, params string[] texts)
         {
@@ -66,10 +57,10 @@ namespace Tests
             var output = Run("tab 3", "click plantControllerLayout", "wait 1001", "back", "click plantControllerLayout#1", "wait 1002");
 
             // Not discovered yet: the controller shows as offline.
-            Shows(After(output, "wait 1001"), "== PlantActivity", "textViewTitle TextView \"AHU-1 Controller\"", "@mipmap/OfflineControllerIcon",
+            Shows(Phone.After(output, "wait 1001"), "== PlantActivity", "textViewTitle TextView \"AHU-1 Controller\"", "@mipmap/OfflineControllerIcon",
                 "plant_expandable_list_textView=\"AHU-1\" PlantFunctionalCheckoutPercentageValue=\"0%\"",
                 "[0/0] segment_expandable_list_textView=\"Occupied Mode\" SegmentFunctionalCheckoutPercentageValue=\"0%\"", "[0/1] segment_expandable_list_textView=\"Start-up\"");
-            Shows(After(output, "wait 1002"), "textViewTitle TextView \"Boiler Controller\"", "plant_expandable_list_textView=\"Boiler Plant\"");
+            Shows(Phone.After(output, "wait 1002"), "textViewTitle TextView \"Boiler Controller\"", "plant_expandable_list_textView=\"Boiler Plant\"");
         }
 
         [Fact]
@@ -79,15 +70,15 @@ namespace Tests
                 "wait 1002", "back", "wait 1003", "item plantList 0", "wait 1004", "back", "back", "click plantControllerLayout#1", "wait 1000",
                 "item plantList 0", "wait 1005");
 
-            Shows(After(output, "wait 1001"), "textViewTitle TextView \"Start-up\"", "soo_description_textview=\"Supply fan starts after the outside air damper opens\"",
+            Shows(Phone.After(output, "wait 1001"), "textViewTitle TextView \"Start-up\"", "soo_description_textview=\"Supply fan starts after the outside air damper opens\"",
                 "soo_description_textview=\"Cooling valve modulates to hold the supply air setpoint\"",
                 "[0] MainRowView_NameTextView=\"Cooling Valve\" MainRowView_TypeTextView=\"AO\"", "[1] MainRowView_NameTextView=\"Supply Fan\" MainRowView_TypeTextView=\"BO\"");
-            Shows(After(output, "wait 1002"), "PointListItemNameTextView=\"Fan Status\" PointListItemTypeTextView=\"BI\"", "PointsGroupTextView=\"Parameters\"");
-            Assert.Contains("== PlantActivity", After(output, "wait 1003"));
-            Shows(After(output, "wait 1004"), "textViewTitle TextView \"AHU-1\"", "soo_description_textview=\"Unit stops when the fire panel is in alarm\"",
+            Shows(Phone.After(output, "wait 1002"), "PointListItemNameTextView=\"Fan Status\" PointListItemTypeTextView=\"BI\"", "PointsGroupTextView=\"Parameters\"");
+            Assert.Contains("== PlantActivity", Phone.After(output, "wait 1003"));
+            Shows(Phone.After(output, "wait 1004"), "textViewTitle TextView \"AHU-1\"", "soo_description_textview=\"Unit stops when the fire panel is in alarm\"",
                 "soo_description_textview=\"Filter alarm is raised on a high pressure drop\"");
             // The boiler plant has no sequence of its own: the sequence pane is hidden.
-            var boiler = After(output, "wait 1005");
+            var boiler = Phone.After(output, "wait 1005");
             Assert.Contains("textViewTitle TextView \"Boiler Plant\"", boiler);
             Assert.DoesNotContain("descriptionList", boiler);
         }
@@ -99,9 +90,9 @@ namespace Tests
                 "item MainRowView_ValueSpinner 1", "wait 4502");
 
             // Letters are no value: nothing is written and the row shows the controller's value again.
-            Assert.Contains("MainRowView_NameTextView=\"Cooling Valve\" MainRowView_TypeTextView=\"AO\" MainRowView_ModeTextView=\"Auto\" MainRowView_EventStateTextView=\"Normal\" MainRowView_PinImageView=@drawable/Unpin MainRowView_EditValueTextView=\"0\"", After(output, "wait 4501"));
+            Assert.Contains("MainRowView_NameTextView=\"Cooling Valve\" MainRowView_TypeTextView=\"AO\" MainRowView_ModeTextView=\"Auto\" MainRowView_EventStateTextView=\"Normal\" MainRowView_PinImageView=@drawable/Unpin MainRowView_EditValueTextView=\"0\"", Phone.After(output, "wait 4501"));
             // The values written are in the controller's priority array: the rows read back Manual.
-            Shows(After(output, "wait 4502"),
+            Shows(Phone.After(output, "wait 4502"),
                 "MainRowView_NameTextView=\"Cooling Valve\" MainRowView_TypeTextView=\"AO\" MainRowView_ModeTextView=\"Manual\" MainRowView_EventStateTextView=\"Normal\" MainRowView_PinImageView=@drawable/Unpin MainRowView_EditValueTextView=\"45\"",
                 "MainRowView_NameTextView=\"Supply Fan\" MainRowView_TypeTextView=\"BO\" MainRowView_ModeTextView=\"Manual\"", "MainRowView_ValueSpinner=\"\"On(1)\"\"");
         }
@@ -112,13 +103,13 @@ namespace Tests
             var output = Run(OpenStartUpOnline, "item PointsExpandableList 0", "click groupLinearlayout#1", "wait 4501", "text PointListItemEditValueTextView#0 30",
                 "text PointListItemEditValueTextView#2 3", "wait 4502");
 
-            Shows(After(output, "wait 4501"),
+            Shows(Phone.After(output, "wait 4501"),
                 "PointListItemNameTextView=\"Supply Air Temp\" PointListItemTypeTextView=\"AI\" PointListItemModeTextView=\"Auto\" PointListItemEventStateTextView=\"Normal\" PinImageView=@drawable/Unpin PointListItemEditValueTextView=\"18.5\"",
                 "PointListItemNameTextView=\"Supply Air Setpoint\" PointListItemTypeTextView=\"AV\"",
                 "[1/0] PointListItemNameTextView=\"Supply air setpoint offset\" PinImageView=@drawable/Unpin PointListItemEditValueTextView=\"2\" PointListItemUnitTextView=\"K\"");
             // An input in service refuses a value: the code's message.
-            Assert.Contains("-- toast \"Value set failed:PresentValue - point read failed\"", After(output, "text PointListItemEditValueTextView#0 30"));
-            Shows(After(output, "wait 4502"), "PointListItemEditValueTextView=\"18.5\"",
+            Assert.Contains("-- toast \"Value set failed:PresentValue - point read failed\"", Phone.After(output, "text PointListItemEditValueTextView#0 30"));
+            Shows(Phone.After(output, "wait 4502"), "PointListItemEditValueTextView=\"18.5\"",
                 "[1/0] PointListItemNameTextView=\"Supply air setpoint offset\" PinImageView=@drawable/Unpin PointListItemEditValueTextView=\"3\"");
         }
 
@@ -129,12 +120,12 @@ namespace Tests
                 "item plantList 0/1", "wait 1000", "item PointsExpandableList 1", "wait 1001", "click PinRelativeLayout#0", "click MainRowView_PinLayout#0",
                 "back", "item plantList 0/1", "wait 1000", "item PointsExpandableList 1", "wait 1002");
 
-            Shows(After(output, "wait 1001"),
+            Shows(Phone.After(output, "wait 1001"),
                 "[0] MainRowView_NameTextView=\"Supply Fan\" MainRowView_TypeTextView=\"BO\" MainRowView_ModeTextView=\"Auto\" MainRowView_EventStateTextView=\"Normal\" MainRowView_PinImageView=@drawable/Pin",
                 "[1] MainRowView_NameTextView=\"Cooling Valve\"",
                 "[0/0] PointListItemNameTextView=\"Supply Air Setpoint\" PointListItemTypeTextView=\"AV\" PointListItemModeTextView=\"Auto\" PointListItemEventStateTextView=\"Normal\" PinImageView=@drawable/Pin",
                 "[0/1] PointListItemNameTextView=\"Supply Air Temp\"");
-            var unpinned = After(output, "wait 1002");
+            var unpinned = Phone.After(output, "wait 1002");
             Shows(unpinned, "[0] MainRowView_NameTextView=\"Cooling Valve\"",
                 "[1] MainRowView_NameTextView=\"Supply Fan\" MainRowView_TypeTextView=\"BO\" MainRowView_ModeTextView=\"Auto\" MainRowView_EventStateTextView=\"Normal\" MainRowView_PinImageView=@drawable/Unpin");
             // A pinned input stays pinned for the other outputs of the controller until unpinned.
@@ -148,13 +139,13 @@ namespace Tests
                 "item recyclerView 2", "wait 1502", "back", "wait 4500", "item PointsExpandableList 0", "click infoContainerRelativeLayout", "wait 1503",
                 "item recyclerView 2", "wait 1504");
 
-            Shows(After(output, "wait 1501"), "== FCAdvancedPropertiesActivity", "textViewTitle TextView \"Cooling Valve\"", "tv_mode=\"Mode: Manual\"",
+            Shows(Phone.After(output, "wait 1501"), "== FCAdvancedPropertiesActivity", "textViewTitle TextView \"Cooling Valve\"", "tv_mode=\"Mode: Manual\"",
                 "tv_ap_label_title=\"Present value\" tv_ap_label_value=\"45\"", "et_ap_text_field_value=\"Null,Null,Null,Null,Null,Null,Null,45,Null");
-            Shows(After(output, "wait 1502"), "tv_mode=\"Mode: Auto\"", "tv_ap_label_title=\"Present value\" tv_ap_label_value=\"0\"");
-            Assert.Contains("MainRowView_NameTextView=\"Cooling Valve\" MainRowView_TypeTextView=\"AO\" MainRowView_ModeTextView=\"Auto\" MainRowView_EventStateTextView=\"Normal\" MainRowView_PinImageView=@drawable/Unpin MainRowView_EditValueTextView=\"0\"", After(output, "wait 4500"));
+            Shows(Phone.After(output, "wait 1502"), "tv_mode=\"Mode: Auto\"", "tv_ap_label_title=\"Present value\" tv_ap_label_value=\"0\"");
+            Assert.Contains("MainRowView_NameTextView=\"Cooling Valve\" MainRowView_TypeTextView=\"AO\" MainRowView_ModeTextView=\"Auto\" MainRowView_EventStateTextView=\"Normal\" MainRowView_PinImageView=@drawable/Unpin MainRowView_EditValueTextView=\"0\"", Phone.After(output, "wait 4500"));
             // An input holds no command: relinquishing it leaves the sensor's value.
-            Assert.Contains("textViewTitle TextView \"Supply Air Temp\"", After(output, "wait 1503"));
-            Assert.Contains("tv_ap_label_title=\"Present value\" tv_ap_label_value=\"18.5\"", After(output, "wait 1504"));
+            Assert.Contains("textViewTitle TextView \"Supply Air Temp\"", Phone.After(output, "wait 1503"));
+            Assert.Contains("tv_ap_label_title=\"Present value\" tv_ap_label_value=\"18.5\"", Phone.After(output, "wait 1504"));
         }
 
         [Fact]
@@ -167,18 +158,18 @@ namespace Tests
                 "item descriptionList 1", "wait 1000", "click start_checkout_passedtab_ll", "wait 1000", "back", "wait 1000", "back", "wait 1006", "back",
                 "wait 1007");
 
-            Shows(After(output, "wait 1001"), "start_checkout_status_textview TextView \"Passed\"", "start_checkout_testagain_rl RelativeLayout");
+            Shows(Phone.After(output, "wait 1001"), "start_checkout_status_textview TextView \"Passed\"", "start_checkout_testagain_rl RelativeLayout");
             // Failed asks for a reason first: Done takes no tap until one is chosen.
-            Assert.Contains("! doneButton is not clickable", After(output, "click doneButton"));
-            Assert.Contains("start_checkout_status_textview TextView \"Failed\"", After(output, "wait 1002"));
-            Shows(After(output, "wait 1003"),
+            Assert.Contains("! doneButton is not clickable", Phone.After(output, "click doneButton"));
+            Assert.Contains("start_checkout_status_textview TextView \"Failed\"", Phone.After(output, "wait 1002"));
+            Shows(Phone.After(output, "wait 1003"),
                 "soo_description_textview=\"Supply fan starts after the outside air damper opens\" soo_status_imageview=@drawable/sign_accept",
                 "soo_description_textview=\"Cooling valve modulates to hold the supply air setpoint\" soo_status_imageview=@drawable/sign_reject");
-            Assert.Contains("[0/1] segment_expandable_list_textView=\"Start-up\" SegmentFunctionalCheckoutPercentageValue=\"50%\"", After(output, "wait 1004"));
-            Assert.Contains("start_checkout_status_textview TextView \"Unable to test\"", After(output, "wait 1005"));
-            Assert.Contains("plant_expandable_list_textView=\"AHU-1\" PlantFunctionalCheckoutPercentageValue=\"50%\"", After(output, "wait 1006"));
+            Assert.Contains("[0/1] segment_expandable_list_textView=\"Start-up\" SegmentFunctionalCheckoutPercentageValue=\"50%\"", Phone.After(output, "wait 1004"));
+            Assert.Contains("start_checkout_status_textview TextView \"Unable to test\"", Phone.After(output, "wait 1005"));
+            Assert.Contains("plant_expandable_list_textView=\"AHU-1\" PlantFunctionalCheckoutPercentageValue=\"50%\"", Phone.After(output, "wait 1006"));
             // Two passed of the controller's six sequences.
-            Assert.Contains("plantControllerNameTextView=\"AHU-1 Controller\" plantDeviceInstanceTextView=\"1001\" plantFunctionalCheckoutPercentageTextView=\"33%\"", After(output, "wait 1007"));
+            Assert.Contains("plantControllerNameTextView=\"AHU-1 Controller\" plantDeviceInstanceTextView=\"1001\" plantFunctionalCheckoutPercentageTextView=\"33%\"", Phone.After(output, "wait 1007"));
         }
 
         [Fact]
@@ -189,10 +180,10 @@ namespace Tests
                 "click start_checkout_point_comments_edittext", "text commentEditText Valve follows the setpoint", "wait 1001",
                 "item test_history_recycler_view 2", "wait 1002", "click checkout_data_details_ok_button", "item test_history_recycler_view 0", "wait 1003");
 
-            Shows(After(output, "wait 1001"), "test_history_recycler_view RecyclerView 3 rows", "start_checkout_point_comments_edittext EditText \"Valve follows the setpoint\"");
-            Shows(After(output, "wait 1002"), "checkout_history_data_details_title TextView \"Checkout details\"", "checkout_history_data_details_name TextView \"Ada Tech\"",
+            Shows(Phone.After(output, "wait 1001"), "test_history_recycler_view RecyclerView 3 rows", "start_checkout_point_comments_edittext EditText \"Valve follows the setpoint\"");
+            Shows(Phone.After(output, "wait 1002"), "checkout_history_data_details_title TextView \"Checkout details\"", "checkout_history_data_details_name TextView \"Ada Tech\"",
                 "checkout_history_data_details_result", "ac_bullet_tick_text TextView");
-            var passed = After(output, "wait 1003");
+            var passed = Phone.After(output, "wait 1003");
             Assert.Contains("checkout_history_data_details_comments TextView \"Valve follows the setpoint\"", passed);
             Assert.DoesNotContain("ac_bullet_tick_text", passed);
         }

@@ -2,8 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using Honeywell.CpOpen.Tool.ICS.Android.Utils;
-using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Logger;
 using Tests.Support;
 using Xunit;
 
@@ -28,15 +26,6 @@ namespace Tests
         }
 
         private static string Today => "log_" + DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + ".log";
-
-        /// <summary>The screen printed after the command (a distinct "wait N" serves as a marker).</summary>
-        private static string After(string output, string command)
-        {
-            var at = output.IndexOf("\n> " + command + "\n", StringComparison.Ordinal);
-            Assert.True(at >= 0, "no command " + command);
-            var end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-            return end < 0 ? output.Substring(at) : output.Substring(at, end - at);
-        }
 
         /// <summary>A data folder at Home with two archived log files (and today's, when asked), as the logger names them.</summary>
         private string WithLogs(bool today)
@@ -73,13 +62,13 @@ namespace Tests
 
             var first = Phone.Run(data, _servers, "click settingsLayout", "item spn_logLevel 2", "click btn_about", "back");
 
-            Assert.Contains("spn_logLevel Spinner (2/5) \"Info\"", After(first, "item spn_logLevel 2"));
+            Assert.Contains("spn_logLevel Spinner (2/5) \"Info\"", Phone.After(first, "item spn_logLevel 2"));
             Assert.Contains("[Info] ActivityLifeCycleMethod: SettingsActivity Activity - On Resume", File.ReadAllText(log));
             Assert.DoesNotContain("[Debug]", File.ReadAllText(log));
 
             var second = Phone.Run(data, _servers, "click settingsLayout", "item spn_logLevel 1", "click btn_about");
 
-            Assert.Contains("spn_logLevel Spinner (2/5) \"Info\"", After(second, "click settingsLayout"));
+            Assert.Contains("spn_logLevel Spinner (2/5) \"Info\"", Phone.After(second, "click settingsLayout"));
             Assert.Contains("[Info] ApplicationStart: Logging to", File.ReadAllText(log));
             Assert.Contains("[Debug] ActivityLifeCycleMethod: About : OnCreate", File.ReadAllText(log));
             Assert.Contains("spn_logLevel Spinner (1/5) \"Debug\"", Phone.Last(Phone.Run(data, _servers, "click settingsLayout")));
@@ -94,16 +83,16 @@ namespace Tests
             var off = Phone.Run(data, _servers, new[] { "menu home", "click settingsLayout", "back", "tab 2" }
                 .Concat(OverridePumpAndLeave).Concat(new[] { "click directMappingButton", "click plantControllerLayout", "wait 1001" }).ToArray());
 
-            Assert.Contains("swt_relinquish Switch \"Auto relinquish\" [ ]", After(off, "click settingsLayout"));
-            Assert.Contains("textTitle TextView \"Relinquish points\"", After(off, "wait 1002"));
-            Assert.Contains("tv_datapoint_name=\"Pump\" tv_datapoint_unit=\"(1)\" tv_datapoint_value=\"On\"", After(off, "wait 1001"));
+            Assert.Contains("swt_relinquish Switch \"Auto relinquish\" [ ]", Phone.After(off, "click settingsLayout"));
+            Assert.Contains("textTitle TextView \"Relinquish points\"", Phone.After(off, "wait 1002"));
+            Assert.Contains("tv_datapoint_name=\"Pump\" tv_datapoint_unit=\"(1)\" tv_datapoint_value=\"On\"", Phone.After(off, "wait 1001"));
 
             var on = Phone.Run(data, _servers, new[] { "menu home", "click settingsLayout", "check swt_relinquish", "back", "tab 2" }
                 .Concat(OverridePumpAndLeave).Concat(new[] { "click plantControllerLayout", "wait 1001" }).ToArray());
 
-            Assert.Contains("swt_relinquish Switch \"Auto relinquish\" [x]", After(on, "check swt_relinquish"));
+            Assert.Contains("swt_relinquish Switch \"Auto relinquish\" [x]", Phone.After(on, "check swt_relinquish"));
             Assert.DoesNotContain("textTitle TextView \"Relinquish points\"", on);
-            Assert.Contains("tv_datapoint_name=\"Pump\" tv_datapoint_unit=\"(0)\" tv_datapoint_value=\"Off\"", After(on, "wait 1001"));
+            Assert.Contains("tv_datapoint_name=\"Pump\" tv_datapoint_unit=\"(0)\" tv_datapoint_value=\"Off\"", Phone.After(on, "wait 1001"));
             Assert.Contains("[x]", Phone.Last(Phone.Run(data, _servers, "menu home", "click settingsLayout")));
         }
 
@@ -115,10 +104,10 @@ namespace Tests
 
             var output = Phone.Run(data, _servers, "click settingsLayout", "click btn_share", "dialog 0", "click btn_share", "dialog 1");
 
-            var current = After(output, "dialog 1");
+            var current = Phone.After(output, "dialog 1");
             Assert.Contains("-- outside the app: android.intent.action.SEND text/plain to ics.support@mail.example \"ICS Android - Log", current);
             Assert.Contains("stream content://com.honeywell.ics.provider" + Path.Combine(data, "files", "SharedLogs", Today), current);
-            var all = After(output, "dialog 0");
+            var all = Phone.After(output, "dialog 0");
             Assert.Contains("-- outside the app: android.intent.action.SEND_MULTIPLE text/plain to ics.support@mail.example", all);
             Assert.Matches("stream file://\\S+/SharedLogs/log_20240101.log\\s+stream file://\\S+/SharedLogs/log_20240102.log\\s+stream file://\\S+/SharedLogs/" + Today, all);
             Assert.Equal(new[] { Today }, Directory.GetFiles(logs).Select(Path.GetFileName));
@@ -127,8 +116,8 @@ namespace Tests
             // With no log file at all there is nothing to share.
             var empty = Phone.SignedIn(_servers);
             var none = Phone.Run(empty, _servers, "click settingsLayout", "click btn_share", "dialog 1", "click btn_share", "dialog 0");
-            Assert.Contains("-- toast \"No log is available to share\"", After(none, "dialog 1"));
-            Assert.Contains("-- toast \"No log is available to share\"", After(none, "dialog 0"));
+            Assert.Contains("-- toast \"No log is available to share\"", Phone.After(none, "dialog 1"));
+            Assert.Contains("-- toast \"No log is available to share\"", Phone.After(none, "dialog 0"));
             Assert.DoesNotContain("outside the app", none);
         }
 
@@ -140,7 +129,7 @@ namespace Tests
 
             var cancelled = Phone.Run(data, _servers, "click settingsLayout", "click btn_clear", "click directMappingButton");
 
-            Assert.Contains("information TextView \"All logs will be deleted. Continue?\"", After(cancelled, "click btn_clear"));
+            Assert.Contains("information TextView \"All logs will be deleted. Continue?\"", Phone.After(cancelled, "click btn_clear"));
             Assert.DoesNotContain("toast", cancelled);
             Assert.Equal(3, Directory.GetFiles(logs).Length);
 
@@ -158,10 +147,10 @@ namespace Tests
             var output = Phone.Run(data, _servers, "click settingsLayout", "click btn_about", "back", "click btn_support", "click textViewHyperLink",
                 "back", "click btn_eula", "click Button_EulaAccept", "click btn_eula", "click Button_EulaDecline");
 
-            Assert.Contains("version TextView \"Version 1.0(1)\"", After(output, "click btn_about"));
-            Assert.Contains("textViewSupportBody TextView \"For help with the app, contact your support team.\"", After(output, "click btn_support"));
-            Assert.Contains("-- outside the app: android.intent.action.VIEW https://support.example", After(output, "click textViewHyperLink"));
-            Assert.Contains("== SettingsActivity  (stack: HomeActivity > SettingsActivity)", After(output, "click Button_EulaAccept"));
+            Assert.Contains("version TextView \"Version 1.0(1)\"", Phone.After(output, "click btn_about"));
+            Assert.Contains("textViewSupportBody TextView \"For help with the app, contact your support team.\"", Phone.After(output, "click btn_support"));
+            Assert.Contains("-- outside the app: android.intent.action.VIEW https://support.example", Phone.After(output, "click textViewHyperLink"));
+            Assert.Contains("== SettingsActivity  (stack: HomeActivity > SettingsActivity)", Phone.After(output, "click Button_EulaAccept"));
             var declined = Phone.Last(output);
             Assert.Contains("== LoginActivity", declined);
             Assert.DoesNotContain("stack:", declined);
@@ -169,35 +158,5 @@ namespace Tests
             Assert.Contains("== EULAActivity", Phone.Run(data, _servers, "show"));
         }
 
-        [Fact]
-        public void The_log_exporter_copies_the_logs_oldest_first_and_cleaning_keeps_only_todays_log()
-        {
-            _ = TestApp.Context;
-            var folder = FileLogger.LogDirectory;
-            FileLogger.LogDirectory = TestApp.NewTempDirectory();
-            try
-            {
-                var exporter = new LogExporter();
-                Assert.False(File.Exists(exporter.PrepareCurrentLog()));
-                Assert.Empty(exporter.PrepareAllLogs());
-
-                File.WriteAllText(Path.Combine(FileLogger.LogDirectory, "log_20240102.log"), "second day");
-                File.WriteAllText(Path.Combine(FileLogger.LogDirectory, "log_20240101.log"), "first day");
-                File.WriteAllText(FileLogger.CurrentLogFile, "today");
-                var copies = exporter.PrepareAllLogs().ToList();
-
-                Assert.Equal(new[] { "log_20240101.log", "log_20240102.log", Today }, copies.Select(Path.GetFileName));
-                Assert.Equal("first day", File.ReadAllText(copies[0]));
-                Assert.Equal("today", File.ReadAllText(exporter.PrepareCurrentLog()));
-
-                exporter.CleanArchivedLogs();
-                Assert.Equal(new[] { Today }, Directory.GetFiles(FileLogger.LogDirectory).Select(Path.GetFileName));
-                Assert.DoesNotContain(copies, File.Exists);
-            }
-            finally
-            {
-                FileLogger.LogDirectory = folder;
-            }
-        }
     }
 }

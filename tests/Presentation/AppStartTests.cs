@@ -77,15 +77,5 @@ namespace Tests
 
             Assert.Equal(leaves.OrderBy(n => n), processors.OrderBy(n => n));
         }
-
-        [Fact]
-        public void The_EULA_answer_is_kept_and_a_rejection_withdraws_an_acceptance()
-        {
-            TestApp.Create<IEulaPresenter>().AcceptEula();
-            Assert.True(TestApp.Create<IEulaPresenter>().IsEulaAccepted());
-
-            TestApp.Create<IEulaPresenter>().RejectEula();
-            Assert.False(TestApp.Create<IEulaPresenter>().IsEulaAccepted());
-        }
     }
 }

@@ -83,19 +83,5 @@ namespace Tests.Support
             Directory.CreateDirectory(path);
             return path;
         }
-
-        /// <summary>
-        /// Polls until the condition holds or the time is up; returns the condition's last value.
-        /// </summary>
-        public static bool WaitUntil(Func<bool> condition, int milliseconds = 5000)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(milliseconds);
-            while (!condition() && DateTime.UtcNow < end)
-            {
-                System.Threading.Thread.Sleep(10);
-            }
-
-            return condition();
-        }
     }
 }

@@ -151,10 +151,6 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Authentication
         }
 
         /// <summary>
-        /// Builds a fresh authenticator on every call. Completed is wired to AccessTokenReceived,
-        /// the start of the sign-in chain.
-        /// </summary>
-        /// <summary>
         /// The authenticator that signs in, and that renews the access token from the refresh
         /// token; the constructor makes one too, so a session can be renewed before any sign-in.
         /// </summary>
@@ -170,6 +166,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Authentication
                 null);
         }
 
+        /// <summary>
+        /// Builds a fresh authenticator on every call. Completed is wired to AccessTokenReceived,
+        /// the start of the sign-in chain.
+        /// </summary>
         private Intent SignInPageIntent()
         {
             _authenticator = CreateAuthenticator();

@@ -17,9 +17,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Interfaces
         Changeset GetLatestChangesets(Guid projectGuid, Guid projectCurrentVersionId, IList<string> listOfErrors);
         CloudExportStatus ExportChangesetToCloud(Changeset changeset, Guid projectCurrentVersionId);
         ImportBinariesOperationResultAsStream ImportBinaries(Guid projectGuid, IList<string> selectedControllerList);
-        void SetIpAddress(string ipAddress);
         void SetCloudUrl(string url);
         void SetAuthToken(string token);
-        ChangesetFromStudio GetChangesetFromStudio(Changeset changeset);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Honeywell.CpOpen.Tool.ICS.Core.Model;
-using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Enums;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Util;
 
 namespace Honeywell.CPOpen.Tool.ICS.Core.Interfaces
@@ -15,12 +14,8 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Interfaces
         event EventHandler<EventArgs<ControllerCoreModel>> DevicePropertyReceived;
         List<int> Discover();
         void DiscoverRange(uint minInstanceId, uint maxInstanceId);
-        void SetRpmFlag(int controllerTypeId, int instanceId);
         NetworkCoreModel GetNetworkViewData(int projectId, List<int?> subnetIds, List<int> plantControllerIds);
-        void ClearDiscoveredControllersCache();
         OperationResult Reconnect(uint ipaddress, uint subnetMask, ushort bacnetPortNumber);
-        OperationResult DiscoverOnlineControllers(uint ipaddress, uint subnetMask, ushort bacnetPortNumber, DbControllerType controllerType);
-        void Disconnect();
         bool Connect(uint ipaddress, uint subnetMask, ushort bacnetPortNumber);
     }
 }

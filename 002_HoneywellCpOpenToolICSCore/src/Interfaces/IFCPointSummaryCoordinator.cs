@@ -16,12 +16,9 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Interfaces
         IEnumerable<PointEntityModel> GetPointSummaryEntitiesForOutput(int controllerId, int plantId);
         IEnumerable<PointEntityModel> GetPointSummaryEntitiesForInput(int controllerId, int plantId, int outputPointId);
         IEnumerable<PointEntityModel> GetInputParametersEntities(int controllerId, int plantId, int outputPointId);
-        IEnumerable<PointEntityModel> GetPinnedParametersForInput(int controllerId);
-        IEnumerable<PointEntityModel> GetPointSummaryEntitiesForAdd(PointSummarySingleContext pointSummaryContext, int selectedPlantId, int selectedOutputPointId, PositionType positionType);
         bool UpdatePresentValue(int pointId, string value);
         bool UpdateParameterDefaultValue(int parameterId, string value);
         void RefreshParameterValuesFromController(IList<int> parameterIdsToRefresh);
         bool UpdateFunctionalCheckoutPinProperty(int PlantId, int ControllerId, int ProjectId, int? DataPointId, int? ParameterPointId, PositionType positionType, bool IsPinned);
-        bool RequestModeDataForAllDatapoints(int controllerId, int plantId);
     }
 }

@@ -1,7 +1,8 @@
 namespace Honeywell.CPOpen.Tool.ICS.DAL.Models.ValueObject
 {
     /// <summary>
-    /// Entity kinds of the data layer; changes are tracked with the server's EntityType.
+    /// Has no members: the changeset retriever only names it in an alias; changes are tracked
+    /// with the server's EntityType.
     /// </summary>
     public enum EntityType
     {

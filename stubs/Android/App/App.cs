@@ -191,10 +191,6 @@ namespace Android.App
         {
         }
 
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
-        {
-        }
-
         /// <summary>The back key: closes the activity.</summary>
         public virtual void OnBackPressed() => Finish();
 
@@ -283,8 +279,6 @@ namespace Android.App
 
         public void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
 
-        public void PerformRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) => OnRequestPermissionsResult(requestCode, permissions, grantResults);
-
         /// <summary>Makes the options menu (activity, then fragments), or null when OnCreateOptionsMenu declines.</summary>
         public IMenu PerformCreateOptionsMenu()
         {
@@ -346,8 +340,6 @@ namespace Android.App
 
         public event EventHandler DismissEvent;
 
-        public event EventHandler CancelEvent;
-
         public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
         public bool RequestWindowFeature(int featureId) => true;
@@ -405,11 +397,7 @@ namespace Android.App
             }
         }
 
-        public void Cancel()
-        {
-            CancelEvent?.Invoke(this, EventArgs.Empty);
-            Dismiss();
-        }
+        public void Cancel() => Dismiss();
 
         /// <summary>The back key: a cancelable dialog is cancelled.</summary>
         public virtual void OnBackPressed()
@@ -555,11 +543,9 @@ namespace Android.App
 
             public Builder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => Step(d => d.SetButton(-2, text, listener));
 
-            protected virtual AlertDialog NewDialog(Context context) => new AlertDialog(context);
-
             public AlertDialog Create()
             {
-                var dialog = NewDialog(_context);
+                var dialog = new AlertDialog(_context);
                 dialog.SetCancelable(_cancelable);
                 foreach (var step in _steps)
                 {

@@ -283,11 +283,7 @@ namespace Android.Content
 
         bool GetBoolean(string key, bool defValue);
 
-        float GetFloat(string key, float defValue);
-
         int GetInt(string key, int defValue);
-
-        long GetLong(string key, long defValue);
 
         string GetString(string key, string defValue);
     }
@@ -387,11 +383,7 @@ namespace Android.Content
 
         public bool GetBoolean(string key, bool defValue) => Read(key, defValue);
 
-        public float GetFloat(string key, float defValue) => Read(key, defValue);
-
         public int GetInt(string key, int defValue) => Read(key, defValue);
-
-        public long GetLong(string key, long defValue) => Read(key, defValue);
 
         public string GetString(string key, string defValue) => Read(key, defValue);
 

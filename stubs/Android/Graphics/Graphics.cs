@@ -36,8 +36,6 @@ namespace Android.Graphics
 
         public static Color Argb(int alpha, int red, int green, int blue) => new Color((alpha << 24) | ((red & 0xFF) << 16) | ((green & 0xFF) << 8) | (blue & 0xFF));
 
-        public int ToArgb() => _argb;
-
         public bool Equals(Color other) => other._argb == _argb;
 
         public override bool Equals(object obj) => obj is Color other && Equals(other);
@@ -160,25 +158,13 @@ namespace Android.Util
 
         public float ScaledDensity { get; } = 1f;
 
+        /// <summary>A resource dimension ("12dp", "14sp", "3px" or a bare number of pixels) in pixels.</summary>
         internal float ToPixels(string dimension)
         {
-            var match = System.Text.RegularExpressions.Regex.Match(dimension.Trim(), @"^(-?[\d.]+)\s*(dp|dip|sp|px|pt|in|mm)?$");
+            var match = System.Text.RegularExpressions.Regex.Match(dimension.Trim(), @"^(-?[\d.]+)\s*(dp|dip|sp|px)?$");
             var value = float.Parse(match.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
-            switch (match.Groups[2].Value)
-            {
-                case "dp":
-                case "dip":
-                    return value * Density;
-                case "sp":
-                    return value * ScaledDensity;
-                case "pt":
-                    return value * 160f / 72f * Density;
-                case "in":
-                    return value * 160f * Density;
-                case "mm":
-                    return value * 160f / 25.4f * Density;
-            }
-            return value;
+            var unit = match.Groups[2].Value;
+            return TypedValue.ApplyDimension(unit == "sp" ? ComplexUnitType.Sp : unit.StartsWith("d") ? ComplexUnitType.Dip : ComplexUnitType.Px, value, this);
         }
     }
 
@@ -197,15 +183,8 @@ namespace Android.Util
         }
     }
 
-    /// <summary>The attributes of a layout element, by local name ("text", "id", ...).</summary>
+    /// <summary>The attributes of a layout element; the inflater applies them to the view itself.</summary>
     public interface IAttributeSet : Runtime.IJavaObject
     {
-        int AttributeCount { get; }
-
-        string GetAttributeName(int index);
-
-        string GetAttributeValue(int index);
-
-        string GetAttributeValue(string namespaceUri, string name);
     }
 }

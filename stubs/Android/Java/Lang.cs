@@ -73,7 +73,6 @@ namespace Java.Lang
 
     public interface ICharSequence : IJavaObject, IDisposable, System.Collections.Generic.IEnumerable<char>
     {
-        char CharAt(int index);
         int Length();
         ICharSequence SubSequenceFormatted(int start, int end);
         string ToString();
@@ -87,8 +86,6 @@ namespace Java.Lang
         {
             _value = value ?? string.Empty;
         }
-
-        public char CharAt(int index) => _value[index];
 
         public int Length() => _value.Length;
 

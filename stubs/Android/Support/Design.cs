@@ -230,10 +230,6 @@ namespace Android.Support.Design.Widget
 
         public event EventHandler<TabSelectedEventArgs> TabSelected;
 
-        public event EventHandler<TabSelectedEventArgs> TabUnselected;
-
-        public event EventHandler<TabSelectedEventArgs> TabReselected;
-
         public int TabCount => _tabs.Count;
 
         public int SelectedTabPosition { get; private set; } = -1;
@@ -259,7 +255,7 @@ namespace Android.Support.Design.Widget
             SelectedTabPosition = -1;
         }
 
-        /// <summary>One tab per page, titled by the adapter; choosing a tab and turning the pager stay in step.</summary>
+        /// <summary>One tab per page (untitled: the app titles them); choosing a tab and turning the pager stay in step.</summary>
         public void SetupWithViewPager(V4.View.ViewPager viewPager)
         {
             if (_viewPager != null)
@@ -275,7 +271,7 @@ namespace Android.Support.Design.Widget
             viewPager.PageSelected += OnPageSelected;
             for (var i = 0; i < viewPager.Adapter.Count; i++)
             {
-                AddTab(NewTab().SetText(viewPager.Adapter.GetPageTitleFormatted(i)?.ToString()));
+                AddTab(NewTab());
             }
             SelectTab(GetTabAt(viewPager.CurrentItem));
         }
@@ -288,17 +284,11 @@ namespace Android.Support.Design.Widget
             {
                 return;
             }
-            var previous = GetTabAt(SelectedTabPosition);
-            if (previous == tab)
+            if (GetTabAt(SelectedTabPosition) == tab)
             {
-                TabReselected?.Invoke(this, new TabSelectedEventArgs(tab));
                 return;
             }
             SelectedTabPosition = tab.Position;
-            if (previous != null)
-            {
-                TabUnselected?.Invoke(this, new TabSelectedEventArgs(previous));
-            }
             TabSelected?.Invoke(this, new TabSelectedEventArgs(tab));
             _viewPager?.SetCurrentItem(tab.Position, true);
         }

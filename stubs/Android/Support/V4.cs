@@ -148,8 +148,6 @@ namespace Android.Support.V4.App
         /// <summary>Whether the fragment's options menu is shown (a pager hides other pages' menus).</summary>
         public bool MenuVisible { get; set; } = true;
 
-        public virtual void SetMenuVisibility(bool menuVisible) => MenuVisible = menuVisible;
-
         public bool IsAdded => Activity != null && State > 0 && FragmentManager != null && FragmentManager.IsAdded(this);
 
         public bool IsHidden { get; internal set; }
@@ -702,14 +700,6 @@ namespace Android.Support.V4.App
         {
         }
 
-        public virtual void OnDrawerSlide(View drawerView, float slideOffset)
-        {
-        }
-
-        public virtual void OnDrawerStateChanged(int newState)
-        {
-        }
-
         public void SyncState()
         {
         }
@@ -739,10 +729,9 @@ namespace Android.Support.V4.App
 
     public static class ActivityCompat
     {
-        /// <summary>This device grants every permission asked for; the answer comes on the UI thread.</summary>
+        /// <summary>Every permission is already granted (ContextCompat.CheckSelfPermission), so nothing is asked.</summary>
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
-            Looper.MainLooper.Post(() => activity.PerformRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray()), 0);
         }
     }
 }
@@ -798,8 +787,6 @@ namespace Android.Support.V4.View
         public virtual void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object)
         {
         }
-
-        public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
 
         public virtual void NotifyDataSetChanged() => Changed?.Invoke(this, EventArgs.Empty);
     }
@@ -917,10 +904,6 @@ namespace Android.Support.V4.Widget
             void OnDrawerClosed(View drawerView);
 
             void OnDrawerOpened(View drawerView);
-
-            void OnDrawerSlide(View drawerView, float slideOffset);
-
-            void OnDrawerStateChanged(int newState);
         }
 
         public new class LayoutParams : MarginLayoutParams

@@ -486,7 +486,6 @@ namespace Android.Support.V7.Widget
             {
                 _layoutRequested = false;
                 LayoutItems();
-                ViewTreeObserver.DispatchOnGlobalLayout();
             }, 0);
         }
 

@@ -57,8 +57,6 @@ namespace Android.Text
             _text = text ?? string.Empty;
         }
 
-        public char CharAt(int index) => _text[index];
-
         public int Length() => _text.Length;
 
         public ICharSequence SubSequenceFormatted(int start, int end) => new Java.Lang.String(_text.Substring(start, end - start));
@@ -84,8 +82,6 @@ namespace Android.Text
         public SpannableString(ICharSequence source) : this(source?.ToString())
         {
         }
-
-        public char CharAt(int index) => _text[index];
 
         public int Length() => _text.Length;
 

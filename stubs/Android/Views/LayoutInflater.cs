@@ -152,7 +152,7 @@ namespace Android.Views
         internal View CreateView(string name, Dictionary<string, string> attributes)
         {
             var type = ResolveType(name);
-            var attributeSet = new XmlAttributeSet(attributes);
+            var attributeSet = new XmlAttributeSet();
             var withAttributes = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
             var view = withAttributes != null
                 ? (View)withAttributes.Invoke(new object[] { Context, attributeSet })
@@ -261,20 +261,6 @@ namespace Android.Views
 
         private sealed class XmlAttributeSet : Java.Lang.Object, IAttributeSet
         {
-            private readonly List<KeyValuePair<string, string>> _attributes;
-
-            public XmlAttributeSet(Dictionary<string, string> attributes)
-            {
-                _attributes = attributes.ToList();
-            }
-
-            public int AttributeCount => _attributes.Count;
-
-            public string GetAttributeName(int index) => _attributes[index].Key;
-
-            public string GetAttributeValue(int index) => _attributes[index].Value;
-
-            public string GetAttributeValue(string namespaceUri, string name) => _attributes.FirstOrDefault(a => a.Key == name).Value;
         }
     }
 }

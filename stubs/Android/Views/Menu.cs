@@ -20,8 +20,6 @@ namespace Android.Views
     {
         int ItemId { get; }
 
-        int GroupId { get; }
-
         string Title { get; }
 
         int IconResourceId { get; }
@@ -44,17 +42,9 @@ namespace Android.Views
 
         IMenuItem SetVisible(bool visible);
 
-        IMenuItem SetEnabled(bool enabled);
-
-        IMenuItem SetChecked(bool isChecked);
-
-        IMenuItem SetActionView(View view);
-
         IMenuItem SetOnActionExpandListener(IMenuItemOnActionExpandListener listener);
 
         bool ExpandActionView();
-
-        bool CollapseActionView();
     }
 
     public interface IMenu : IJavaObject
@@ -114,14 +104,14 @@ namespace Android.Views
 
         public IMenuItem Add(int groupId, int itemId, int order, string title)
         {
-            var item = new MenuItem(this, groupId, itemId, title);
+            var item = new MenuItem(itemId, title);
             _items.Add(item);
             return item;
         }
 
-        internal MenuItem AddSubMenuItem(int groupId, int itemId, string title)
+        internal MenuItem AddSubMenuItem(int itemId, string title)
         {
-            var item = (MenuItem)Add(groupId, itemId, 0, title);
+            var item = (MenuItem)Add(0, itemId, 0, title);
             item.SubMenu = new Menu(Context, _onItemSelected);
             return item;
         }
@@ -140,16 +130,13 @@ namespace Android.Views
         private IMenuItemOnActionExpandListener _expandListener;
         private bool _expanded;
 
-        public MenuItem(Menu menu, int groupId, int itemId, string title)
+        public MenuItem(int itemId, string title)
         {
-            GroupId = groupId;
             ItemId = itemId;
             Title = title;
         }
 
         public int ItemId { get; }
-
-        public int GroupId { get; }
 
         public string Title { get; private set; }
 
@@ -157,15 +144,15 @@ namespace Android.Views
 
         public bool IsVisible { get; private set; } = true;
 
-        public bool IsEnabled { get; private set; } = true;
+        public bool IsEnabled { get; } = true;
 
-        public bool IsChecked { get; private set; }
+        public bool IsChecked { get; }
 
         public bool HasSubMenu => SubMenu != null;
 
         public IMenu SubMenu { get; internal set; }
 
-        public View ActionView { get; private set; }
+        public View ActionView { get; internal set; }
 
         public IMenuItem SetTitle(string title)
         {
@@ -185,24 +172,6 @@ namespace Android.Views
             return this;
         }
 
-        public IMenuItem SetEnabled(bool enabled)
-        {
-            IsEnabled = enabled;
-            return this;
-        }
-
-        public IMenuItem SetChecked(bool isChecked)
-        {
-            IsChecked = isChecked;
-            return this;
-        }
-
-        public IMenuItem SetActionView(View view)
-        {
-            ActionView = view;
-            return this;
-        }
-
         public IMenuItem SetOnActionExpandListener(IMenuItemOnActionExpandListener listener)
         {
             _expandListener = listener;
@@ -218,19 +187,9 @@ namespace Android.Views
             _expanded = true;
             return true;
         }
-
-        public bool CollapseActionView()
-        {
-            if (!_expanded || (_expandListener != null && !_expandListener.OnMenuItemActionCollapse(this)))
-            {
-                return false;
-            }
-            _expanded = false;
-            return true;
-        }
     }
 
-    /// <summary>Adds the items of a menu XML (&lt;item&gt;, &lt;group&gt;, nested &lt;menu&gt;) to a menu.</summary>
+    /// <summary>Adds the items of a menu XML (&lt;item&gt;, nested &lt;menu&gt;) to a menu.</summary>
     public class MenuInflater : Java.Lang.Object
     {
         private readonly Context _context;
@@ -242,54 +201,29 @@ namespace Android.Views
 
         public void Inflate(int menuRes, IMenu menu)
         {
-            AddItems(XDocument.Load(ResourceRegistry.GetFile(menuRes)).Root, (Menu)menu, 0);
+            AddItems(XDocument.Load(ResourceRegistry.GetFile(menuRes)).Root, (Menu)menu);
         }
 
-        private void AddItems(XElement parent, Menu menu, int groupId)
+        private void AddItems(XElement parent, Menu menu)
         {
-            foreach (var element in parent.Elements())
+            foreach (var element in parent.Elements("item"))
             {
                 var attributes = LayoutInflater.ReadAttributes(element);
-                if (element.Name.LocalName == "group")
-                {
-                    AddItems(element, menu, attributes.TryGetValue("id", out var group) ? ResourceRegistry.ResolveId(group) : 0);
-                    continue;
-                }
-                if (element.Name.LocalName != "item")
-                {
-                    continue;
-                }
                 var id = attributes.TryGetValue("id", out var itemId) ? ResourceRegistry.ResolveId(itemId) : 0;
                 var title = attributes.TryGetValue("title", out var text) ? ResourceRegistry.ResolveText(text) : null;
                 var subMenu = element.Element("menu");
-                var item = subMenu != null ? menu.AddSubMenuItem(groupId, id, title) : (MenuItem)menu.Add(groupId, id, 0, title);
+                var item = subMenu != null ? menu.AddSubMenuItem(id, title) : (MenuItem)menu.Add(0, id, 0, title);
                 if (attributes.TryGetValue("icon", out var icon))
                 {
                     item.SetIcon(ResourceRegistry.GetReferenceId(icon));
                 }
-                if (attributes.TryGetValue("visible", out var visible))
-                {
-                    item.SetVisible(visible == "true");
-                }
-                if (attributes.TryGetValue("enabled", out var enabled))
-                {
-                    item.SetEnabled(enabled == "true");
-                }
-                if (attributes.TryGetValue("checked", out var isChecked))
-                {
-                    item.SetChecked(isChecked == "true");
-                }
                 if (attributes.TryGetValue("actionViewClass", out var actionViewClass))
                 {
-                    item.SetActionView(LayoutInflater.From(_context).CreateView(actionViewClass, attributes));
-                }
-                else if (attributes.TryGetValue("actionLayout", out var actionLayout))
-                {
-                    item.SetActionView(LayoutInflater.From(_context).Inflate(ResourceRegistry.GetReferenceId(actionLayout), null));
+                    item.ActionView = LayoutInflater.From(_context).CreateView(actionViewClass, attributes);
                 }
                 if (subMenu != null)
                 {
-                    AddItems(subMenu, (Menu)item.SubMenu, 0);
+                    AddItems(subMenu, (Menu)item.SubMenu);
                 }
             }
         }

@@ -101,7 +101,6 @@ namespace Android.Views
 
         private IOnClickListener _onClickListener;
         private IOnTouchListener _onTouchListener;
-        private ViewTreeObserver _viewTreeObserver;
         private bool _focused;
         private int _measuredWidth;
         private int _measuredHeight;
@@ -200,8 +199,6 @@ namespace Android.Views
         public OS.IBinder WindowToken => RootView.AttachedWindow?.Token;
 
         public IOnFocusChangeListener OnFocusChangeListener { get; set; }
-
-        public ViewTreeObserver ViewTreeObserver => RootView == this ? _viewTreeObserver ?? (_viewTreeObserver = new ViewTreeObserver()) : RootView.ViewTreeObserver;
 
         private EventHandler _click;
 
@@ -448,19 +445,6 @@ namespace Android.Views
         public interface IOnGlobalLayoutListener : IJavaObject
         {
             void OnGlobalLayout();
-        }
-
-        private readonly List<IOnGlobalLayoutListener> _listeners = new List<IOnGlobalLayoutListener>();
-
-        public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener) => _listeners.Add(listener);
-
-        /// <summary>Tells the listeners that the tree was laid out (after a list lays out its rows).</summary>
-        public void DispatchOnGlobalLayout()
-        {
-            foreach (var listener in _listeners.ToList())
-            {
-                listener.OnGlobalLayout();
-            }
         }
     }
 

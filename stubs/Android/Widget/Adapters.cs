@@ -107,31 +107,23 @@ namespace Android.Widget
         public override Java.Lang.Object GetItem(int position) => this[position] as Java.Lang.Object;
     }
 
-    /// <summary>Rows of a layout whose TextView shows each item's ToString().</summary>
-    public class ArrayAdapter : BaseAdapter, IFilterable
+    /// <summary>Rows of a TextView layout, each showing its item's ToString().</summary>
+    public class ArrayAdapter : BaseAdapter
     {
         private readonly Context _context;
         private readonly int _resource;
-        private readonly int _textViewResourceId;
         private readonly IList _objects;
 
-        public ArrayAdapter(Context context, int resource, IList objects) : this(context, resource, 0, objects)
-        {
-        }
-
-        public ArrayAdapter(Context context, int resource, int textViewResourceId, IList objects)
+        public ArrayAdapter(Context context, int resource, IList objects)
         {
             _context = context;
             _resource = resource;
-            _textViewResourceId = textViewResourceId;
             _objects = objects;
         }
 
         public Context Context => _context;
 
         public override int Count => _objects.Count;
-
-        public Filter Filter => null;
 
         public static ArrayAdapter CreateFromResource(Context context, int textArrayResId, int textViewResId)
         {
@@ -146,15 +138,10 @@ namespace Android.Widget
 
         public override long GetItemId(int position) => position;
 
-        public override View GetView(int position, View convertView, ViewGroup parent) => CreateView(position, convertView, parent, _resource);
-
-        public override View GetDropDownView(int position, View convertView, ViewGroup parent) => CreateView(position, convertView, parent, _resource);
-
-        private View CreateView(int position, View convertView, ViewGroup parent, int resource)
+        public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            var view = convertView ?? LayoutInflater.From(_context).Inflate(resource, parent, false);
-            var text = _textViewResourceId == 0 ? (TextView)view : view.FindViewById<TextView>(_textViewResourceId);
-            text.Text = _objects[position]?.ToString();
+            var view = (TextView)(convertView ?? LayoutInflater.From(_context).Inflate(_resource, parent, false));
+            view.Text = _objects[position]?.ToString();
             return view;
         }
     }
@@ -298,8 +285,6 @@ namespace Android.Widget
 
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
-        public event EventHandler NothingSelected;
-
         public IOnItemSelectedListener OnItemSelectedListener { get; set; }
 
         public abstract int Count { get; }
@@ -321,7 +306,6 @@ namespace Android.Widget
                 // Rows that ask for a layout while they are bound do not start another one.
                 LayoutRows();
                 _layoutRequested = false;
-                ViewTreeObserver.DispatchOnGlobalLayout();
             }, 0);
         }
 
@@ -361,7 +345,6 @@ namespace Android.Widget
             if (position < 0)
             {
                 OnItemSelectedListener?.OnNothingSelected(this);
-                NothingSelected?.Invoke(this, EventArgs.Empty);
                 return;
             }
             OnItemSelectedListener?.OnItemSelected(this, view, position, id);

@@ -475,19 +475,10 @@ namespace Android.Widget
     {
         LeftOf = 0,
         RightOf = 1,
-        Above = 2,
         Below = 3,
-        AlignBaseline = 4,
-        AlignLeft = 5,
-        AlignTop = 6,
-        AlignRight = 7,
-        AlignBottom = 8,
         AlignParentLeft = 9,
-        AlignParentTop = 10,
-        AlignParentRight = 11,
         AlignParentBottom = 12,
         CenterInParent = 13,
-        CenterHorizontal = 14,
         CenterVertical = 15,
     }
 
@@ -516,8 +507,7 @@ namespace Android.Widget
             public void AddRule(LayoutRules verb, int subject) => _rules[(int)verb] = subject;
 
             public void RemoveRule(LayoutRules verb) => _rules[(int)verb] = 0;
-
-            }
+        }
 
         public RelativeLayout(Context context) : base(context)
         {
@@ -706,7 +696,6 @@ namespace Android.Webkit
     public sealed class WebSettings : Java.Lang.Object
     {
         public bool BuiltInZoomControls { get; set; }
-
     }
 
     /// <summary>Keeps the address it was asked to load; this device shows no pages.</summary>

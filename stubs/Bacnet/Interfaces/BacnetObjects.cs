@@ -72,7 +72,6 @@ namespace Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Interfaces.BacnetOb
         Device = 8,
         TypeDevice = 8,
         OBJECT_EVENT_ENROLLMENT = 9,
-        ObjectFile = 10,
         ObjectMultiStateInput = 13,
         ObjectMultiStateOutput = 14,
         ObjectMultiStateValue = 19,

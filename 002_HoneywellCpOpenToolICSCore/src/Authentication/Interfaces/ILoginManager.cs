@@ -14,6 +14,5 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Authentication.Interfaces
         void LoadSigninPage();
         void LoadSigninPage(int CallBackIndex);
         void DeleteAccountStoreData();
-        bool IsFirstTimeHoneywellLogin(string userName);
     }
 }

@@ -18,6 +18,11 @@ namespace Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Simulation
     {
         private const int SegmentSize = 1024;
 
+        /// <summary>
+        /// Time to send one segment of a file.
+        /// </summary>
+        private static readonly TimeSpan SegmentDelay = TimeSpan.FromMilliseconds(10);
+
         private const string OperationalStatus = "0", DownloadInProgressStatus = "3";
 
         private const string NotRespondingMessage = "Unable to communicate to the device. Please check if device is online";
@@ -36,13 +41,7 @@ namespace Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Simulation
             this._network = network;
             this._progressEventBroker = progressEventBroker;
             this._configurationFilesDetailsProvider = configurationFilesDetailsProvider;
-            this.SegmentDelay = TimeSpan.FromMilliseconds(10);
         }
-
-        /// <summary>
-        /// Time to send one segment of a file.
-        /// </summary>
-        public TimeSpan SegmentDelay { get; set; }
 
         /// <summary>
         /// Returns at once; the download runs on its own task and ends with one call of onComplete.
@@ -103,7 +102,7 @@ namespace Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Simulation
                     this.PublishProgress(fileType, 0, deviceInstance);
                     do
                     {
-                        Thread.Sleep(this.SegmentDelay);
+                        Thread.Sleep(SegmentDelay);
                         if (!this._network.TryUseDevice(deviceInstance, x => { }, status))
                         {
                             return Failure(deviceInstance, fileType, status, NotRespondingMessage);

@@ -28,6 +28,11 @@ namespace Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Simulation
         /// </summary>
         public const string DevicesFileVariable = "BACNET_DEVICES_FILE";
 
+        /// <summary>
+        /// Time between a request and its answer.
+        /// </summary>
+        private static readonly TimeSpan ReplyDelay = TimeSpan.FromMilliseconds(50);
+
         private static int _lastRequestId;
 
         private readonly object _lock = new object();
@@ -55,7 +60,6 @@ namespace Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Simulation
         {
             this._devicesFilePath = Environment.GetEnvironmentVariable(DevicesFileVariable)
                                     ?? Path.Combine(AppContext.BaseDirectory, "devices.json");
-            this.ReplyDelay = TimeSpan.FromMilliseconds(50);
             new Thread(this.DeliverReplies) { IsBackground = true, Name = "BACnet replies" }.Start();
         }
 
@@ -77,11 +81,6 @@ namespace Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Simulation
                 }
             }
         }
-
-        /// <summary>
-        /// Time between a request and its answer.
-        /// </summary>
-        public TimeSpan ReplyDelay { get; set; }
 
         /// <summary>
         /// Opens the link; the controllers are read from the devices file the first time. Fails
@@ -337,7 +336,7 @@ namespace Honeywell.CPOpen.Tool.BacnetCommunicationFramework.Simulation
         /// </summary>
         private void Enqueue(Action deliver)
         {
-            this._replies.Add(new Reply { Due = DateTime.UtcNow + this.ReplyDelay, Generation = this._generation, Deliver = deliver });
+            this._replies.Add(new Reply { Due = DateTime.UtcNow + ReplyDelay, Generation = this._generation, Deliver = deliver });
         }
 
         /// <summary>
