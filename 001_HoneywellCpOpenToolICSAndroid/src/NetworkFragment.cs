@@ -276,6 +276,20 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 			UpdateMenuIcon();
 		}
 
+		/// <summary>
+		/// Another project was opened: the filters, the search's list and the cached network are
+		/// built again from it, as when the screen is created.
+		/// </summary>
+		public void ReloadProject()
+		{
+			UpdateFilters();
+			_networkData = null;
+			NetworkAdapter = new NetworkAdapter(Activity, this, _fragmentId, _checkoutMode);
+			NetworkViewExpandableListView.SetAdapter(NetworkAdapter);
+			_currentProjectId = _launcherApp.ProjectId;
+			UpdateData();
+		}
+
 		private void UpdateFilters()
 		{
 			_filterPresenter = new ControllerFiltersPresenter();

@@ -12,6 +12,7 @@ using Android.Widget;
 using Honeywell.CpOpen.Tool.ICS.Android.Adapter;
 using Honeywell.CpOpen.Tool.ICS.Android.ViewHolder;
 using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services;
+using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Sync;
 using Honeywell.CpOpen.Tool.ICS.Core.Model;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Logger;
@@ -77,6 +78,20 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             _overviewService = InversionOfControlWrapper.GetInstance().Create<IOverviewService>();
             _openProjectManager = InversionOfControlWrapper.GetInstance().Create<IOpenProjectManager>();
 
+            LoadProjects();
+
+            BindData();
+
+            HasOptionsMenu = true;
+
+            return _fragmentView;
+        }
+
+        /// <summary>
+        /// Reads the projects, each marked synced when it has no unsent changes.
+        /// </summary>
+        private void LoadProjects()
+        {
             var allProjects = _projectService.GetAll();
             // A null result from the service is treated as an empty list, so later Count checks do
             // not throw.
@@ -86,11 +101,11 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             // oldest first.
             OrderProjectsByTime();
 
-            BindData();
-
-            HasOptionsMenu = true;
-
-            return _fragmentView;
+            var changesetDataRetriever = InversionOfControlWrapper.GetInstance().Create<IChangesetDataRetriever>();
+            foreach (var project in _projectIDList)
+            {
+                project.IsSynced = changesetDataRetriever.IsAppSynced(project.Id) ? 1 : 0;
+            }
         }
 
         /// <summary>
@@ -127,13 +142,14 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         }
 
         /// <summary>
-        /// Reloads without reversing and without the null guard used in OnCreateView, so the order
-        /// afterwards differs from the first load and a null result throws.
+        /// Reloads the list as OnCreateView loads it, with nothing selected.
         /// </summary>
         public void Notify()
         {
-            _projectIDList = _projectService.GetAll().ToList();
+            LoadProjects();
+            _selectedIndex = -1;
             BindData();
+            _expListCallback.OnActionCalled();
         }
 
         private void NavigateToRemoveProjectPage(int position)

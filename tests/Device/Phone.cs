@@ -95,6 +95,13 @@ namespace Tests.Support
             }
         }
 
+        /// <summary>From Home, imports the sample project from the cloud, opens it from the project list and comes back to Home.</summary>
+        public static readonly string[] ImportAndOpen =
+        {
+            "click importLayout", "item importSourcesListView 0", "wait 500", "item cloudProjectsListView 0", "wait 2000", "click continueButton",
+            "back", "menu home", "click projectlayout", "item list 0", "click menu_check", "back", "back"
+        };
+
         /// <summary>
         /// A copy of a signed-in data folder in which the sample project was imported from the cloud
         /// through the import screens and opened from the project list, so the next start opens Home
@@ -107,9 +114,7 @@ namespace Tests.Support
                 if (!ProjectFolders.TryGetValue(servers, out var template))
                 {
                     template = SignedIn(servers);
-                    Run(template, servers, "click importLayout", "item importSourcesListView 0", "wait 500", "item cloudProjectsListView 0",
-                        "wait 2000", "click continueButton", "back", "menu home", "click projectlayout", "item list 0", "click menu_check",
-                        "back", "back");
+                    Run(template, servers, ImportAndOpen);
                     ProjectFolders[servers] = template;
                 }
                 return Copy(template);

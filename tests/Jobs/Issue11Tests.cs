@@ -132,16 +132,22 @@ namespace Tests
         [Fact]
         public void Job8_the_project_list_shows_name_last_sync_and_marks_the_open_project()
         {
-            var output = Phone.Run(_cloud.TwoProjects(), null, "click projectlayout", "item list 1", "click menu_check", "back");
+            var output = Phone.Run(_cloud.TwoProjects(), null, "click projectlayout", "item list 1", "click menu_check", "back", "back", "tab 1",
+                "click plantControllerLayout", "check checkbox_installed_controller", "back", "menu home", "click projectlayout", "click optionMenu#1",
+                "menu sync", "item importSourcesListView 0", "wait 2000", "click close_sync_button", "menu home", "menu home", "menu home", "click projectlayout");
 
             Assert.Contains("textViewProjectList TextView \"Projects (2)\"", output);
             var list = Phone.After(output, "click projectlayout");
-            Assert.Matches("\\[0\\] textView2a=\"Sample Building\" lastSyncedDate=\"Last Synced: \\d\\d-\\w{3}-\\d{4} \\d\\d:\\d\\d:\\d\\d\"", list);
-            Assert.Contains("[1] textView2a=\"Riverside Clinic\" lastSyncedDate=\"Last Synced: ", list);
+            Assert.Matches("\\[0\\] textView2a=\"Sample Building\" status=\"Synced\" lastSyncedDate=\"Last Synced: \\d\\d-\\w{3}-\\d{4} \\d\\d:\\d\\d:\\d\\d\"", list);
+            Assert.Contains("[1] textView2a=\"Riverside Clinic\" status=\"Synced\" lastSyncedDate=\"Last Synced: ", list);
             Assert.DoesNotContain("IsSelected", list);
             Assert.Contains("commonMessage TextView \"The chosen project is now open.\"", Phone.After(output, "click menu_check"));
-            Assert.Contains("[1] IsSelected=@drawable/ic_complete textView2a=\"Riverside Clinic\"", Phone.Last(output));
-            Assert.Contains("[0] textView2a=\"Sample Building\"", Phone.Last(output));
+            Assert.Contains("[1] IsSelected=@drawable/ic_complete textView2a=\"Riverside Clinic\" status=\"Synced\"", Phone.After(output, "back"));
+            // A local change takes the mark off its project until a sync sends it.
+            var changed = Phone.After(output, "click projectlayout", 2);
+            Assert.Contains("[1] IsSelected=@drawable/ic_complete textView2a=\"Riverside Clinic\" lastSyncedDate", changed);
+            Assert.Contains("[0] textView2a=\"Sample Building\" status=\"Synced\"", changed);
+            Assert.Contains("[1] IsSelected=@drawable/ic_complete textView2a=\"Riverside Clinic\" status=\"Synced\"", Phone.Last(output));
         }
 
         [Fact]
@@ -167,8 +173,8 @@ namespace Tests
             var data = _cloud.TwoProjects();
             var riversideId = Count(data, "select Id from Project where ProjectName = ?", "Riverside Clinic");
 
-            var output = Phone.Run(data, null, "click projectlayout", "click optionMenu#1", "menu delete", "click directMappingButton",
-                "click optionMenu#1", "menu delete", "click okButton", "back", "menu home");
+            var output = Phone.Run(data, null, "click projectlayout", "item list 1", "click optionMenu#1", "menu delete", "click directMappingButton",
+                "click optionMenu#1", "menu delete", "click okButton", "menu project_details", "item list 0", "click menu_check", "back", "back", "menu home");
 
             Assert.Contains("-- popup on optionMenu: sync \"Sync\" | delete \"Delete\"", Phone.After(output, "click optionMenu#1"));
             Assert.Contains("information TextView \"The project and all its data will be removed from this device. Changes not synced are lost.\"",
@@ -177,6 +183,9 @@ namespace Tests
             var list = Phone.After(output, "click okButton");
             Assert.Contains("list ListView 1 rows", list);
             Assert.DoesNotContain("Riverside Clinic", list);
+            // The list is read again with nothing selected: the details wait for a row, Select opens the row tapped.
+            Assert.Contains("== ProjectListActivity", Phone.After(output, "menu project_details"));
+            Assert.Contains("Toolbar \"Sample Building\"", Phone.Last(output));
             Assert.Contains("textViewProjectList TextView \"Projects (1)\"", Phone.Last(output));
             Assert.Equal(1, Count(data, "select count(*) from Project"));
             Assert.Equal(0, Count(data, "select count(*) from Controller where ProjectId = ?", riversideId));

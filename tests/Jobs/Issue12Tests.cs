@@ -172,6 +172,9 @@ namespace Tests
             Assert.Contains("[0/0] " + Offline + "unitary" + Row("FCU-1"), Phone.After(output, "text action_search 5a04"));
             Assert.Contains("networkViewExpandableListView ExpandableListView 0 rows", Phone.After(output, "text action_search zzz"));
             Assert.Contains("networkViewExpandableListView ExpandableListView 5 rows", Phone.Last(output));
+            // Opened in this run, the project's search expands the channel of a matching unitary controller too.
+            var opened = Run(Phone.SignedIn(_servers), Phone.ImportAndOpen, "tab 1", "text action_search vav");
+            Assert.Contains("networkViewExpandableListView ExpandableListView 3 rows", Phone.Last(opened));
         }
 
         [Fact]
@@ -200,6 +203,11 @@ namespace Tests
             Assert.DoesNotContain("filteredResultsRL", cleared);
             Assert.Contains("networkViewExpandableListView ExpandableListView 2 rows", cleared);
             Assert.DoesNotContain("TextView_Filtered", Phone.Last(output));
+            // Opened in this run, the project's plants and subnets are offered too.
+            var opened = Run(Phone.SignedIn(_servers), Phone.ImportAndOpen, "tab 1", "menu action_filter", "click LinearLayout_SelectPlants",
+                "item ExpandableListView_Filters 2", "back", "click Linearlayout_SelectSubnets", "item ExpandableListView_Filters 1");
+            Assert.Contains("[2/2] cb_isSelected[ ] tv_childName=\"Boiler Controller\"", Phone.After(opened, "item ExpandableListView_Filters 2"));
+            Assert.Contains("[1/1] cb_isSelected[ ] tv_childName=\"Subnet 1\"", Phone.Last(opened));
         }
 
         [Fact]
