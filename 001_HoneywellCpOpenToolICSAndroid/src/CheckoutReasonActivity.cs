@@ -132,7 +132,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 {
                     // The title is sent only when a reason is selected. Otherwise the comment
                     // screen shows a null title.
-                    intent.PutExtra(CheckoutCommentActivity.CHECKOUT_REASON_TITLE, GetString(reasonModel.GetReasonTextId()));
+                    intent.PutExtra(CheckoutCommentActivity.CHECKOUT_REASON_TITLE, reasonModel.Description ?? GetString(reasonModel.GetReasonTextId()));
                 }
                 intent.PutExtra(IS_LANDSCAPE_CHECKOUT, Resources.Configuration.Orientation == global::Android.Content.Res.Orientation.Landscape);
                 // Editing a comment from this screen counts as a fresh choice, not an update of a
@@ -149,12 +149,13 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         public class CheckoutReasonModel
         {
             public CheckoutReason Reason;
+            public string Description;
             public bool IsSelected;
             public string Comment = string.Empty;
 
             /// <summary>
-            /// Maps the reason to its display string. Any value not listed falls back to the
-            /// nominal text.
+            /// Maps the reason to its display string, for a reason whose row has no text of its own.
+            /// Any value not listed falls back to the nominal text.
             /// </summary>
             public int GetReasonTextId()
             {
@@ -314,7 +315,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 {
                     _reasonsList.Add(new CheckoutReasonModel
                     {
-                        Reason = (CheckoutReason)reason.Id
+                        Reason = (CheckoutReason)reason.Id,
+                        Description = reason.ReasonDescription
                     });
                 }
                 // Preselects the prior reason and restores its comment when the caller passed a

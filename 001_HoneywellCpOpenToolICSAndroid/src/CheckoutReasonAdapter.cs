@@ -66,7 +66,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 var model = GetReasonModel(position);
                 if(model == null) { return; }
 
-                holder.ReasonTitle.Text = _context.GetString(model.GetReasonTextId());
+                holder.ReasonTitle.Text = model.Description ?? _context.GetString(model.GetReasonTextId());
                 // When the comment is empty the comment line is hidden and the title is centred
                 // vertically. When the comment is present the centring rule is removed so the
                 // title sits above the comment.

@@ -102,8 +102,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 
         private void SetImage(ImageView imageview, int status)
         {
-            // The int is cast to the enum. Values outside the listed cases set no image, so a
-            // recycled row keeps its previous icon.
+            // The int is cast to the enum. Test again (4) and any value not listed clear the image.
             var statusModel = (FunctionalCheckoutStatus)status;
 
             switch (statusModel)
@@ -118,6 +117,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     imageview.SetImageResource(Resource.Drawable.sign_reject);
                     break;
                 case FunctionalCheckoutStatus.Blank:
+                default:
                     // Resource id 0 clears the image.
                     imageview.SetImageResource(0);
                     break;

@@ -59,8 +59,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         }
 
         /// <summary>
-        /// Unlisted statuses change neither the text nor the colour, so a recycled row keeps its
-        /// previous result.
+        /// Maps each stored status to its text and colour.
         /// </summary>
         public void SetCheckoutStatus(PointCheckoutStatus status, TextView historyResult)
         {
@@ -80,6 +79,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     break;
                 case PointCheckoutStatus.NotComplete:
                     historyResult.Text = _context.Resources.GetString(Resource.String.ui_common_not_complete);
+                    historyResult.SetTextColor(new Color(ContextCompat.GetColor(_context, Resource.Color.very_dark_gray)));
+                    break;
+                case PointCheckoutStatus.TestAgain:
+                    historyResult.Text = _context.Resources.GetString(Resource.String.TestAgain);
                     historyResult.SetTextColor(new Color(ContextCompat.GetColor(_context, Resource.Color.very_dark_gray)));
                     break;
                 case PointCheckoutStatus.Blank:

@@ -210,6 +210,7 @@ namespace Tests
             Assert.Contains("[0] tv_cloud_name=\"Sample Building\" tv_cloud_lastSyncedDate=\"Mar. 05 2024 02:30\" iv_cloud_download_layout", again);
             Assert.Matches("\\[1\\] tv_cloud_name=\"Riverside Clinic\" tv_cloud_lastSyncedDate=\"\\w{3}\\. \\d\\d \\d{4} \\d\\d:\\d\\d\" tv_cloud_update_layout=\"Update\"", again);
             Assert.Contains("list ListView 1 rows\n      [0] textView2a=\"Riverside Clinic\"", Phone.Last(output));
+            Assert.Contains("textViewImportCPOStudio TextView \"Import project\"", Phone.After(output, "menu home"));
             Assert.Equal(85, Count(data, "select count(*) from DataPoint"));
         }
 

@@ -83,6 +83,7 @@ namespace Tests
             Assert.Contains("overview_rectangle_plants_number_text_view TextView \"2\"", first);
             Assert.Contains("overview_rectangle_unitary_number_text_view TextView \"3\"", first);
             Assert.Contains("tvCheckoutName=\"Install checkout\" tvCheckoutPercentage=\"0\" tvInstallPercent=\"0% installed\"", first);
+            Assert.All(new[] { "Wiring", "Point", "Functional" }, name => Assert.Contains("tvCheckoutName=\"" + name + " checkout\"", first));
             Assert.Contains("tvInstallPercent=\"20% installed\"", Phone.After(output, "tab 0", 1));
             Assert.Contains("tvInstallPercent=\"20% installed\"", Phone.After(output, "tab 0", 2));
             Assert.Contains("tvInstallPercent=\"40% installed\"", Phone.After(output, "tab 0", 3));

@@ -66,8 +66,8 @@ namespace Tests
         {
             var output = Run("tab 1", "click plantControllerLayout#0", "click btn_wiring_checkout", "wait 1000", "item viewPointRecyclerView 2", "wait 500",
                 "click pointCheckoutPassedNavigationTabLL", "wait 500", "back", "wait 500", "item viewPointRecyclerView 1", "wait 500",
-                "click pointCheckoutFailedNavigationTabLL", "wait 500", "click doneButton", "item reasonsRecyclerView 2", "click doneButton", "wait 500",
-                "back", "wait 500", "back", "back", "wait 500");
+                "click pointCheckoutFailedNavigationTabLL", "wait 500", "click doneButton", "item reasonsRecyclerView 2", "click commentImageView#2",
+                "text commentEditText Tag reads AHU-2", "click doneButton", "wait 500", "back", "wait 500", "back", "back", "wait 500");
 
             var checkout = Phone.After(output, "item viewPointRecyclerView 2");
             Assert.Contains("pointCheckoutTabLayout TabLayout 0:\"Checkout\"* 1:\"History (0)\"\n", checkout);
@@ -75,6 +75,8 @@ namespace Tests
             Assert.Contains("img_wiring_status=@drawable/ic_complete tv_datapoint_name=\"Supply Air Temp\"", Phone.After(output, "back"));
             // Done stays shut until a reason is chosen.
             Assert.Contains("! doneButton is not clickable", Phone.After(output, "click doneButton"));
+            Assert.Contains("[2] reasonCheckBox[x] reasonTextView=\"Wrong device\"", Phone.After(output, "item reasonsRecyclerView 2"));
+            Assert.Contains("Toolbar \"Wrong device\"", Phone.After(output, "click commentImageView#2"));
             Assert.Contains("img_wiring_status=@drawable/ic_error tv_datapoint_name=\"Return Air Temp\"", Phone.After(output, "back", 2));
             // One of the twelve hardware points passed its wiring check: 8 %.
             Assert.Contains("plantWiringCheckoutPercentageTextView=\"8%\"", Row(Phone.Last(output), "AHU-1 Controller"));
@@ -113,7 +115,7 @@ namespace Tests
             Assert.Contains("viewPointRecyclerView RecyclerView 17 rows", Phone.After(output, "text action_search"));
             var filters = Phone.Last(output);
             Assert.Contains("== FiltersActivity", filters);
-            Assert.Contains("tv_filterName=\"Point type\"", filters);
+            Assert.All(new[] { "Checkout status", "Wiring status", "Point type", "Plant" }, name => Assert.Contains("tv_filterName=\"" + name + "\"", filters));
         }
 
         [Fact]
@@ -126,6 +128,7 @@ namespace Tests
 
             Assert.Contains("pointCheckoutStatusTV TextView \"Status: Passed\"", Phone.After(output, "click pointCheckoutPassedNavigationTabLL"));
             Assert.Contains("pointCheckoutStatusTV TextView \"Status: NotTested\"", Phone.After(output, "click pointCheckoutTestAgainButton"));
+            Assert.Contains("title TextView \"Unable to test reasons\"", Phone.After(output, "click pointCheckoutUnableToTestNavigationTabLL"));
             var unable = Phone.After(output, "click doneButton");
             Assert.Contains("pointCheckoutResultTV TextView \"Unable to test\"", unable);
             Assert.Contains("1:\"History (3)\"", unable);
@@ -217,7 +220,8 @@ namespace Tests
         {
             var output = OnAhuPoints("item viewPointRecyclerView 1", "wait 1000", "click pointCheckoutFailedNavigationTabLL", "wait 500", "click doneButton",
                 "item reasonsRecyclerView 13", "item reasonsRecyclerView 19", "click commentImageView#19", "text commentEditText Probe reads open circuit",
-                "click doneButton", "wait 500", "tab 1", "item pointTestHistoryRecyclerView 0");
+                "click doneButton", "wait 500", "tab 1", "item pointTestHistoryRecyclerView 0", "click okButton", "tab 0",
+                "click pointCheckoutTestAgainButton", "wait 500", "tab 1", "item pointTestHistoryRecyclerView 0");
 
             Assert.Contains("! doneButton is not clickable", Phone.After(output, "click doneButton"));
             Assert.Contains("[13] reasonCheckBox[ ] reasonTextView=\"Equipment failure\"", Phone.After(output, "item reasonsRecyclerView 19"));
@@ -225,11 +229,13 @@ namespace Tests
             Assert.Contains("commentTextView=\"Probe reads open circuit\"", Phone.After(output, "text commentEditText Probe reads open circuit"));
             Assert.Contains("pointCheckoutCommentsET EditText \"Probe reads open circuit\"", Phone.After(output, "click doneButton", 2));
             Assert.Contains("history_item_status_change=\"Fail\" history_item_value_change=\"Present value: 22.1\"", Phone.After(output, "tab 1"));
-            var details = Phone.Last(output);
+            var details = Phone.After(output, "item pointTestHistoryRecyclerView 0");
             Assert.Contains("historyDetailsStatus TextView \"Fail\"", details);
             Assert.Contains("historyDetailsPv TextView \"22.1\"", details);
             Assert.Contains("test TextView \"Sensor Failure\"", details);
             Assert.Contains("historyDetailsComment TextView \"Probe reads open circuit\"", details);
+            Assert.Contains("history_item_status_change=\"Test again\"", Phone.Last(output));
+            Assert.Contains("historyDetailsStatus TextView \"Test again\"", Phone.Last(output));
         }
 
         [Fact]
@@ -248,15 +254,18 @@ namespace Tests
         {
             var output = OnAhuPoints("item viewPointRecyclerView 7", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName#2", "wait 1500", "back", "back",
                 "item viewPointRecyclerView 15", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName#1", "wait 1500", "back", "back",
-                "item viewPointRecyclerView 12", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName#1");
+                "item viewPointRecyclerView 12", "wait 1000", "tab 2", "click txt_apCheckBoxPropertyName#1", "back", "item viewPointRecyclerView 10",
+                "wait 1000", "tab 2");
 
             var changeOfStateCount = Phone.After(output, "wait 1500");
             Assert.Contains("Toolbar \"Event Enrollment\"", changeOfStateCount);
             Assert.Contains("tv_ap_label_title=\"Name\" tv_ap_label_value=\"Fan Starts\"", changeOfStateCount);
             Assert.Contains("tv_ap_label_title=\"Name\" tv_ap_label_value=\"Energy Limit\"", Phone.After(output, "wait 1500", 2));
-            var noEnrollment = Phone.Last(output);
+            var noEnrollment = Phone.After(output, "click txt_apCheckBoxPropertyName#1", 2);
             Assert.Contains("cb_apCheckBoxPropertyValue[ ](disabled) txt_apCheckBoxPropertyName=\"Elapsed time\"", noEnrollment);
             Assert.Contains("Toolbar \"Occupied\"", noEnrollment);
+            Assert.Contains("Toolbar \"Supply Fan\"", Phone.Last(output));
+            Assert.DoesNotContain("Elapsed time", Phone.Last(output));
         }
     }
 }

@@ -152,15 +152,20 @@ namespace Tests
         public void Job53_sequences_are_checked_out_and_the_segment_plant_and_controller_percentages_follow()
         {
             var output = Run(OpenStartUp, "item descriptionList 0", "wait 1000", "click start_checkout_passedtab_ll", "wait 1001", "back",
-                "item descriptionList 1", "wait 1000", "click start_checkout_failedtab_ll", "wait 1000", "click doneButton", "item reasonsRecyclerView 1",
+                "item descriptionList 0", "wait 1000", "click start_checkout_testagain_rl", "back", "wait 1008", "item descriptionList 0", "wait 1000",
+                "click start_checkout_passedtab_ll", "back", "item descriptionList 1", "wait 1000", "click start_checkout_failedtab_ll", "wait 1000",
+                "click doneButton", "item reasonsRecyclerView 1",
                 "click doneButton", "wait 1002", "back", "wait 1003", "back", "wait 1004", "item plantList 0", "wait 1000", "item descriptionList 0",
                 "wait 1000", "click start_checkout_unabletoTest_ll", "wait 1000", "item reasonsRecyclerView 0", "click doneButton", "wait 1005", "back",
                 "item descriptionList 1", "wait 1000", "click start_checkout_passedtab_ll", "wait 1000", "back", "wait 1000", "back", "wait 1006", "back",
                 "wait 1007");
 
             Shows(Phone.After(output, "wait 1001"), "start_checkout_status_textview TextView \"Passed\"", "start_checkout_testagain_rl RelativeLayout");
+            // A sequence to test again shows no mark.
+            Assert.Contains("soo_description_textview=\"Supply fan starts after the outside air damper opens\"\n", Phone.After(output, "wait 1008"));
             // Failed asks for a reason first: Done takes no tap until one is chosen.
             Assert.Contains("! doneButton is not clickable", Phone.After(output, "click doneButton"));
+            Assert.Contains("[1] reasonCheckBox[x] reasonTextView=\"Abnormal value\"", Phone.After(output, "item reasonsRecyclerView 1"));
             Assert.Contains("start_checkout_status_textview TextView \"Failed\"", Phone.After(output, "wait 1002"));
             Shows(Phone.After(output, "wait 1003"),
                 "soo_description_textview=\"Supply fan starts after the outside air damper opens\" soo_status_imageview=@drawable/sign_accept",
@@ -176,13 +181,15 @@ namespace Tests
         public void Job54_the_checkout_history_of_a_sequence_and_one_records_details()
         {
             var output = Run(OpenStartUp, "item descriptionList 1", "wait 1000", "click start_checkout_failedtab_ll", "wait 1000", "item reasonsRecyclerView 1",
-                "click doneButton", "wait 1000", "click start_checkout_testagain_rl", "wait 1000", "click start_checkout_passedtab_ll", "wait 1000",
+                "click doneButton", "wait 1000", "click start_checkout_testagain_rl", "wait 1000", "click start_checkout_notrequired_ll", "wait 1000",
+                "click start_checkout_testagain_rl", "wait 1000", "click start_checkout_passedtab_ll", "wait 1000",
                 "click start_checkout_point_comments_edittext", "text commentEditText Valve follows the setpoint", "wait 1001",
-                "item test_history_recycler_view 2", "wait 1002", "click checkout_data_details_ok_button", "item test_history_recycler_view 0", "wait 1003");
+                "item test_history_recycler_view 4", "wait 1002", "click checkout_data_details_ok_button", "item test_history_recycler_view 0", "wait 1003");
 
-            Shows(Phone.After(output, "wait 1001"), "test_history_recycler_view RecyclerView 3 rows", "start_checkout_point_comments_edittext EditText \"Valve follows the setpoint\"");
+            Shows(Phone.After(output, "wait 1001"), "test_history_recycler_view RecyclerView 5 rows", "start_checkout_point_comments_edittext EditText \"Valve follows the setpoint\"");
+            Shows(Phone.After(output, "wait 1001"), new[] { "Passed", "Test again", "Not required", "Failed" }.Select(s => "checkout_history_status_row_textview=\"" + s + "\"").ToArray());
             Shows(Phone.After(output, "wait 1002"), "checkout_history_data_details_title TextView \"Checkout details\"", "checkout_history_data_details_name TextView \"Ada Tech\"",
-                "checkout_history_data_details_result", "ac_bullet_tick_text TextView");
+                "checkout_history_data_details_result TextView \"Failed\"", "ac_bullet_tick_text TextView");
             var passed = Phone.After(output, "wait 1003");
             Assert.Contains("checkout_history_data_details_comments TextView \"Valve follows the setpoint\"", passed);
             Assert.DoesNotContain("ac_bullet_tick_text", passed);

@@ -92,8 +92,6 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Utility.AdvancedProperties
 			templates.Add(GenerateProperty(AdvancedPropertyType.Dropdown, "NotifyType", GetDropdownValues(AdvancedPropertyDropdownType.NotifyType), AdvancedPropertyDropdownType.NotifyType, _isControllerOnline && _pointViewModel.EventInhibit == 0));
 			templates.Add(GenerateProperty(AdvancedPropertyType.Text, "EventTimeStamps"));
 			templates.Add(GenerateProperty(AdvancedPropertyType.EventList, "AckedTransitions"));
-			templates.Add(GenerateProperty(AdvancedPropertyType.CB_TYPE3, "ElapsedTimeEE"));
-			templates.Add(GenerateProperty(AdvancedPropertyType.CB_TYPE3, "ChangeOfStateCountEE"));
 
 			return templates;
 		}
