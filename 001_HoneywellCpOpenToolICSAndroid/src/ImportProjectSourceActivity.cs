@@ -65,6 +65,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         private int _operationType = 1;
         private bool _isRelogin;
         private bool _isReloginDone;
+        private bool _isSigningIn;
         private int _projectId;
         private Dialog _importDialog;
         private Dialog _completeDialog;
@@ -193,6 +194,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 // because the presenter has already reported the token as expired.
                 if (_isRelogin || !_loginManager.IsSessionValid)
                 {
+                    _isSigningIn = true;
                     _loginManager.LoadSigninPage();
                 }
                 else
@@ -239,6 +241,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 // with that empty token.
                 if (String.IsNullOrEmpty(_loginManager.AccessToken))
                 {
+                    _isSigningIn = true;
                     _loginManager.LoadSigninPage();
                 }
                 switch (_operationType)
@@ -276,9 +279,16 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         /// <summary>
         /// The sign-in page reports back here. The flow continues only if sign-in succeeded and the
         /// user service also reports a logged-in user; in every other case this screen closes.
+        /// The end of a renewal that IsSessionValid started is also reported here and is ignored,
+        /// because the cloud work already went on.
         /// </summary>
         private void OnSigninCompleted(object sender, bool isLoginSuccessFul)
         {
+            if (!_isSigningIn)
+            {
+                return;
+            }
+            _isSigningIn = false;
             Logger.Debug("Login",
                () => "isLoginSuccessFul value = " + isLoginSuccessFul.ToString() + "Islogged in value  " + _userService.IsLoggedIn.ToString() + TimeProvider.GetCurrentTime());
             if (isLoginSuccessFul)

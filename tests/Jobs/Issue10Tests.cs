@@ -169,7 +169,7 @@ namespace Tests
         public void Job7_a_session_near_its_end_renews_through_the_refresh_token_and_an_ended_one_reopens_the_sign_in_page()
         {
             var renewing = StartServers(600, out var cloudUrl, out var signInUrl);
-            var ending = StartServers(4, out var shortCloudUrl, out var shortSignInUrl);
+            var ending = StartServers(10, out var shortCloudUrl, out var shortSignInUrl);
             try
             {
                 string[] FirstStart(string cloud, string signIn) => Phone.Commands("pref CloudUrl " + cloud, "pref SsoBaseUrl " + signIn,
@@ -178,22 +178,30 @@ namespace Tests
                 var data = Phone.NewDataFolder();
                 Phone.Run(data, null, FirstStart(cloudUrl, signInUrl));
                 var before = Account(data);
+                var stale = Phone.Copy(data);
                 var renewed = Phone.Run(data, null, "click importLayout", "item importSourcesListView 0", "wait 1500");
+                // The refresh token works once, so the copy's renewal fails; either way the list opens once over the import screen.
+                var failed = Phone.Run(stale, null, "click importLayout", "item importSourcesListView 0", "wait 1500");
 
-                Assert.Contains("== ImportFromCloudActivity", Phone.Last(renewed));
+                const string OneList = "== ImportFromCloudActivity  (stack: HomeActivity > ImportProjectSourceActivity > ImportFromCloudActivity)";
+                Assert.Contains(OneList, Phone.Last(renewed));
+                Assert.Contains(OneList, Phone.Last(failed));
                 Assert.Contains("tv_cloud_name=\"Sample Building\"", Phone.Last(renewed));
                 Assert.DoesNotContain("WebAuthenticatorActivity", renewed);
                 Assert.NotEqual(before.Split("refresh_token=")[1].Split('&')[0], Account(data).Split("refresh_token=")[1].Split('&')[0]);
 
                 var ended = Phone.NewDataFolder();
                 Phone.Run(ended, null, FirstStart(shortCloudUrl, shortSignInUrl));
-                var output = Phone.Run(ended, null, Phone.Commands("wait 5000", "click importLayout", "item importSourcesListView 0", "wait 1000",
-                    SignIn("ada@example.com", "Ada", "Tech")));
+                var output = Phone.Run(ended, null, Phone.Commands("wait 11000", "click importLayout", "item importSourcesListView 0", "wait 1000",
+                    SignIn("ada@example.com", "Ada", "Tech"), "back", "wait 4000", "item importSourcesListView 0", "back", "wait 5500",
+                    "item importSourcesListView 0"));
 
                 Assert.Contains("== WebAuthenticatorActivity  (stack: HomeActivity > ImportProjectSourceActivity > WebAuthenticatorActivity)",
                     Phone.After(output, "wait 1000"));
-                Assert.Contains("== ImportFromCloudActivity", Phone.Last(output));
-                Assert.Contains("tv_cloud_name=\"Sample Building\"", Phone.Last(output));
+                Assert.Contains(OneList, Phone.After(output, "wait 1000", 2));
+                Assert.Contains("tv_cloud_name=\"Sample Building\"", Phone.After(output, "wait 1000", 2));
+                // Renewed 4 s after that sign-in, the session outlives the sign-in's own 10 s.
+                Assert.Contains(OneList, Phone.Last(output));
             }
             finally
             {

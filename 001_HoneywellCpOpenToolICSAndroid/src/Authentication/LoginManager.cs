@@ -112,6 +112,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Authentication
                     account.Properties[REFRESH_TOKEN] = dict[REFRESH_TOKEN];
                     account.Properties[ACCESS_TOKEN] = dict[ACCESS_TOKEN];
                     account.Properties[EXPIRES_IN] = dict[EXPIRES_IN];
+                    account.Properties[LASTLOGGEDIN_TIME] = DateTime.Now.ToString();
                     // Deletes the old entry and saves the updated tokens as the only account.
                     _authAccountStore.CreateAndUpdateAccountData(account);
                     SignInCompleted(true);
