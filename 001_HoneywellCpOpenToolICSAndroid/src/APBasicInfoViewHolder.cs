@@ -198,16 +198,23 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         /// <param name="pointViewModel">Item.</param>
         public void SetBindings(PointCheckoutBase pointViewModel, DbPointType DataPointType)
         {
-            // Both fields must be assigned before the register and unregister calls, because the
-            // typed accessors read them.
+            // The typed accessors read both fields, so the previous point's handlers are removed
+            // before the fields are assigned, and the new handlers are registered after.
+            if (_pointViewModel != null)
+            {
+                UnregisterViewModelEvents();
+            }
             _pointViewModel = pointViewModel;
             _pointType = DataPointType;
 
-            // Drops the references to the bindings from the previous point before new ones are
+            // Detaches and drops the bindings from the previous point before new ones are
             // built.
+            foreach (var binding in _bindingsList)
+            {
+                binding.Detach();
+            }
             _bindingsList.Clear();
 
-            UnregisterViewModelEvents();
             RegisterViewModelEvents();
 
             // Every binding below targets the TextView Text property, one way from view model to
@@ -274,6 +281,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             // device type or polarity together with the terminal address. Multi-state types show
             // the number of states, and the accumulator shows the terminal address. Analog and
             // binary values hide both rows.
+            FirstDynamicTextView.Visibility = ViewStates.Visible;
+            SecondDynamicTextView.Visibility = ViewStates.Visible;
             switch (DataPointType)
             {
                 case DbPointType.AnalogInput:
@@ -330,8 +339,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 
                 case DbPointType.AnalogValue:
 
-                    // Visibility is set to Gone here and nowhere in this class is it set back to
-                    // Visible.
+                    // Visibility is set to Gone here; it is set back to Visible before the switch
+                    // on each rebind.
                     FirstDynamicTextView.Visibility = ViewStates.Gone;
                     SecondDynamicTextView.Visibility = ViewStates.Gone;
 
