@@ -21,6 +21,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         public CheckBox PropertyValueCheckbox { get; private set; }
 
         private PointCheckoutBase _pointViewModel;
+        private GalaSoft.MvvmLight.Helpers.Binding<object, bool> _checkedBinding;
 
         public APCheckboxViewHolder(View itemView) : base(itemView)
         {
@@ -54,22 +55,25 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 PropertyValueCheckbox.SetOnClickListener(new EventEnrollmentClickListener(this, template.PropertyName, pointViewModel));
             }
 
+            _checkedBinding?.Detach();
+            _checkedBinding = null;
             if (!string.IsNullOrEmpty(template.PropertyName))
             {
                 // The source property is read as an int: any nonzero value shows as checked.
-                var model = new GalaSoft.MvvmLight.Helpers.Binding<object, bool>(pointViewModel, template.PropertyName,
+                _checkedBinding = new GalaSoft.MvvmLight.Helpers.Binding<object, bool>(pointViewModel, template.PropertyName,
                     PropertyValueCheckbox,
                     "Checked",
                     mode: BindingMode.TwoWay
                 );
-                model.ConvertSourceToTarget(arg => ((int)arg) != 0);
+                _checkedBinding.ConvertSourceToTarget(arg => ((int)arg) != 0);
+                _checkedBinding.ConvertTargetToSource(value => value ? 1 : 0);
             }
 
+            // Removing first keeps a single handler when a recycled holder gets SetData again,
+            // and none on a non-editable row.
+            PropertyValueCheckbox.CheckedChange -= UpdatePresenterValue;
             if (template.IsEditable)
             {
-                // Removing before adding keeps a single handler when a recycled holder gets
-                // SetData again.
-                PropertyValueCheckbox.CheckedChange -= UpdatePresenterValue;
                 PropertyValueCheckbox.CheckedChange += UpdatePresenterValue;
             }
             // Non-editable rows have the checkbox disabled and no change handler attached.

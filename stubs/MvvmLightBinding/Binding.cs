@@ -33,6 +33,7 @@ namespace GalaSoft.MvvmLight.Helpers
         private readonly PropertyPath _target;
         private readonly BindingMode _mode;
         private Func<TSource, TTarget> _convertSourceToTarget;
+        private Func<TTarget, TSource> _convertTargetToSource;
         private Action _onSourceUpdate;
         private bool _updating;
 
@@ -68,6 +69,13 @@ namespace GalaSoft.MvvmLight.Helpers
         {
             _convertSourceToTarget = convert;
             ForceUpdateValueFromSourceToTarget();
+            return this;
+        }
+
+        /// <summary>Sets how a target value becomes a source value when a TwoWay binding writes back.</summary>
+        public Binding<TSource, TTarget> ConvertTargetToSource(Func<TTarget, TSource> convert)
+        {
+            _convertTargetToSource = convert;
             return this;
         }
 
@@ -119,7 +127,8 @@ namespace GalaSoft.MvvmLight.Helpers
             {
                 if (_source.CanSet)
                 {
-                    _source.SetValue(_target.GetValue());
+                    var value = _target.GetValue();
+                    _source.SetValue(_convertTargetToSource != null && value is TTarget target ? _convertTargetToSource(target) : value);
                 }
             }
             finally
