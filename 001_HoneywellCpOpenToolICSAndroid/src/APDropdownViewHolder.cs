@@ -228,9 +228,11 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     break;
                 case AdvancedPropertyDropdownType.RelinqushList:
                     Int32.TryParse(arg.ToString(), out int index);
-                    // Relinquish values at or above 1 step down one place, so a multi-state value
-                    // of 3 selects position 2. A 0 or an unparsable value stays at position 0.
-                    _selectedIndex = index > 0 ? --index : index;
+                    // Multi-state relinquish values at or above 1 step down one place, so a value
+                    // of 3 selects position 2. Binary values map straight to their position. A 0
+                    // or an unparsable value stays at position 0.
+                    bool isMultiState = _pointType == DbPointType.MultiStateValue || _pointType == DbPointType.MultiStateInput || _pointType == DbPointType.MultiStateOutput;
+                    _selectedIndex = isMultiState && index > 0 ? --index : index;
                     break;
                 case AdvancedPropertyDropdownType.SafetyPositionList:
                     _selectedIndex = TypeCast.ToInt(arg);
