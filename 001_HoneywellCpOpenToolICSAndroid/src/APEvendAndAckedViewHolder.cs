@@ -171,14 +171,18 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         private void UpdatePresenterValue(object sender, EventArgs args)
         {
             // The check compares against EventEnable on every row, even when the bound property is
-            // acked transitions, and raises the action only when at least one box differs.
-            if (ToOffNormalCheckBox.Checked != _pointViewModel.EventEnable.ToOffNormal
-                || ToFaultCheckBox.Checked != _pointViewModel.EventEnable.ToFault
-                || ToNormalCheckBox.Checked != _pointViewModel.EventEnable.ToNormal)
+            // acked transitions, and raises the action only when the changed box differs. The
+            // other two flags are taken from the model, as a box not yet updated by its binding
+            // still shows the old value.
+            var eventEnable = _pointViewModel.EventEnable;
+            bool toOffNormal = ReferenceEquals(sender, ToOffNormalCheckBox) ? ToOffNormalCheckBox.Checked : eventEnable.ToOffNormal;
+            bool toFault = ReferenceEquals(sender, ToFaultCheckBox) ? ToFaultCheckBox.Checked : eventEnable.ToFault;
+            bool toNormal = ReferenceEquals(sender, ToNormalCheckBox) ? ToNormalCheckBox.Checked : eventEnable.ToNormal;
+            if (toOffNormal != eventEnable.ToOffNormal || toFault != eventEnable.ToFault || toNormal != eventEnable.ToNormal)
             {
-                // All three boxes are sent together as one value, so one click writes the whole
+                // All three flags are sent together as one value, so one click writes the whole
                 // set of transition flags.
-                _action?.Invoke(_bindingPropertyName, GetEventEnableValue(ToOffNormalCheckBox.Checked, ToFaultCheckBox.Checked, ToNormalCheckBox.Checked));
+                _action?.Invoke(_bindingPropertyName, GetEventEnableValue(toOffNormal, toFault, toNormal));
             }
         }
 

@@ -116,11 +116,13 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             // Setting Checked through the one-way bindings also raises CheckedChange, so only push
             // a value when a box differs from the model; otherwise every model update would echo
             // straight back.
-            if (LowLimitCheckBox.Checked != limit.LowLimitEnable || HighLimitCheckBox.Checked != limit.HighLimitEnable)
+            bool low = ReferenceEquals(sender, LowLimitCheckBox) ? LowLimitCheckBox.Checked : limit.LowLimitEnable;
+            bool high = ReferenceEquals(sender, HighLimitCheckBox) ? HighLimitCheckBox.Checked : limit.HighLimitEnable;
+            if (low != limit.LowLimitEnable || high != limit.HighLimitEnable)
             {
-                // Both boxes are sent together, so ticking one also re-sends the current state of
-                // the other.
-                _action(_bindingPropertyName, GetLimitEnableValue(LowLimitCheckBox.Checked, HighLimitCheckBox.Checked));
+                // Both flags are sent together, so ticking one also re-sends the model's current
+                // state of the other.
+                _action(_bindingPropertyName, GetLimitEnableValue(low, high));
             }
         }
     }
