@@ -62,17 +62,21 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Adapter.Filters
 
 		protected override void PublishResults(ICharSequence constraint, FilterResults results)
 		{
-            using (var values = results.Values)
+            // Results without values, as when filtering failed, keep the shown list.
+            if (results.Values != null)
             {
-                // The displayed list is replaced by the matches, while the original list kept
-                // above stays complete.
-                _adapter._cloudProjectItems = values.ToArray<Java.Lang.Object>().Select(r => r.ToNetObject<ProjectCoreModel>()).ToList();
+                using (var values = results.Values)
+                {
+                    // The displayed list is replaced by the matches, while the original list kept
+                    // above stays complete.
+                    _adapter._cloudProjectItems = values.ToArray<Java.Lang.Object>().Select(r => r.ToNetObject<ProjectCoreModel>()).ToList();
+                }
             }
 
             _adapter.SetProjectSearchList(_adapter._cloudProjectItems);
             _adapter.NotifyDataSetChanged();
 
-            constraint.Dispose();
+            constraint?.Dispose();
             results.Dispose();
 		}
         #endregion
