@@ -201,8 +201,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Authentication
                     if(!string.IsNullOrWhiteSpace(obj["given_name"]))
                     _accountReceived.Username = obj["given_name"];
 
-                    // Add throws if "sub" is already present, and the read of "sub" below throws
-                    // if it was never added. Either way the catch reports failure.
+                    // Add throws if "sub" is already present, and the catch reports failure.
                     if (!string.IsNullOrWhiteSpace(obj["sub"]))
                         _accountReceived.Properties.Add("sub", obj["sub"]);
                     var firstLogin = IsFirstTimeHoneywellLogin(obj["email"]);
@@ -211,7 +210,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Authentication
                         {
                             FirstName = _accountReceived.Username,
                             LastName = obj["family_name"] ?? string.Empty,
-                            Email = _accountReceived.Properties["sub"] ?? string.Empty
+                            Email = obj["email"] ?? string.Empty
                         }, true);
                     }
 
