@@ -75,7 +75,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             /// </summary>
             public bool OnEditorAction(TextView v,[global::Android.Runtime.GeneratedEnum] ImeAction actionId, KeyEvent e)
             {
-                if (actionId == ImeAction.Done || e.KeyCode == Keycode.Enter)
+                if (actionId == ImeAction.Done || e?.KeyCode == Keycode.Enter)
                 {
                     using (var inputMethodManager = (InputMethodManager) _activity.GetSystemService(InputMethodService))
                     {
