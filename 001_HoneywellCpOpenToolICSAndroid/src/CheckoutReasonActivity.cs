@@ -94,7 +94,11 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 _comment = data.GetStringExtra(CheckoutCommentActivity.CHECKOUT_REASON_COMMENT);
                 // Writes the edited comment back into the model for that reason id so the list can
                 // show it after refresh.
-                _reasonsList.FirstOrDefault(x => (int)x.Reason == _reasonId).Comment = _comment;
+                var reason = _reasonsList.FirstOrDefault(x => (int)x.Reason == _reasonId);
+                if (reason != null)
+                {
+                    reason.Comment = _comment;
+                }
                 _recyclerViewAdapter.NotifyDataSetChanged();
             }
         }
@@ -126,7 +130,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             using (var intent = new Intent(this, typeof(CheckoutCommentActivity)))
             {
                 var reasonModel = _reasonsList.Where(r => r.IsSelected).ToList().FirstOrDefault();
-                intent.PutExtra(REASON_ID_KEY, (int)reasonModel?.Reason);
+                intent.PutExtra(REASON_ID_KEY, reasonModel != null ? (int)reasonModel.Reason : WRONG_REASON_ID);
                 intent.PutExtra(CheckoutCommentActivity.CHECKOUT_REASON_COMMENT, reasonModel?.Comment);
                 if (reasonModel != null)
                 {
@@ -311,9 +315,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 {
                     CheckoutType = _checkoutType
                 }).ToList();
+                var loadedReasons = new List<CheckoutReasonModel>();
                 foreach (var reason in reasons)
                 {
-                    _reasonsList.Add(new CheckoutReasonModel
+                    loadedReasons.Add(new CheckoutReasonModel
                     {
                         Reason = (CheckoutReason)reason.Id,
                         Description = reason.ReasonDescription
@@ -323,7 +328,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 // valid id. An id that is not in the filtered list leaves nothing selected.
                 if (_reasonId > 0)
                 {
-                    var currentReason = _reasonsList.FirstOrDefault(x => (int)x.Reason == _reasonId);
+                    var currentReason = loadedReasons.FirstOrDefault(x => (int)x.Reason == _reasonId);
                     if (currentReason != null)
                     {
                         currentReason.IsSelected = true;
@@ -331,7 +336,11 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     }
                 }
                 // RecyclerView calls must run on the UI thread.
-                UITaskExecutor.Execute(InitializeRecyclerView);
+                UITaskExecutor.Execute(() =>
+                {
+                    _reasonsList = loadedReasons;
+                    InitializeRecyclerView();
+                });
             });
         }
 
