@@ -190,11 +190,12 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 
         private void InitilizeData()
         {
+            EvenEnrollmentBaseViewModel = _enrollmentCheckoutViewModel;
             switch (EventEnrollmentType)
             {
                 case (int)EventEnrollmentTypes.EventErlonment:
-                    // EvenEnrollmentBaseViewModel is never assigned here, so each factory gets
-                    // null; the adapter gets the presenter's view model separately.
+                    // EvenEnrollmentBaseViewModel holds the presenter's view model, so each factory
+                    // gets the same instance that the adapter gets.
                     _propertiesFactory = new AdvancedEventEnrollmentPropertiesFactory(EvenEnrollmentBaseViewModel as Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels.EventEnrollmentViewModel, IsControllerOnline, DbPointType.BacnetEventEnrollment);
                     break;
                 case (int)EventEnrollmentTypes.ElapsedTime:
