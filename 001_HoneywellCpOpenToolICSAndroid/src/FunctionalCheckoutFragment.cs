@@ -75,13 +75,13 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         }
 
         /// <summary>
-        /// GetInt returns 0 when a key is absent, so a missing segment arrives as 0, not
-        /// SEGMENT_ID_DEFAULT.
+        /// A missing segment arrives as SEGMENT_ID_DEFAULT, so the list is left unfiltered by
+        /// segment.
         /// </summary>
         private void ReadBundle()
         {
             _plantId = Arguments.GetInt(PLANT_ID);
-            _segmentId = Arguments.GetInt(SEGMENT_ID);
+            _segmentId = Arguments.GetInt(SEGMENT_ID, SEGMENT_ID_DEFAULT);
         }
 
         /// <summary>
