@@ -393,9 +393,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 
             public void OnClick(View view)
             {
-                // The new state comes from the stored IsChecked flag, not from the computed
-                // checkbox. Toggling controllers one by one does not update that flag.
-                this._adapter.ChangeChannelSelectedState(_channel, !_channel.IsChecked);
+                // The new state is the opposite of the computed checkbox, which is checked only
+                // when the channel has controllers and every one of them is checked.
+                var isShownChecked = _channel.ControllersList.Count > 0 && _channel.ControllersList.All(c => c.ControllerIsChecked);
+                this._adapter.ChangeChannelSelectedState(_channel, !isShownChecked);
                 this._adapter.NotifyDataSetChanged();
             }
         }
