@@ -451,7 +451,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     // Both dialogs are cancelled once the run ends, so the success or failure
                     // dialog queued above to the UI thread may be closed again after it appears.
                     _importDialog.Cancel();
-                    _completeDialog.Cancel();
+                    _completeDialog?.Cancel();
                 }
             });
         }
@@ -519,19 +519,16 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         }
 
         /// <summary>
-        /// Reuses _completeDialog, which any of the completion methods may have created with a
-        /// different layout and cancelable flag, so the shown layout depends on which dialog was
-        /// built first.
+        /// Any earlier result dialog is closed and a new one is built, so the layout and text are
+        /// always those of this failure.
         /// </summary>
         private void FailedDialog(string failMessage = null)
         {
-            if (_completeDialog == null)
-            {
-                _completeDialog = new Dialog(this);
-                _completeDialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
-                _completeDialog.SetCancelable(true);
-                _completeDialog.SetContentView(Resource.Layout.dialog_export_complete_failure);
-            }
+            _completeDialog?.Cancel();
+            _completeDialog = new Dialog(this);
+            _completeDialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
+            _completeDialog.SetCancelable(true);
+            _completeDialog.SetContentView(Resource.Layout.dialog_export_complete_failure);
 
             var displayImage = _completeDialog.FindViewById<ImageView>(Resource.Id.imageDialog);
             var displayText = _completeDialog.FindViewById<TextView>(Resource.Id.dialogContent);
@@ -547,8 +544,6 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 displayText.Text = failMessage;
             }
             _completeDialogOkButton = _completeDialog.FindViewById<Button>(Resource.Id.close_sync_button);
-            // This handler is added on every call, so a reused dialog builds up several identical
-            // Cancel handlers; cancelling more than once is harmless.
             _completeDialogOkButton.Click += (b, c) => _completeDialog.Cancel();
             if (_importDialog != null)
             {
@@ -558,20 +553,21 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         }
 
         /// <summary>
-        /// The text and layout are set only when the dialog is first created; if a failure dialog
-        /// already exists, it is shown again with its old content.
+        /// Any earlier result dialog is closed and a new one is built, so the completion text and
+        /// layout are always current.
         /// </summary>
         private void SyncCompleteDialog()
         {
-            if (_completeDialog == null)
+            if (_completeDialog != null)
             {
-                _completeDialog = new Dialog(this);
-                _completeDialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
-                _completeDialog.SetCancelable(false);
-                _completeDialog.SetContentView(Resource.Layout.dialog_export_complete_failure);
-                _completeDialog.FindViewById<TextView>(Resource.Id.dialogContent).Text = GetString(Resource.String.sync_done);
-                _completeDialogOkButton = _completeDialog.FindViewById<Button>(Resource.Id.close_sync_button);
+                _completeDialog.Cancel();
             }
+            _completeDialog = new Dialog(this);
+            _completeDialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
+            _completeDialog.SetCancelable(false);
+            _completeDialog.SetContentView(Resource.Layout.dialog_export_complete_failure);
+            _completeDialog.FindViewById<TextView>(Resource.Id.dialogContent).Text = GetString(Resource.String.sync_done);
+            _completeDialogOkButton = _completeDialog.FindViewById<Button>(Resource.Id.close_sync_button);
             _completeDialogOkButton.Click += (b, c) => _completeDialog.Cancel();
             _importDialog.Cancel();
             _completeDialog.Show();
@@ -596,17 +592,17 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         {
             Core.UITaskExecutor.Execute(() =>
             {
-                if (_completeDialog == null)
+                if (_completeDialog != null)
                 {
-                    _completeDialog = new Dialog(this);
-                    _completeDialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
-                    _completeDialog.SetCancelable(false);
-                    _completeDialog.SetContentView(Resource.Layout.dialog_export_synchfailed);
-                    // The status text is set only when the dialog is first built; a reused dialog
-                    // keeps its earlier message.
-                    _completeDialog.FindViewById<TextView>(Resource.Id.dialogContent).Text = status;
-                    _completeDialogOkButton = _completeDialog.FindViewById<Button>(Resource.Id.close_sync_button);
+                    _completeDialog.Cancel();
                 }
+                _completeDialog = new Dialog(this);
+                _completeDialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
+                _completeDialog.SetCancelable(false);
+                _completeDialog.SetContentView(Resource.Layout.dialog_export_synchfailed);
+                // A new dialog is built on each call, so it always shows the current message.
+                _completeDialog.FindViewById<TextView>(Resource.Id.dialogContent).Text = status;
+                _completeDialogOkButton = _completeDialog.FindViewById<Button>(Resource.Id.close_sync_button);
                 _completeDialogOkButton.Click += (b, c) => _completeDialog.Cancel();
                 _importDialog.Cancel();
                 _completeDialog.Show();
