@@ -93,14 +93,19 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             Logger.Debug("ActivityLifeCycleMethod", () => "InstallListActivity : OnCreate at " + TimeProvider.GetCurrentTime());
         }
 
+        protected override void OnStart()
+        {
+            base.OnStart();
+            // Handlers are attached on every start and detached in OnStop; keeping this pairing
+            // stops a handler from being attached twice after a pause and resume without a stop.
+            InitEvents();
+        }
+
         protected override void OnResume()
         {
             base.OnResume();
             AnalyticsManager.TagScreen("Install List");
-            // Handlers are attached on every resume and detached in OnStop; keeping this pairing
-            // stops a handler from being attached twice after a pause and resume without a stop.
-            InitEvents();
-            // Setting the edit texts here fires the TextChanged handlers just attached, which
+            // Setting the edit texts here fires the TextChanged handlers attached in OnStart, which
             // copies the loaded comments into the model and refreshes the comment icons.
             PopulateData();
         }
@@ -447,14 +452,23 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 
         private void SaveData()
         {
+            // The checkbox and text state is read from the views here on the UI thread, before
+            // the background work starts.
+            var isControllerInstalled = mControllerInstalledCheckbox.Checked;
+            var isPowerLineInstalled = mPowerInstalledCheckbox.Checked;
+            var isNetworkInstalled = mNetworkInstalledCheckbox.Checked;
+            var isPointWired = mPointWiredCheckbox.Checked;
+            var controllerComment = mControllerEditText.Text;
+            var powerLineComment = mPowerEditText.Text;
+            var networkComment = mNetworkEditText.Text;
+            var pointComment = mPointEditText.Text;
             BackgroundTaskExecutor.Execute(() =>
             {
-                // Runs on a background thread and reads the checkbox and text state directly from
-                // the views.
+                // Runs on a background thread using the values read from the views.
                 var checklistViewModel = _installChecklistService.GetFiltered(new InstallChecklistSearchParameters() { ControlelrId = mSelectedControllerID, ProjectId = _projectId }).FirstOrDefault();
 
                 // True only when all four boxes are clear.
-                var isInputUnChecked = !mControllerInstalledCheckbox.Checked && !mPowerInstalledCheckbox.Checked && !mNetworkInstalledCheckbox.Checked && !mPointWiredCheckbox.Checked;
+                var isInputUnChecked = !isControllerInstalled && !isPowerLineInstalled && !isNetworkInstalled && !isPointWired;
 
                 // A new record is created only when at least one box is checked; an existing
                 // record is always overwritten, even with everything cleared, so unticking all
@@ -463,16 +477,16 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 {
                     var model = new InstallChecklistCoreModel();
                     model.ControllerId = mSelectedControllerID;
-                    model.IsControllerInstalled = mControllerInstalledCheckbox.Checked;
-                    model.IsPowerLineInstalled = mPowerInstalledCheckbox.Checked;
-                    model.IsNetworkInstalled = mNetworkInstalledCheckbox.Checked;
-                    model.IsPointWired = mPointWiredCheckbox.Checked;
+                    model.IsControllerInstalled = isControllerInstalled;
+                    model.IsPowerLineInstalled = isPowerLineInstalled;
+                    model.IsNetworkInstalled = isNetworkInstalled;
+                    model.IsPointWired = isPointWired;
                     // Comments are saved as typed, including empty text, whether or not the field
                     // is visible.
-                    model.ControllerInstallationComment = mControllerEditText.Text;
-                    model.PowerLineInstallationComment = mPowerEditText.Text;
-                    model.NetworkInstallationComment = mNetworkEditText.Text;
-                    model.PointWiringComment = mPointEditText.Text;
+                    model.ControllerInstallationComment = controllerComment;
+                    model.PowerLineInstallationComment = powerLineComment;
+                    model.NetworkInstallationComment = networkComment;
+                    model.PointWiringComment = pointComment;
                     model.ProjectId = _projectId;
                     // The second argument is passed as true on every save from this screen.
                     _installChecklistService.Save(model, true);
