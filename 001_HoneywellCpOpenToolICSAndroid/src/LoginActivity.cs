@@ -162,9 +162,13 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 
         void OnLogInPressed(object sender, EventArgs args)
         {
-            // Assumes at least one user; with an empty list SelectedItemPosition is invalid and
-            // the indexer throws.
-            PerformLogin(_users[_usersSpinner.SelectedItemPosition]);
+            // With an empty list SelectedItemPosition is invalid, so nothing is done.
+            var position = _usersSpinner.SelectedItemPosition;
+            if (position < 0 || position >= _users.Count)
+            {
+                return;
+            }
+            PerformLogin(_users[position]);
         }
 
         void OnAddUserPressed(object sender, EventArgs args)
