@@ -205,9 +205,6 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     break;
 
             }
-            // This runs on every row bind and asks the list to redraw again. A maintainer should
-            // expect repeated bind passes for as long as the list is showing.
-            NotifyDataSetChanged();
         }
 
         private static void SetPlantControllerLayoutToInvisible(GroupViewHolder holder)
