@@ -416,6 +416,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 					// OnOptionsItemSelected time to settle before the IP address and subnet mask
 					// are read from the Wi-Fi manager.
 					await Task.Delay(2000);
+					if (Activity == null || _networkPresenter == null)
+					{
+						return;
+					}
 					var ipAddress = NetworkDetailsHelper.GetIpAddress(wifiMgr);
 					var subnetMask = NetworkDetailsHelper.GetSubnetMask(wifiMgr);
 					var bacnetPortNumber = NetworkDetailsHelper.GetBacnetPortNumber(global::Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Activity.ApplicationContext));
