@@ -92,6 +92,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 // base activity; it happens only after data loading ends.
                 UITaskExecutor.Execute(() =>
                 {
+                    if (_plantAdapter == null || IsDestroyed)
+                    {
+                        return;
+                    }
                     InitialiseView();
                 });
             });
