@@ -90,7 +90,6 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             // without SOOs, so rows keep the same height.
             holder.SegmentFunctionalCheckoutPercentageLayout.Visibility = segment.HasSOOs ?
                 ViewStates.Visible : ViewStates.Invisible;
-            NotifyDataSetChanged();
         }
         private void SetPointCheckoutPercentage(GroupViewHolder holder, PlantCoreModel plant)
         {
@@ -98,7 +97,6 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             holder.PlantFunctionalCheckoutPercentageValue.Text = $"{plant.FunctionalCheckoutPercentage}%";
             // Plants always show their percentage, whatever their segments have.
             holder.PlantFunctionalCheckoutPercentageLayout.Visibility = ViewStates.Visible;
-            NotifyDataSetChanged();
         }
         public override int GroupCount => _plantsList.Count;
         /// <summary>
