@@ -420,9 +420,9 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 // result to edit yet.
                 if (_selectedStatus != PointCheckoutStatus.TestAgain)
                 {
-                    // Set here, and read and cleared in NavigateToCheckoutReasonActivity. A tap on
-                    // the status bar therefore edits the existing record instead of adding
-                    // another.
+                    // Set here, read and cleared in NavigateToCheckoutReasonActivity, and cleared
+                    // when the comment screen opens. A tap on the status bar therefore edits the
+                    // existing record instead of adding another.
                     _updateExistingHistoryRecord = true;
 
                     // Passed and NotRequired have no reason to pick, so only a comment is asked
@@ -462,6 +462,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 checkoutCommentActivityIntent.PutExtra("ReasonId", (checkoutInfo?.ReasonId).Value);
                 checkoutCommentActivityIntent.PutExtra("CheckoutReasonComment", checkoutInfo?.Comment);
                 checkoutCommentActivityIntent.PutExtra("CheckoutReasonTitle", _context.GetString(Resource.String.pointCheckoutLabel));
+
+                _updateExistingHistoryRecord = false;
 
                 this.StartActivityForResult(checkoutCommentActivityIntent, CHECKOUT_COMMENT_CODE);
             }
@@ -611,15 +613,20 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             // The UI is updated before the save starts, so the bar shows the new status at once.
             // The save runs in the background, and the follow-up work is moved back to the UI
             // thread because it touches views.
+            IPointCheckoutFragmentCallback callback = _callback;
             BackgroundTaskExecutor.Execute(() =>
             {
                 // The save receives the whole history record as one update item, together with the
                 // controller's online state.
-                _callback.UpdatePointPropertiesInPresenter(_parameterDataForUpdate, IsControllerOnline);
+                callback.UpdatePointPropertiesInPresenter(_parameterDataForUpdate, IsControllerOnline);
 
                 UITaskExecutor.Execute(() =>
                 {
-                    _callback.SetCheckoutStatusPresenter(status);
+                    callback.SetCheckoutStatusPresenter(status);
+                    if (_callback == null)
+                    {
+                        return;
+                    }
                     this.InitializeComment();
                     // This relies on SetBindings adding the checkout-status binding first. Forcing
                     // it re-runs the status handler, which refreshes the bar, the history count
