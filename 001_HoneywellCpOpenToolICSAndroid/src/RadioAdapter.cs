@@ -100,9 +100,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     }
                 }
 
-                // Handlers are added on every bind and never removed, so a recycled row keeps
-                // earlier handlers and their captured positions as well.
-                holder.mRadioButton.Click += (sender, events) =>
+                // The row's previous click handler is removed before a new one is added, so a
+                // recycled row only reacts for its current position.
+                holder.mRadioButton.Click -= holder.ClickHandler;
+                holder.ClickHandler = (sender, events) =>
                 {
                     _currentlySelectedItemPosition = position;
                     for (int i = 0; i < this.Count; i++)
@@ -113,8 +114,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     }
                     NotifyDataSetChanged();
                 };
+                holder.mRadioButton.Click += holder.ClickHandler;
 
                 // EditText Comment Handling
+                holder.mRadioEditText.EditorAction -= HandleReasonComment;
                 holder.mRadioEditText.EditorAction += HandleReasonComment;
             }
 
@@ -156,6 +159,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 
             public RadioButton mRadioButton { get; set; }
             public EditText mRadioEditText { get; set; }
+            public EventHandler ClickHandler { get; set; }
 
         }
     }
