@@ -122,9 +122,9 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             {
                 try 
                 {
-                    // The try block means an exception from the storage-manager check is only
-                    // logged. The share dialog is then shown anyway.
-                    if ((int)Build.VERSION.SdkInt < 30 && !global::Android.OS.Environment.IsExternalStorageManager) {
+                    // Below API 30 the user is asked to grant access first, and this tap shares
+                    // nothing.
+                    if ((int)Build.VERSION.SdkInt < 30) {
                         DialogHelper.DisplayMessage(this, "Permission Required", "For writing logs, file access permission is required", obj =>
                         {
                             AskPermission();
@@ -234,16 +234,13 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             }
             if (requestCode == EULA)
             {
-                using (PreferenceManager.GetDefaultSharedPreferences(global::Android.App.Application.Context))
+                // If the EULA is not accepted on return, this screen finishes with Result.Ok
+                // and an empty intent. The calling screen gets no extra data.
+                if (!_eulaPresenter.IsEulaAccepted())
                 {
-                    // If the EULA is not accepted on return, this screen finishes with Result.Ok
-                    // and an empty intent. The calling screen gets no extra data.
-                    if (!_eulaPresenter.IsEulaAccepted())
-                    {
-                        Intent intent = new Intent();
-                        SetResult(Result.Ok, intent);
-                        this.Finish();
-                    }
+                    Intent intent = new Intent();
+                    SetResult(Result.Ok, intent);
+                    this.Finish();
                 }
             }
         }
@@ -280,8 +277,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         }
 
         /// <summary>
-        /// This sends several attachments in one share intent. File URIs are built directly from
-        /// the exported paths.
+        /// This sends several attachments in one share intent, as content URIs of the app's file
+        /// provider.
         /// </summary>
         private void ShareAllLogs()
         {
@@ -294,7 +291,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             foreach (var log in logs)
             {
                 var file = new Java.IO.File(log);
-                var logUri = global::Android.Net.Uri.FromFile(file);
+                var logUri = FileProvider.GetUriForFile(this, "com.honeywell.ics.provider", file);
                 uris.Add(logUri);
             }
 

@@ -109,7 +109,7 @@ namespace Tests
             Assert.Contains("stream content://com.honeywell.ics.provider" + Path.Combine(data, "files", "SharedLogs", Today), current);
             var all = Phone.After(output, "dialog 0");
             Assert.Contains("-- outside the app: android.intent.action.SEND_MULTIPLE text/plain to ics.support@mail.example", all);
-            Assert.Matches("stream file://\\S+/SharedLogs/log_20240101.log\\s+stream file://\\S+/SharedLogs/log_20240102.log\\s+stream file://\\S+/SharedLogs/" + Today, all);
+            Assert.Matches("stream content://com.honeywell.ics.provider\\S+/SharedLogs/log_20240101.log\\s+stream content://com.honeywell.ics.provider\\S+/SharedLogs/log_20240102.log\\s+stream content://com.honeywell.ics.provider\\S+/SharedLogs/" + Today, all);
             Assert.Equal(new[] { Today }, Directory.GetFiles(logs).Select(Path.GetFileName));
             Assert.Empty(Directory.GetFiles(Path.Combine(data, "files", "SharedLogs")));
 
