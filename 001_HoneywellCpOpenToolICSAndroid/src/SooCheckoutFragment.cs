@@ -155,9 +155,9 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     intent.PutExtra("CommentMessage", checkoutInfo.Comment);
                 }
 
-                // The flag is cleared before the reason screen opens; HandleClick on its result
-                // still sees it if it was set earlier because it is read inside CreateHistory from
-                // this field.
+                // The flag only tells the reason screen to preselect the record's reason and
+                // comment; the history service itself updates the latest record when the status
+                // is unchanged.
                 _updateExistingHistoryRecord = false;
                 StartActivityForResult(intent, CHECKOUT_REASON_CODE);
             }
@@ -241,6 +241,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             {
                 // Tapping the status bar edits the latest record: Passed and NotRequired only take
                 // a comment, the others reopen the reason screen, and TestAgain does nothing.
+                if (_lastHistoryModel == null)
+                    return;
                 _selectedCheckoutStatus = (PointCheckoutStatus)_lastHistoryModel.CheckoutStatus;
                 if (_selectedCheckoutStatus != PointCheckoutStatus.TestAgain)
                 {
@@ -289,7 +291,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                     SegmentId = SOOModel.SegmentId,
                     SOOId = SOOModel.Id,
                     CheckoutStatus = SOOModel.CheckoutStatus,
-                    Guid = new Guid().ToString()
+                    Guid = Guid.NewGuid().ToString()
                 };
                 return;
             }
@@ -369,6 +371,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             {
                 GetLastHistoryModel();
             });
+            if (!IsAdded || Activity == null)
+                return;
             ConfigureUI((PointCheckoutStatus)_lastHistoryModel.CheckoutStatus);
             InitializeComment();
         }
