@@ -70,20 +70,24 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 
         public void RefreshData()
         {
-            // The service query runs off the UI thread. Only the change notification is posted
-            // back to the UI thread.
+            // The service query runs off the UI thread. The list update and change notification
+            // are posted back to the UI thread.
             BackgroundTaskExecutor.Execute(() =>
             {
                 var historyService = InversionOfControlWrapper.GetInstance().Create<IFunctionalCheckoutHistoryService>();
                 // Sorted by TestedOn descending with DateComparer, so the newest checkout comes
                 // first.
-                _pointTestHistoryRecords =
+                var records =
                     historyService.GetFiltered(new FunctionalCheckoutHistorySearchParameters() { SOOId = SOOModel.Id }).
                         OrderByDescending(t => t.TestedOn, new DateComparer()).ToList();
-                // This replaces the field with a new list, then copies its items into the
-                // adapter's list, which is a different instance from this point on.
-                _recyclerViewAdapter.UpdateData(_pointTestHistoryRecords);
-                UITaskExecutor.Execute(_recyclerViewAdapter.NotifyDataSetChanged);
+                UITaskExecutor.Execute(() =>
+                {
+                    // This replaces the field with a new list, then copies its items into the
+                    // adapter's list, which is a different instance from this point on.
+                    _pointTestHistoryRecords = records;
+                    _recyclerViewAdapter.UpdateData(_pointTestHistoryRecords);
+                    _recyclerViewAdapter.NotifyDataSetChanged();
+                });
             });
         }
 
