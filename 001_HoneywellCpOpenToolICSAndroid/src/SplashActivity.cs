@@ -55,11 +55,11 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 var myIntent = new global::Android.Content.Intent(global::Android.App.Application.Context, typeof(EULAActivity));
                 myIntent.PutExtra(EULAActivity.isModal, true);
 
-                // Because OnResume runs again after the agreement screen returns, the same routing
-                // may also happen there once acceptance is recorded.
+                // Once acceptance is recorded, OnActivityResult routes and finishes; OnResume,
+                // which may still run after that, then skips the routing.
                 StartActivityForResult(myIntent, EULA);
             }
-            else
+            else if (!IsFinishing)
             {
                 if (!_userService.IsSignedIn)
                 {
