@@ -27,7 +27,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         protected override FilterResults PerformFiltering(ICharSequence constraint)
         {
             FilterResults results = new FilterResults();
-            // A null or empty constraint returns the adapter's current list, not Controllerlist.
+            // A null or empty constraint returns the full Controllerlist.
             if (constraint != null && constraint.Length() > 0)
             {
                 // The match is a lower-cased substring test on name, unique id or instance number,
@@ -51,8 +51,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             }
             else
             {
-                results.Values = Java.Lang.Object.FromArray(_adapter.ControllerList.Select(r => r.ToJavaObject()).ToArray());
-                results.Count = _adapter.ControllerList.Count;
+                results.Values = Java.Lang.Object.FromArray(Controllerlist.Select(r => r.ToJavaObject()).ToArray());
+                results.Count = Controllerlist.Count;
             }
             return results;
         }
