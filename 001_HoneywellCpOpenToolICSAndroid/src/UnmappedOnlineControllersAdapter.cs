@@ -119,8 +119,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         ControllerViewModel _offlineController;
 
         /// <summary>
-        /// Recycled rows keep their radio state, so a checked button on any row other than
-        /// SavedPosition is cleared here.
+        /// Recycled rows keep their radio state, so the button is set here to checked only for
+        /// SavedPosition, or for the default row until the user picks one.
         /// </summary>
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
@@ -139,13 +139,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             SetValuesToLayout(item);
 
             var radioBtn = (RadioButton)view.FindViewById(Resource.Id.rdoMapController);
+            int defaultPosition = GetDefaultPosition();
             if (radioBtn != null)
             {
-                if (radioBtn.Checked)
-                {
-                    if (position != _savedPosition)
-                        radioBtn.Checked = false;
-                }
+                radioBtn.Checked = position == _savedPosition || (_savedPosition == -1 && position == defaultPosition);
             }
 
             // Until the user clicks, the default row raises RadioButtonChecked each time it is
@@ -153,7 +150,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             // this throws.
             if (_savedPosition == -1)
             {
-                if (position == _defaultPosition)
+                if (position == defaultPosition)
                     RadioButtonChecked(view, position);
             }
 
@@ -170,14 +167,15 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             txtUniqueIdValue = view.FindViewById<TextView>(Resource.Id.txtUniqueIdValue);
 
           var rdButton = view.FindViewById<RadioButton>(Resource.Id.rdoMapController);
+            bool isNewButton = rdButton.Tag == null;
             rdButton.Tag = position;
-            // Each call to GetView adds another handler to a recycled button, so one click can
-            // raise RadioButtonChecked several times. The tag is read when the click happens, but
-            // SavedPosition takes the position captured at the time the handler was added.
+            // The handler is added only once per button; the tag is read when the click happens,
+            // so a recycled button reports its current position.
+            if (isNewButton)
             rdButton.Click += (o, e) =>
             {
                 RadioButtonChecked(view, (int)rdButton.Tag);
-                SavedPosition = position;
+                SavedPosition = (int)rdButton.Tag;
                 // Redraws the rows so the check clears on every row except the newly saved one.
                 NotifyDataSetChanged();
 

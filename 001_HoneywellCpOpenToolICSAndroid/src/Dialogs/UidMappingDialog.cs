@@ -55,7 +55,13 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Dialogs
             _dialog.FindViewById<ListView>(Resource.Id.uidMappingListView).Adapter = _adapter;
 
             var searchEditText = _dialog.FindViewById<EditText>(Resource.Id.uidMappingSearchEditText);
-            searchEditText.TextChanged += (sender, e) => _adapter.Filter.InvokeFilter(searchEditText.Text);
+            // A pick indexes the list it was made in, so a new search drops it and the default row
+            // of the filtered list is reported again.
+            searchEditText.TextChanged += (sender, e) =>
+            {
+                _selectedPosition = _adapter.SavedPosition = -1;
+                _adapter.Filter.InvokeFilter(searchEditText.Text);
+            };
 
             _dialog.FindViewById<Button>(Resource.Id.uidMappingMapButton).Click += (sender, e) => MapController(offlineController);
             _dialog.FindViewById<Button>(Resource.Id.uidMappingCancelButton).Click += (sender, e) => _dialog.Dismiss();
