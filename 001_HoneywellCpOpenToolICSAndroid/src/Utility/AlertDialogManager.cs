@@ -272,11 +272,14 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Utility
                     else
                     {
                         // FirstOrDefault returns null when the stored ReasonId is not in the
-                        // filtered list, and the next line then throws NullReferenceException.
+                        // filtered list, and then no entry is preselected.
                         pointCheckoutReason = _listofReasons.FirstOrDefault(x => x.ReasonId == pointInfo.ReasonId);
                     }
-                    pointCheckoutReason.IsEnabled = true;
-                    pointCheckoutReason.Comment = pointInfo.Comment;
+                    if (pointCheckoutReason != null)
+                    {
+                        pointCheckoutReason.IsEnabled = true;
+                        pointCheckoutReason.Comment = pointInfo.Comment;
+                    }
 
                     // The adapter is built with mContext, the activity, not the context passed to
                     // ShowCustomDialog.
@@ -340,8 +343,11 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Utility
             {
                 unabletomodel = _listofReasons.FirstOrDefault(x => x.ReasonId == pointInfo.ReasonId);
             }
-            unabletomodel.IsEnabled = true;
-            unabletomodel.Comment = pointInfo.Comment;
+            if (unabletomodel != null)
+            {
+                unabletomodel.IsEnabled = true;
+                unabletomodel.Comment = pointInfo.Comment;
+            }
 
             mRadioAdapter = new RadioAdapter(mContext, _listofReasons);
             mUnableListView.Adapter = mRadioAdapter;
