@@ -25,9 +25,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Utility
             // passed in. The height is in pixels.
             if (_view.Id == _viewId && _view.Height > _maxHeight)
             {
-                // Only the layout parameters are changed. The new height takes effect on the next
-                // layout pass.
+                // The layout parameters are changed and a layout pass is requested. The new height
+                // takes effect on the next layout pass.
                 _view.LayoutParameters.Height = _maxHeight;
+                _view.RequestLayout();
             }
         }
     }
