@@ -268,10 +268,16 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
                 case DataPointType.AnalogPID:
                     holder.PointTypeTextView.Text = "AF";
                     viewColor = new Color(ContextCompat.GetColor(_viewPointActivity, Resource.Color.point_type_tab_ai));
+
+                    holder.DatapointValueTextView.Text = model.PresentValue;
+                    holder.DatapointUnitTextView.Text = string.Format(UNIT_VALUE_FORMAT, model.EngineeringUnit);
                     break;
                 case DataPointType.BinaryPID:
                     holder.PointTypeTextView.Text = "BF";
                     viewColor = new Color(ContextCompat.GetColor(_viewPointActivity, Resource.Color.point_type_tab_bi));
+
+                    holder.DatapointValueTextView.Text = model.StateText;
+                    holder.DatapointUnitTextView.Text = string.Format(PRESENT_VALUE_FORMAT, model.PresentValue);
                     break;
                 case DataPointType.MultiStateInput:
                     holder.PointTypeTextView.Text = "MI";
