@@ -17,8 +17,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 {
     /// <summary>
     /// Shows one controller's properties in a dialog bound to a ControllerPropertiesViewModel. An
-    /// instance can be reused, and each ShowControllerProperties call builds a fresh dialog and set
-    /// of bindings.
+    /// instance can be reused, and each ShowControllerProperties call made while no dialog is open
+    /// builds a fresh dialog and set of bindings.
     /// </summary>
     public class ViewPropertiesDialog : Java.Lang.Object, View.IOnClickListener
     {
@@ -99,8 +99,13 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
 
         public void ShowControllerProperties(ControllerViewModel controller)
         {
-            // A new Dialog is created on every call and replaces the reference to the previous
-            // one.
+            if (isDialog)
+            {
+                return;
+            }
+
+            // A new Dialog is created on every call made while no dialog is open and replaces the
+            // reference to the previous one.
             mDialog = new Dialog(_activity);
             mDialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
             // Not cancelable, so back or an outside tap cannot close it. The close button is the
