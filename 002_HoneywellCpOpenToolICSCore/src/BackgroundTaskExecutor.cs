@@ -72,6 +72,11 @@ namespace Honeywell.CPOpen.Tool.ICS.Core
             // Waits for any previous loop to end before starting a new one, so two loops never
             // dequeue at once. After StopWorking, this returns only once the running task
             // finishes.
+            lock (_lockObj)
+            {
+                if (_run)
+                    return;
+            }
             _mainTask?.Wait();
             lock (_lockObj)
             {
