@@ -24,6 +24,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
         /// </summary>
         private IQueuedProcessor<BacnetReadWriteRequestCallBackData> _readResponseQueueHandler;
         internal ControllerEntityModel _currentControllerEntityModel;
+        private readonly Dictionary<BacnetReadWriteRequestCallBackData, ControllerEntityModel> _modelsByResponse = new Dictionary<BacnetReadWriteRequestCallBackData, ControllerEntityModel>();
 
         public event EventHandler<EventArgs<ControllerEntityModel>> ControllerPropertiesReceived; 
 
@@ -82,8 +83,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
         /// <param name="controllerEntityModel"></param>
         public void ReadControllerPropertiesFromController(ControllerEntityModel controllerEntityModel)
         {
-            // Stored before the device lookup, so a later response updates this model even when
-            // this request is never sent because the device is unknown.
+            // Stored before the device lookup; a response that was not recorded against its own
+            // read updates this model.
             _currentControllerEntityModel = controllerEntityModel;
 
             var bacnetRequest = new BacnetReadWriteRequest()
@@ -91,7 +92,17 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
                 DeviceToSendRequest = this._asynchronousBacnetRequestSender.GetDevice((uint)controllerEntityModel.ControllertEntityCommonData.ControllerInstanceNumber),
                 RequestedPropertiesToRead = GetListOfPropertiesToRead(controllerEntityModel),
                 GetAllPropertiesFromController = true,
-                Callback = this.ReadPointCheckoutPropertiesCallback
+                Callback = data =>
+                {
+                    if (data != null)
+                    {
+                        lock (_modelsByResponse)
+                        {
+                            _modelsByResponse[data] = controllerEntityModel;
+                        }
+                    }
+                    this.ReadPointCheckoutPropertiesCallback(data);
+                }
             };
             // An unknown device means no request goes out and no event is raised for this call.
             if (bacnetRequest.DeviceToSendRequest == null)
@@ -119,8 +130,20 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
         {
             // Materialized once because the list is walked again when filtering the copy.
             var bacnetProperties = bacnetResponseCallBackData.BacnetProperties.ToList();
+            ControllerEntityModel model;
+            lock (_modelsByResponse)
+            {
+                if (_modelsByResponse.TryGetValue(bacnetResponseCallBackData, out model))
+                {
+                    _modelsByResponse.Remove(bacnetResponseCallBackData);
+                }
+                else
+                {
+                    model = _currentControllerEntityModel;
+                }
+            }
             // A response arriving before any read has set the model is dropped.
-            if (_currentControllerEntityModel == null)
+            if (model == null)
             {
                 return;
             }
@@ -142,7 +165,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
                     isError = false;
                 }
 
-                var internalListOfPropertyDetailsModels = _currentControllerEntityModel.ListOfPropertyDetailsModel;
+                var internalListOfPropertyDetailsModels = model.ListOfPropertyDetailsModel;
                 // Matches on property id alone; if the model lists the same id twice, only the
                 // first entry gets the value.
                 var property = internalListOfPropertyDetailsModels.FirstOrDefault(x => x.BacnetPropertyId == (long)bacnetProperty.PropertyId);
@@ -155,7 +178,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
 
             // The event receives a copy, so subscribers never hold the live model that later
             // responses overwrite.
-            var copy = _currentControllerEntityModel.Copy();
+            var copy = model.Copy();
             ///
             /// Get only properties that have been read from the controller
             /// 
