@@ -349,7 +349,8 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
                                         PropertyId = entityPropertyModel.BacnetPropertyId.ToUInt(),
                                         ParentBacnetObjectType = objectType,
                                         ParentObjectInstanceId = controllerId,
-                                        Value = entityPropertyModel.Value.ToString()
+                                        Value = entityPropertyModel.Value.ToString(),
+                                        ArrayIndex = entityPropertyModel.ArrayIndex
                                     };
 
             List<BacnetProperty> listOfBacnetPropertyToWrite = new List<BacnetProperty>() { bacnetProperty };
