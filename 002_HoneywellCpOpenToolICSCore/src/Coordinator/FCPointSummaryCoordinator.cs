@@ -436,7 +436,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.Coordinator
                 }
                 else if ((positionType & PositionType.Input) != 0)
                 {
-                    idsToExclude = this._pointGroupService.GetByOutputDataPointId(selectedOutputPointId).InputDataPointIds.ToList();
+                    idsToExclude = this._pointGroupService.GetByOutputDataPointId(selectedOutputPointId)?.InputDataPointIds.ToList() ?? new List<int>();
                 }
 
                 if (existingDataPointPositionIds != null)
