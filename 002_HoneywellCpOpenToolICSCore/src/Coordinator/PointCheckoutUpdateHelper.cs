@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Honeywell.CPOpen.Tool.ICS.Core.Interfaces;
@@ -26,11 +27,10 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.Coordinator
         private readonly PointPropertiesUpdaterToBoth<T> _pointPropertiesUpdaterToBoth;
 
         /// <summary>
-        /// The controller acknowledges writes without naming the property, so the latest
-        /// controller write and whether it also goes to the database are kept here.
+        /// The controller acknowledges writes without naming the property, so each controller
+        /// write still awaiting its acknowledgement is kept here, in call order.
         /// </summary>
-        private EntityPropertyModel _pendingControllerProperty;
-        private bool _isPendingWriteToBoth;
+        private readonly Queue<EntityPropertyModel> _pendingControllerProperties = new Queue<EntityPropertyModel>();
 
         public event EventHandler<EventArgs<WriteResult>> PointPropertyUpdated;
 
@@ -77,9 +77,11 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.Coordinator
                 return writeResult;
             }
 
-            _pendingControllerProperty = entityPropertyModel;
-            _isPendingWriteToBoth = !ControllerOnlyPropertyIds.Contains(entityPropertyModel.BacnetPropertyId);
-            if (_isPendingWriteToBoth)
+            lock (_pendingControllerProperties)
+            {
+                _pendingControllerProperties.Enqueue(entityPropertyModel);
+            }
+            if (!ControllerOnlyPropertyIds.Contains(entityPropertyModel.BacnetPropertyId))
             {
                 _pointPropertiesUpdaterToBoth.Update(pointEntityCommon, entityPropertyModel);
             }
@@ -115,7 +117,16 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.Coordinator
         /// </summary>
         private void OnControllerWriteCompleted(object sender, EventArgs<WriteResult> e)
         {
-            if (_isPendingWriteToBoth)
+            EntityPropertyModel pendingControllerProperty;
+            lock (_pendingControllerProperties)
+            {
+                if (_pendingControllerProperties.Count == 0)
+                {
+                    return;
+                }
+                pendingControllerProperty = _pendingControllerProperties.Dequeue();
+            }
+            if (!ControllerOnlyPropertyIds.Contains(pendingControllerProperty.BacnetPropertyId))
             {
                 _pointPropertiesUpdaterToBoth.ControllerWriteCompletedHandler(sender, e);
                 return;
@@ -124,7 +135,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.Coordinator
             var writeResult = new WriteResult
             {
                 WriteStatusData = e.Value.WriteStatusData,
-                EntityPropertyModel = e.Value.EntityPropertyModel ?? _pendingControllerProperty
+                EntityPropertyModel = e.Value.EntityPropertyModel ?? pendingControllerProperty
             };
             OnPointPropertyUpdated(this, new EventArgs<WriteResult>(writeResult));
         }

@@ -1,5 +1,6 @@
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Enums;
 using System;
+using System.Collections.Generic;
 using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services;
 using Honeywell.CpOpen.Tool.ICS.Core.Model;
 using Honeywell.CPOpen.Tool.ICS.Interfaces.Common.Model;
@@ -32,6 +33,11 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.Coordinator
         private PointEntityCommon _pointEntityCommon;
         private EntityPropertyModel _entityPropertyModel;
 
+        /// <summary>
+        /// Point and property of each Update call still awaiting its controller write result, in call order.
+        /// </summary>
+        private readonly Queue<Tuple<PointEntityCommon, EntityPropertyModel>> _pendingUpdates = new Queue<Tuple<PointEntityCommon, EntityPropertyModel>>();
+
         public PointPropertiesUpdaterToBoth(PointPropertiesUpdaterToDatabase<T> pointPropertiesUpdaterToDatabase, PointPropertiesUpdaterToController pointPropertiesUpdaterToController)
         {
             _pointPropertiesUpdaterToDatabase = pointPropertiesUpdaterToDatabase;
@@ -48,13 +54,24 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.Coordinator
         internal void ControllerWriteCompletedHandler(object sender, EventArgs<WriteResult> e)
         {
             var writeResult = new WriteResult();
+            var pointEntityCommon = _pointEntityCommon;
+            var entityPropertyModel = _entityPropertyModel;
+            lock (_pendingUpdates)
+            {
+                if (_pendingUpdates.Count > 0)
+                {
+                    var pending = _pendingUpdates.Dequeue();
+                    pointEntityCommon = pending.Item1;
+                    entityPropertyModel = pending.Item2;
+                }
+            }
             // The database is only changed when the device reports success, so the database does
             // not show a value the device rejected.
             if (e.Value.WriteStatusData == WriteStatus.Success)
             {
-                // Uses the values kept by the most recent Update call, and its result replaces the
+                // Uses the values kept by the Update call this result belongs to, and its result replaces the
                 // device result that is raised.
-                writeResult = _pointPropertiesUpdaterToDatabase.Update(_pointEntityCommon, _entityPropertyModel);
+                writeResult = _pointPropertiesUpdaterToDatabase.Update(pointEntityCommon, entityPropertyModel);
             }
             else
             {
@@ -77,8 +94,12 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.Coordinator
         {
             // Stored before the device write starts, so they are in place when the completion
             // event fires.
-            _pointEntityCommon = pointEntityCommon;
-            _entityPropertyModel = entityPropertyModelToBeUpdated;
+            lock (_pendingUpdates)
+            {
+                _pointEntityCommon = pointEntityCommon;
+                _entityPropertyModel = entityPropertyModelToBeUpdated;
+                _pendingUpdates.Enqueue(Tuple.Create(pointEntityCommon, entityPropertyModelToBeUpdated));
+            }
             _pointPropertiesUpdaterToController.Update(pointEntityCommon, entityPropertyModelToBeUpdated);
         }
     }
