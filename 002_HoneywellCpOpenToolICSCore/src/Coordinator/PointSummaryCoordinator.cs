@@ -430,7 +430,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.Coordinator
                 pointType == (int)DbPointType.Accumulator) {
                     var rule = point.ListOfPropertyDetailsModel.FirstOrDefault(prop => prop.Name == "OutOfService");
                     bool value = false;
-                    if (rule != null && bool.TryParse(rule.Value.ToString(), out value)) {
+                    if (rule != null && bool.TryParse(rule.Value?.ToString(), out value)) {
                         return PointDataConverter.GetMode(value)  == Mode.Manual;
                     }
                 }
