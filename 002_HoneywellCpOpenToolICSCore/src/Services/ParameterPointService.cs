@@ -39,7 +39,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
         /// <returns>Whether the entity was deleted or not</returns>
         public override bool Delete(int id)
         {
-            // InputDataPointIds is stored as a JSON int array such as "[3,7,12]". These four
+            // InputParameterPointIds is stored as a JSON int array such as "[3,7,12]". These four
             // patterns match the id as first, last, middle or only element, so deleting id 7 does
             // not also match 17 or 70.
             var leftTemplate = "[" + id + ",";
@@ -47,16 +47,16 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
             var centerTemplate = "," + id + ",";
             var fullTemplate = "[" + id + "]";
             _dataPointGroupsRepository.NewQuery();
-            _dataPointGroupsRepository.Where(dg => dg.InputDataPointIds.Contains(leftTemplate) || dg.InputDataPointIds.Contains(rightTemplate) || dg.InputDataPointIds.Contains(centerTemplate) || dg.InputDataPointIds == fullTemplate);
+            _dataPointGroupsRepository.Where(dg => dg.InputParameterPointIds.Contains(leftTemplate) || dg.InputParameterPointIds.Contains(rightTemplate) || dg.InputParameterPointIds.Contains(centerTemplate) || dg.InputParameterPointIds == fullTemplate);
             foreach (var item in _dataPointGroupsRepository.ToList())
             {
                 // A copy of the current values is kept because Update receives both the changed
                 // entity and its previous state.
                 var oldDataPointGroup = new DataPointGroup { Id = item.Id, ControllerId = item.ControllerId, ControlLoopId = item.ControlLoopId, InputDataPointIds = item.InputDataPointIds, InputParameterPointIds = item.InputParameterPointIds, OutputDataPointId = item.OutputDataPointId, PlantId = item.PlantId, ProjectId = item.ProjectId };
-                var inputDataPointIdsList = JsonConvert.DeserializeObject<List<int>>(item.InputDataPointIds);
+                var inputDataPointIdsList = JsonConvert.DeserializeObject<List<int>>(item.InputParameterPointIds);
                 // Only the first occurrence is removed; "[7]" becomes "[]".
                 inputDataPointIdsList.Remove(id);
-                item.InputDataPointIds = JsonConvert.SerializeObject(inputDataPointIdsList);
+                item.InputParameterPointIds = JsonConvert.SerializeObject(inputDataPointIdsList);
                 _dataPointGroupsRepository.Update(item, oldDataPointGroup);
             }
 
