@@ -123,6 +123,10 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
             // Counters are adjusted before the base delete, so a failed delete still leaves them
             // changed.
             var sooDal = Repository.Get(id);
+            if (sooDal == null)
+            {
+                return false;
+            }
             var overviewDataModel = _overviewDataService.GetByProjectId(sooDal.ProjectId);
             if (overviewDataModel != null)
             {
