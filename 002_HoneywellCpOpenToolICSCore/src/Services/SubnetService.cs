@@ -45,8 +45,8 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
             Repository.NewQuery();
 
             // The subnet named VIRTUALSUBNET, in any letter case, is left out; ordering is applied
-            // after Skip and Take, so it only sorts the rows within the page.
-            return ObjectMapper.GetInstance().Map<SubnetCoreModel, Subnet>(Repository.Where(x => x.ProjectId == projectId && x.SubnetName.ToUpper() != "VIRTUALSUBNET".ToUpper()).Skip(pageSize * pageNum).Take(pageSize).OrderBy(OrderByExpression));
+            // before Skip and Take, so pages follow one consistent order.
+            return ObjectMapper.GetInstance().Map<SubnetCoreModel, Subnet>(Repository.Where(x => x.ProjectId == projectId && x.SubnetName.ToUpper() != "VIRTUALSUBNET".ToUpper()).OrderBy(OrderByExpression).Skip(pageSize * pageNum).Take(pageSize));
         }
     }
 }
