@@ -60,10 +60,9 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.ClientAdapter
             {
                 Logger.Info("ChangesetDataUpdater", () => "CloudAdapter : GetCloudProjectList : Start @ :" + TimeProvider.GetCurrentTime());
                 Logger.Debug("Connection", () => string.Format("Connecting to Cloud : Connect Send Request : {0}", TimeProvider.GetCurrentTime()));
-                // Appends to the field itself, so a second call without calling SetCloudUrl again
-                // yields ".../api/Project/api/Project".
-                _url += _cloudListUrlEnding;
-                var responseTask = PrepareJsonClientForCloud(_authToken, null, _url).GetAsync(_url);
+                // Builds the list address from the base URL without changing the stored field.
+                var listUrl = _url + _cloudListUrlEnding;
+                var responseTask = PrepareJsonClientForCloud(_authToken, null, listUrl).GetAsync(listUrl);
                 // Blocks on the task; a non-null exception means the request never got a response,
                 // and it ends in the catch below.
                 var lastException = CustomTaskExceptionHandler.WaitWithExceptionHandling(responseTask);
