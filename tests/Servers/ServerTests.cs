@@ -35,7 +35,7 @@ namespace Tests
             Assert.True(controllers.Save(controller));
             var expired = 0;
             cloud.OnTokenExpired += (s, e) => expired++;
-            // The pull sets the token that the export then uses.
+            // The pull and the export both send the refused token.
             cloud.DownloadLatestVersionFromCloud(_servers.CloudUrl, "not-issued", SampleProject);
 
             cloud.ExportChangesetToStudio(project, SampleProject.ToString(), "not-issued");

@@ -255,6 +255,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync
             };
             try
             {
+                _cloudAdapter.SetAuthToken(token);
                 var changeset = _changesetDataRetriever.GetLatestChangeset(projectId);
 
                 // When there are no local changes, Synced is returned and nothing is sent to the
