@@ -126,7 +126,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
         {
             if (entity != null)
             {
-                MainCache.RemoveByFirst(entity.Id.ToString());
+                MainCache.RemoveByFirst(entity.Guid.ToLower());
             }
         }
 
@@ -178,12 +178,10 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
             }
             foreach (var item in list)
             {
-                // Stops after the first matching tracked change, so at most one property is
-                // removed per call.
+                // Every matching tracked change removes its property from the values.
                 if (GetGuidForEntityId(item.EntityId) == entityGuid && values.Keys.Contains(item.PropertyName))
                 {
                     values.Remove(item.PropertyName);
-                        return;
                 }
             }
         }
