@@ -74,7 +74,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
                 AddToEntityValues<Project, Guid>(x => x.ProjectGuid, changesetItem.EntityId, changesetItem.Values);
                 Boolean isNew = false;
                 // Checking the project is not updated in local DB, if project is new , overview data need to be created
-                if (DataCacheHolder.ProjectCache.Values.Count() == 0)
+                if (string.IsNullOrEmpty(DataCacheHolder.ProjectCache.SwitchToSecond(changesetItem.EntityId.ToString().ToLower())))
                 {
                     isNew = true;
                 }
