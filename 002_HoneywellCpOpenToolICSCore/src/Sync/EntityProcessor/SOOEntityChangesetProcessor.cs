@@ -71,22 +71,21 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
                 switch (changesetItem.Operation)
                 {
                     case Operation.Update: // update the segment guid of soo if segment guid is modified.
-                        // Each cached entry yields its own update carrying its current plant and
-                        // segment, so every copy is handled; with no cached copies the update
-                        // produces nothing.
+                        // Each cached entry yields its own update carrying the incoming values and
+                        // its current plant and segment Guids, so every copy is handled; with no
+                        // cached copies the update produces nothing.
                         foreach (var ex in existingSoos)
                         {
+                            var values = new Dictionary<string, string>(changesetItem.Values);
+                            values["SOOID"] = ex.Guid;
+                            values["PlantID"] = DataCacheHolder.PlantsCache.Values.FirstOrDefault(p => p.Id == ex.PlantId)?.Guid?.ToLower();
+                            values["SegmentID"] = ex.SegmentId.HasValue ? DataCacheHolder.SegmentsCache.Values.FirstOrDefault(s => s.Id == ex.SegmentId)?.Guid?.ToLower() : null;
                             changesetItemsList.Add(new ChangesetItem()
                             {
                                 EntityId = changesetItem.EntityId,
                                 EntityType = changesetItem.EntityType,
                                 Operation = Operation.Update,
-                                Values = new Dictionary<string, string>()
-                                {
-                                    { "SOOID", ex.Guid },
-                                    { "PlantID", ex.PlantId.ToString() },
-                                    { "SegmentID", ex.SegmentId?.ToString() }
-                                }
+                                Values = values
                             });
                         }
 
@@ -96,8 +95,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
                             isDeleted > 0)
                         {
                             // A create that carries IsDeleted greater than zero is handled as an
-                            // update, so it only rewrites segment and plant keys of entries
-                            // already cached under this Guid.
+                            // update of the entries already cached under this Guid.
                             goto case Operation.Update;
                         }
                         // Entries with no segment, an empty segment or the all-zero Guid are
@@ -127,14 +125,14 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync.EntityProcessor
                                     var ex = existingSoos.FirstOrDefault(x => x.SegmentId == segment.Id && x.Guid.ToLower() == changesetItem.EntityId.ToString().ToLower());
 
                                     Guid plantGuid = Guid.Empty;
-                                    if (changesetItem.Values.ContainsKey("PlantID") &&
-                                        !Guid.TryParse(changesetItem.Values["PlantID"], out plantGuid))
+                                    var segmentPlant = DataCacheHolder.PlantsCache.Values.FirstOrDefault(p => p.Id == segment.PlantId);
+                                    if ((segmentPlant == null || !Guid.TryParse(segmentPlant.Guid, out plantGuid)) &&
+                                        changesetItem.Values.ContainsKey("PlantID"))
                                     {
-                                        // When the change carries a PlantID that is not a valid
-                                        // Guid, the plant Guid is taken from the plant owning this
-                                        // segment; First throws if that plant is not cached. When
-                                        // PlantID is absent, plantGuid stays Guid.Empty.
-                                        Guid.TryParse(DataCacheHolder.PlantsCache.Values.Where(p => p.Id == segment.PlantId).First().Guid, out plantGuid);
+                                        // The plant Guid is taken from the plant owning this
+                                        // segment; only when that plant is not cached is the
+                                        // PlantID of the change used.
+                                        Guid.TryParse(changesetItem.Values["PlantID"], out plantGuid);
                                     }
 
                                     var entityId = changesetItem.EntityId;
