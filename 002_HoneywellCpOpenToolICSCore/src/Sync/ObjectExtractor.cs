@@ -74,7 +74,10 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync
                                 // A null value stays null, which suits reference and Nullable
                                 // types; a null meant for a non-nullable value type reaches
                                 // SetValue as null.
-                                v = prop.Value == null ? null : Convert.ChangeType(prop.Value, type);
+                                v = prop.Value == null ? null
+                                    : type == typeof (Guid) ? (object) Guid.Parse(prop.Value)
+                                    : type.IsEnum ? Enum.Parse(type, prop.Value)
+                                    : Convert.ChangeType(prop.Value, type);
                             }
                             
                         }
