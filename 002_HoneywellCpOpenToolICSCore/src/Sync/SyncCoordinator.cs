@@ -97,7 +97,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync
             catch (BaseException ex)
             {
                 // Only BaseException is caught here. Any other exception propagates to the caller.
-                Logger.Fatal("Exception", () => string.Format("Message: {0}\n Stacktrace: {1} at time {2}", ex.InnerException.Message, ex.StackTrace, TimeProvider.GetCurrentTime()));
+                Logger.Fatal("Exception", () => string.Format("Message: {0}\n Stacktrace: {1} at time {2}", (ex.InnerException ?? ex).Message, ex.StackTrace, TimeProvider.GetCurrentTime()));
                 return ExportResult.Fail;
             }
         }
@@ -135,7 +135,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Sync
             }
             catch (BaseException ex)
             {
-                Logger.Fatal("Exception", () => string.Format("Message: {0}\n Stacktrace: {1} at time {2}", ex.InnerException.Message, ex.StackTrace, TimeProvider.GetCurrentTime()));
+                Logger.Fatal("Exception", () => string.Format("Message: {0}\n Stacktrace: {1} at time {2}", (ex.InnerException ?? ex).Message, ex.StackTrace, TimeProvider.GetCurrentTime()));
                 return ImportFileOperationStatus.Failed;
             }
         }
