@@ -24,10 +24,10 @@ namespace TestBacnetStack
             // selects a firmware version.
             _supportedVersions.Add(" 2.2", "2.2");
             _supportedVersions.Add(" 2.1", "2.1");
-            _supportedVersions.Add("1.3", "1.3");
             _supportedVersions.Add("v2.5", "2.5");
             _supportedVersions.Add("v2.6", "2.6");
             _supportedVersions.Add("v2.1", "2.1");
+            _supportedVersions.Add("1.3", "1.3");
         }
 
         public ConfigurationFilesDetails[] Get(string modelName, string version)
@@ -116,8 +116,8 @@ namespace TestBacnetStack
                 _controllerConfigStore = JsonReader();
             }
 
-            // The model name is not trimmed here, unlike in Get and GetFirmwareFile.
-            return _controllerConfigStore.Any(x => x.ModelName == modelName);
+            // The model name is trimmed here, as in Get and GetFirmwareFile.
+            return _controllerConfigStore.Any(x => x.ModelName == modelName?.Trim());
         }
 
         /// <summary>
