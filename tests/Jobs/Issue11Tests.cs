@@ -7,6 +7,11 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
+using Honeywell.CpOpen.Tool.ICS.Core.Model;
+using Honeywell.CPOpen.Tool.ICS.Core.Interfaces;
+using Honeywell.CPOpen.Tool.ICS.Core.Interfaces.Services;
+using Honeywell.CPOpen.Tool.ICS.Core.Sync;
+using Honeywell.CPOpen.Tool.ICS.Presentation.Interfaces;
 using Microsoft.AspNetCore.Builder;
 using SQLite;
 using Tests.Support;
@@ -129,6 +134,18 @@ namespace Tests
             }
         }
 
+        /// <summary>Sets a column of the row with the Guid and records it as a local change to send, as a tracked save does.</summary>
+        private static void Edit(string data, string table, int entityType, string guid, string column, string value)
+        {
+            using (var database = new SQLiteConnection(Path.Combine(data, "files", "Master.db")))
+            {
+                var id = database.ExecuteScalar<int>("select Id from " + table + " where Guid = ?", guid);
+                database.Execute("update " + table + " set " + column + " = ? where Id = ?", value, id);
+                database.Execute("insert into ChangeTracking (EntityId, EntityType, PropertyName, Operation, PropertyNewValue, ProjectId) " +
+                    "select Id, ?, ?, 1, ?, ProjectId from " + table + " where Id = ?", entityType, column, value, id);
+            }
+        }
+
         [Fact]
         public void Job8_the_project_list_shows_name_last_sync_and_marks_the_open_project()
         {
@@ -232,6 +249,9 @@ namespace Tests
         {
             var phone = _cloud.TwoProjects();
             var other = _cloud.TwoProjects();
+            // The other device also sends a changed sequence text (SOO) and controller description (Controller).
+            Edit(other, "SOO", 12, "33cac8d7-8668-5233-885c-6663a223fe4c", "Text", "Supply fan starts 30 s after the damper opens");
+            Edit(other, "Controller", 3, "ceaffca6-1c98-5c15-837d-ed7a8db27cee", "ControllerDescription", "Boiler plant controller, room B2");
             Phone.Run(other, null, Phone.Commands(Open(0), "tab 1", "click plantControllerLayout#1", "check checkbox_installed_network",
                 "text edittxt_network Patched to switch 3", "back", "menu home", "click projectlayout", "click optionMenu#0", "menu sync",
                 "item importSourcesListView 0", "wait 2000"));
@@ -244,6 +264,39 @@ namespace Tests
             var checklist = Phone.Last(output);
             Assert.Contains("checkbox_installed_network CheckBox \"Network installed\" [x]", checklist);
             Assert.Contains("edittxt_network EditText \"Patched to switch 3\"", checklist);
+            var sequences = Phone.Run(phone, null, "tab 3", "click plantControllerLayout", "wait 1000", "item plantList 0/1", "wait 1000");
+            Assert.Contains("soo_description_textview=\"Supply fan starts 30 s after the damper opens\"", Phone.Last(sequences));
+            Assert.Equal(1, Count(phone, "select count(*) from Controller where ControllerDescription = ?", "Boiler plant controller, room B2"));
+        }
+
+        [Fact]
+        public void Job13_local_edits_of_two_properties_of_a_controller_survive_the_update_to_the_pushed_version()
+        {
+            var sample = Guid.Parse("9ea57b83-f704-53a0-866f-2938fb20db14");
+            var cloud = TestApp.Create<ICloudSyncCoordinator>();
+            var controllers = TestApp.Create<IControllerService>();
+            var token = (string)_servers.SignIn(Phone.Email)["access_token"];
+            ControllerCoreModel Ahu(int project) => controllers.GetFiltered(new ControllerSearchParameters { ProjectId = project }).Single(c => c.InstanceNumber == 1001);
+
+            var device = TestApp.OpenNewDatabase();
+            var ahu = Ahu(cloud.DownloadAllFromCloud(_servers.CloudUrl, token, sample).Id);
+            ahu.ControllerName = "AHU-1 Roof";
+            ahu.ControllerDescription = "Roof air handler";
+            Assert.True(controllers.Save(ahu));
+            TestApp.OpenNewDatabase();
+            var otherProject = cloud.DownloadAllFromCloud(_servers.CloudUrl, token, sample).Id;
+            var other = Ahu(otherProject);
+            other.ControllerDescription = "Air handler in the plant room";
+            Assert.True(controllers.Save(other));
+            Assert.NotEqual(ExportResult.Fail, cloud.ExportChangesetToStudio(otherProject, sample.ToString(), token).Result);
+            TestApp.Create<IDatabaseSetupHandler>().Initialise(device);
+
+            var update = cloud.DownloadLatestVersionFromCloud(_servers.CloudUrl, token, sample);
+
+            Assert.True(update.IsCompleted, string.Join("; ", update.ErrorMessages));
+            var kept = controllers.GetById(ahu.Id);
+            Assert.Equal("AHU-1 Roof", kept.ControllerName);
+            Assert.Equal("Roof air handler", kept.ControllerDescription);
         }
 
         [Fact]
@@ -271,12 +324,16 @@ namespace Tests
 
             var output = Phone.Run(data, null, Phone.Commands(Open(0), "tab 1", "click plantControllerLayout", "check checkbox_installed_controller",
                 "text edittxt_controller Mounted in plant room", "back", "menu home", "click projectlayout", "click optionMenu#0", "menu sync",
+                "pref CloudUrl http://127.0.0.1:9", "item importSourcesListView 0", "wait 2000", "click close_sync_button", "pref CloudUrl " + _cloud.CloudUrl,
                 "item importSourcesListView 0", "wait 2000"));
             var second = Phone.Run(_cloud.SignedIn(), null, Phone.Commands("click importLayout", "item importSourcesListView 0", "wait 500",
                 "item cloudProjectsListView 0", "wait 2000", "click continueButton", "back", "menu home", Open(0), "tab 1", "click plantControllerLayout"));
 
             Assert.Contains("== ImportProjectSourceActivity", Phone.After(output, "menu sync"));
             Assert.Contains("Toolbar \"Sync project\"", Phone.After(output, "menu sync"));
+            // A first sync that cannot reach the cloud shows its failure; the second shows its own result, not that failure again.
+            Assert.Contains("dialogContent TextView \"Connection with the cloud failed\"", Phone.After(output, "wait 2000"));
+            Assert.DoesNotContain("Connection with the cloud failed", Phone.Last(output));
             Assert.Contains("dialogContent TextView \"Sync complete\"", Phone.Last(output));
             Assert.Equal(0, Count(data, "select count(*) from ChangeTracking"));
             var checklist = Phone.Last(second);
@@ -320,13 +377,19 @@ namespace Tests
             var data = _cloud.TwoProjects();
 
             var output = Phone.Run(data, null, Phone.Commands(Open(0), "tab 1", "menu action_import", "item importSourcesListView 0", "click binariesImportButton",
-                "item binariesSubnetListView 0", "item plantsExpandableListView 1", "item plantsExpandableListView 1/2", "click plantsDoneButton",
+                "item binariesSubnetListView 0", "item plantsExpandableListView 1", "item plantsExpandableListView 1/2", "item plantsExpandableListView 1/1",
+                "item plantsExpandableListView 1/2", "click plantsDoneButton",
                 "click binariesImportButton", "wait 1000", "click continueButton", "item binariesSubnetListView 0", "check IsSelectedCheckBox",
                 "click plantsDoneButton", "click binariesImportButton", "wait 1000"));
 
             Assert.Contains("binariesSourceTextView TextView \"Source: Cloud\"", Phone.After(output, "item importSourcesListView 0"));
             Assert.Contains("-- toast \"Select the controllers whose binaries to import.\"", Phone.After(output, "click binariesImportButton"));
             Assert.Contains("[1/2] CheckBox[x] ItemNameTextView=\"FCU-1\"", Phone.After(output, "item plantsExpandableListView 1/2"));
+            // Channel 2 shows checked once its only controller is; a tap on it clears them both.
+            Assert.Contains("[1/1] CheckBox[x] ItemNameTextView=\"Channel 2\"", Phone.After(output, "item plantsExpandableListView 1/2"));
+            var cleared = Phone.After(output, "item plantsExpandableListView 1/1");
+            Assert.Contains("[1/1] CheckBox[ ] ItemNameTextView=\"Channel 2\"", cleared);
+            Assert.Contains("[1/2] CheckBox[ ] ItemNameTextView=\"FCU-1\"", cleared);
             Assert.Contains("information TextView \"There are no binaries for the selected controllers.\"", Phone.After(output, "wait 1000"));
             Assert.Contains("binariesSelectedCountTextView TextView \"2 controllers selected\"", Phone.After(output, "click plantsDoneButton", 2));
             Assert.Contains("information TextView \"The binaries were imported.\"", Phone.Last(output));

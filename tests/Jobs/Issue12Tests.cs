@@ -39,19 +39,27 @@ namespace Tests
         /// </summary>
         private string RunOnSite(string data, params object[] parts)
         {
-            var devices = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "devices.json")));
-            var list = (JArray)devices["devices"];
-            foreach (var (instance, name) in new[] { (2010, "VAV-3"), (2011, "VAV-4") })
+            return RunOnNetwork(data, list =>
             {
-                var device = (JObject)list.First(d => (int)d["instance"] == 2001).DeepClone();
-                device["instance"] = instance;
-                device["properties"]["77"] = name;
-                device["properties"]["372"] = "6f1c2a9e-3b4d-4e5f-8a7b-1c2d3e4f5a" + instance % 100;
-                list.Add(device);
-            }
-            var vav2 = list.First(d => (int)d["instance"] == 2003);
-            vav2["online"] = true;
-            vav2["port"] = 47809;
+                foreach (var (instance, name) in new[] { (2010, "VAV-3"), (2011, "VAV-4") })
+                {
+                    var device = (JObject)list.First(d => (int)d["instance"] == 2001).DeepClone();
+                    device["instance"] = instance;
+                    device["properties"]["77"] = name;
+                    device["properties"]["372"] = "6f1c2a9e-3b4d-4e5f-8a7b-1c2d3e4f5a" + instance % 100;
+                    list.Add(device);
+                }
+                var vav2 = list.First(d => (int)d["instance"] == 2003);
+                vav2["online"] = true;
+                vav2["port"] = 47809;
+            }, parts);
+        }
+
+        /// <summary>Runs on the simulated controllers as the change leaves them.</summary>
+        private string RunOnNetwork(string data, Action<JArray> change, params object[] parts)
+        {
+            var devices = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "devices.json")));
+            change((JArray)devices["devices"]);
             var file = Path.Combine(data, "..", Path.GetFileName(data) + ".devices.json");
             File.WriteAllText(file, devices.ToString());
             Environment.SetEnvironmentVariable(SimulatedBacnetNetwork.DevicesFileVariable, file);
@@ -123,6 +131,14 @@ namespace Tests
             Assert.Contains(Offline + "unitary" + Row("VAV-2"), found);
             Assert.Contains(Online + "plant" + Row("Boiler Controller"), found);
             Assert.Contains(Online + "unitary" + Row("FCU-1"), found);
+        }
+
+        [Fact]
+        public void Job22_leaving_Home_during_the_discovery_delay_does_not_stop_the_app()
+        {
+            var output = Run(Phone.WithProject(_servers), "tab 1", "menu action_streamline", "back", "wait 3000");
+
+            Assert.DoesNotContain("!! the app stopped", output);
         }
 
         [Fact]
@@ -239,7 +255,8 @@ namespace Tests
             var data = Phone.WithProject(_servers);
 
             var output = RunOnSite(data, "tab 1", "menu action_streamline", "wait 3000", "item networkViewExpandableListView 0",
-                "click unitaryThreeDotsMenuLayout#1", "menu uid_mapping_sub_menu", "click uidMappingMapButton", "text uidMappingSearchEditText vav-4",
+                "click unitaryThreeDotsMenuLayout#1", "menu uid_mapping_sub_menu", "click uidMappingMapButton", "click rdoMapController#1",
+                "text uidMappingSearchEditText vav-3", "click uidMappingMapButton#0", "text uidMappingSearchEditText", "text uidMappingSearchEditText vav-4",
                 "click rdoMapController#0", "click uidMappingMapButton", "click unitaryThreeDotsMenuLayout#1", "menu properties_sub_menu");
 
             var dialog = Phone.After(output, "menu uid_mapping_sub_menu");
@@ -248,6 +265,10 @@ namespace Tests
             Assert.Contains("txtControllerNameValue=\"VAV-3\" txtdeviceInstance=\"Device instance\" txtDvInstanceValue=\"2010\"", dialog);
             Assert.Contains("txtControllerNameValue=\"VAV-4\" txtdeviceInstance=\"Device instance\" txtDvInstanceValue=\"2011\"", dialog);
             Assert.Contains("-- toast \"Choose the controller to map.\"", Phone.After(output, "click uidMappingMapButton", 1));
+            Assert.Contains("[1] rdoMapController[x] txtControllerNameValue=\"VAV-4\"", Phone.After(output, "click rdoMapController#1"));
+            // A new search drops the pick, so Map neither stops the app nor maps a controller the user did not pick.
+            Assert.Contains("-- toast \"Choose the controller to map.\"", Phone.After(output, "click uidMappingMapButton#0"));
+            Assert.Contains("uidMappingListView ListView 2 rows", Phone.After(output, "text uidMappingSearchEditText"));
             Assert.Contains("uidMappingListView ListView 1 rows\n    [0] rdoMapController[ ] txtControllerNameValue=\"VAV-4\"", Phone.After(output, "text uidMappingSearchEditText vav-4"));
             Assert.DoesNotContain("uidMappingTitle", Phone.After(output, "click uidMappingMapButton", 2));
             Assert.Contains("txtUniqueId TextView \"6f1c2a9e-3b4d-4e5f-8a7b-1c2d3e4f5a11\"", Phone.Last(output));
@@ -273,7 +294,13 @@ namespace Tests
                 File.Copy(file, Path.Combine(project, "FCU-1", Path.GetFileName(file)));
             }
 
-            var output = Run(data, "tab 1", "click plantThreeDotsMenuLayout#0", "menu download_favorite_sub_menu", "click continueButton",
+            // AHU-1 reports a 2.1 firmware whose text also holds "1.3", and its model name padded.
+            var output = RunOnNetwork(data, list =>
+            {
+                var ahuController = list.First(d => (int)d["instance"] == 1001);
+                ahuController["properties"]["44"] = "v2.1.3";
+                ahuController["properties"]["70"] = "CP-IPC ";
+            }, "tab 1", "click plantThreeDotsMenuLayout#0", "menu download_favorite_sub_menu", "click continueButton",
                 "menu action_streamline", "wait 3000", "click plantThreeDotsMenuLayout#0", "menu download_favorite_sub_menu", "wait 5000",
                 "click continueButton", "click plantThreeDotsMenuLayout#1", "menu download_favorite_sub_menu", "click continueButton",
                 "item networkViewExpandableListView 1", "click unitaryThreeDotsMenuLayout#0", "menu download_favorite_sub_menu");

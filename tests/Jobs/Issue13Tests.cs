@@ -264,6 +264,7 @@ namespace Tests
             var noEnrollment = Phone.After(output, "click txt_apCheckBoxPropertyName#1", 2);
             Assert.Contains("cb_apCheckBoxPropertyValue[ ](disabled) txt_apCheckBoxPropertyName=\"Elapsed time\"", noEnrollment);
             Assert.Contains("Toolbar \"Occupied\"", noEnrollment);
+            Assert.Contains("spinner_advanced_property_value=\"\"On (1)\"\" tv_label=\"Relinquish default\"", noEnrollment);
             Assert.Contains("Toolbar \"Supply Fan\"", Phone.Last(output));
             Assert.DoesNotContain("Elapsed time", Phone.Last(output));
         }
