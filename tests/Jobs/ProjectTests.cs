@@ -24,15 +24,15 @@ namespace Tests
     /// of it under new ids, "Riverside Clinic" (its air handler named "RTU-1 Controller"). Data
     /// folders signed in against them, and with both projects imported, are made once.
     /// </summary>
-    public sealed class Issue11Servers : IDisposable
+    public sealed class TwoProjectServers : IDisposable
     {
         private readonly WebApplication _app;
         private string _signedIn;
         private string _twoProjects;
 
-        public Issue11Servers()
+        public TwoProjectServers()
         {
-            var data = Path.Combine(Path.GetTempPath(), "ics-issue11-" + Guid.NewGuid().ToString("N"));
+            var data = Path.Combine(Path.GetTempPath(), "ics-two-projects-" + Guid.NewGuid().ToString("N"));
             var sample = Path.Combine(AppContext.BaseDirectory, "data", "sample");
             foreach (var file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
             {
@@ -101,11 +101,11 @@ namespace Tests
 
     /// <summary>
     /// Projects on the device, from the cloud and from Studio, driven through the stand-in device:
-    /// the cloud jobs against Issue11Servers, the Studio jobs against TestServers' Studio, whose
+    /// the cloud jobs against TwoProjectServers, the Studio jobs against TestServers' Studio, whose
     /// open project is the sample.
     /// </summary>
     [Collection(AppCollection.Name)]
-    public class Issue11Tests : IClassFixture<TestServers>, IClassFixture<Issue11Servers>
+    public class ProjectTests : IClassFixture<TestServers>, IClassFixture<TwoProjectServers>
     {
         /// <summary>Opens the project of row N from Home with the drawer open, and comes back to Home.</summary>
         private static string[] Open(int row) => new[] { "click projectlayout", "item list " + row, "click menu_check", "back", "back" };
@@ -118,9 +118,9 @@ namespace Tests
         };
 
         private readonly TestServers _servers;
-        private readonly Issue11Servers _cloud;
+        private readonly TwoProjectServers _cloud;
 
-        public Issue11Tests(TestServers servers, Issue11Servers cloud)
+        public ProjectTests(TestServers servers, TwoProjectServers cloud)
         {
             _servers = servers;
             _cloud = cloud;

@@ -11,7 +11,7 @@ namespace Tests
     /// Occupied Mode and Start-up, the outputs Cooling Valve (AO) and Supply Fan (BO).
     /// </summary>
     [Collection(AppCollection.Name)]
-    public class Issue14Tests : IClassFixture<TestServers>
+    public class FunctionalCheckoutTests : IClassFixture<TestServers>
     {
         /// <summary>Opens the segment Start-up of AHU-1 before the controllers are discovered.</summary>
         private static readonly string[] OpenStartUp = { "tab 3", "click plantControllerLayout", "wait 1000", "item plantList 0/1", "wait 1000" };
@@ -24,7 +24,7 @@ namespace Tests
 
         private readonly TestServers _servers;
 
-        public Issue14Tests(TestServers servers)
+        public FunctionalCheckoutTests(TestServers servers)
         {
             _servers = servers;
         }

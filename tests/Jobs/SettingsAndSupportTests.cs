@@ -9,7 +9,7 @@ namespace Tests
 {
     /// <summary>Settings and support (jobs 55-60), driven through the stand-in device.</summary>
     [Collection(AppCollection.Name)]
-    public class Issue15Tests : IClassFixture<TestServers>
+    public class SettingsAndSupportTests : IClassFixture<TestServers>
     {
         /// <summary>Opens the controller AHU-1's points after a discovery, overrides Pump to On and leaves the points.</summary>
         private static readonly string[] OverridePumpAndLeave =
@@ -20,7 +20,7 @@ namespace Tests
 
         private readonly TestServers _servers;
 
-        public Issue15Tests(TestServers servers)
+        public SettingsAndSupportTests(TestServers servers)
         {
             _servers = servers;
         }

@@ -10,14 +10,14 @@ namespace Tests
     /// project imported from the cloud, with the simulated controllers answering.
     /// </summary>
     [Collection(AppCollection.Name)]
-    public class Issue13Tests : IClassFixture<TestServers>
+    public class SiteAndPointCheckoutTests : IClassFixture<TestServers>
     {
         // The BACnet objects tab, after "Discover all" brought the controllers online: AHU-1's points.
         private static readonly string[] AhuPoints = { "tab 2", "menu action_streamline", "wait 2000", "click plantControllerLayout#0", "wait 1000" };
 
         private readonly TestServers _servers;
 
-        public Issue13Tests(TestServers servers)
+        public SiteAndPointCheckoutTests(TestServers servers)
         {
             _servers = servers;
         }

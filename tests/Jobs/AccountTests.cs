@@ -14,13 +14,13 @@ namespace Tests
     /// stand-in device.
     /// </summary>
     [Collection(AppCollection.Name)]
-    public class Issue10Tests : IClassFixture<TestServers>
+    public class AccountTests : IClassFixture<TestServers>
     {
         private const string Unauthorized = "Unauthorized access. You are not authorized to access the project.";
 
         private readonly TestServers _servers;
 
-        public Issue10Tests(TestServers servers)
+        public AccountTests(TestServers servers)
         {
             _servers = servers;
         }

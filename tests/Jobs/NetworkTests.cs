@@ -16,14 +16,14 @@ namespace Tests
     /// FCU-1 2002, whose system status is "download required").
     /// </summary>
     [Collection(AppCollection.Name)]
-    public class Issue12Tests : IClassFixture<TestServers>
+    public class NetworkTests : IClassFixture<TestServers>
     {
         private const string Online = "onlineStatusImageView=@drawable/OnlineStatus ";
         private const string Offline = "onlineStatusImageView=@drawable/OfflineStatus ";
 
         private readonly TestServers _servers;
 
-        public Issue12Tests(TestServers servers)
+        public NetworkTests(TestServers servers)
         {
             _servers = servers;
         }
