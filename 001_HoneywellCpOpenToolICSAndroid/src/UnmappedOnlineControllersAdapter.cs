@@ -114,8 +114,6 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             set { _savedPosition = value; }
         }
 
-        private int _defaultPosition = -1;
-
         ControllerViewModel _offlineController;
 
         /// <summary>
@@ -206,13 +204,12 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         }
 
         /// <summary>
-        /// The default position is worked out again for the new list, and the filter is given the
-        /// same list so filtering works on the current data.
+        /// The filter is given the same list so filtering works on the current data; the default
+        /// position is worked out on each bind.
         /// </summary>
         public void SetControllerList(List<ControllerViewModel> list)
         {
             _controllerList = list;
-            _defaultPosition = GetDefaultPosition();
 
             if (_filter != null)
             {
