@@ -136,20 +136,29 @@ namespace Honeywell.CpOpen.Tool.ICS.Android.Adapter.AdvancedProperties
 			{
 				var item = _data[position];
 
-				// Only the types below are bound here; Dropdown, EventState, TextField,
-				// StatusFlags, OutOfService, EnableAlarm and Coselection rows reach the
-				// default and throw, even though OnCreateViewHolder builds views for them.
+				// Each type that OnCreateViewHolder builds a view for is bound here; a row whose
+				// holder has no event-enrollment form gets the base one, which clears the row.
 				switch (item.Type)
 				{
 					//for acked type
 					case AdvancedPropertyType.Acked:
+					case AdvancedPropertyType.EventState:
 						(holder as APEvendAndAckedViewHolder).SetData(item, this._pointCheckoutBase);
 						break;
 
 					//for label and readonley properties type
 					case AdvancedPropertyType.StaticText:
 					case AdvancedPropertyType.Unit:
+					case AdvancedPropertyType.OutOfService:
 						(holder as APLabelViewHolder).SetData(item, this._pointCheckoutBase);
+						break;
+
+					case AdvancedPropertyType.Dropdown:
+					case AdvancedPropertyType.TextField:
+					case AdvancedPropertyType.StatusFlags:
+					case AdvancedPropertyType.EnableAlarm:
+					case AdvancedPropertyType.Coselection:
+						(holder as APBaseViewHolder).SetData(item, this._pointCheckoutBase);
 						break;
 
 					//for high low limit type
