@@ -8,6 +8,7 @@ using Honeywell.CPOpen.Tool.ICS.Presentation.Enums;
 using Honeywell.CPOpen.Tool.ICS.Presentation.Interfaces;
 using Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels;
 using Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels.AdvancedProperty;
+using Honeywell.CPOpen.Tool.ICS.Presentation.ViewModels.ItemModel;
 using System;
 using GalaSoft.MvvmLight.Helpers;
 using Honeywell.CpOpen.Tool.ICS.Android.UserControls;
@@ -31,6 +32,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         #region private variables
 
         private PointCheckoutBase _pointViewModel;
+        private EventEnrollmentBase _enrollmentViewModel;
         #endregion
         public APEvendAndAckedViewHolder(View itemView) : base(itemView)
         {
@@ -59,6 +61,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         {
             base.SetData(template, pointViewModel, action);
             _pointViewModel = pointViewModel;
+            _enrollmentViewModel = null;
             _action = action;
             _bindingPropertyName = template.PropertyName;
             // Bindings are cleared before any rebinding so a recycled row does not keep updating
@@ -114,12 +117,14 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         }
 
         /// <summary>
-        /// Same setup for event-enrollment view models. _pointViewModel is not assigned here, so
-        /// UpdatePresenterValue uses whatever point view model the row was last given.
+        /// Same setup for event-enrollment view models; UpdatePresenterValue then compares
+        /// against the enrollment's transition events.
         /// </summary>
         public override void SetData(AdvancedPropertyTemplate template, EventEnrollmentBase pointViewModel, Action<string, dynamic> action = null)
         {
             base.SetData(template, pointViewModel, action);
+            _pointViewModel = null;
+            _enrollmentViewModel = pointViewModel;
             _action = action;
             _bindingPropertyName = template.PropertyName;
             _bindingSwitchOne = null;
@@ -170,11 +175,12 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
         // Update presenter
         private void UpdatePresenterValue(object sender, EventArgs args)
         {
-            // The check compares against EventEnable on every row, even when the bound property is
-            // acked transitions, and raises the action only when the changed box differs. The
-            // other two flags are taken from the model, as a box not yet updated by its binding
-            // still shows the old value.
-            var eventEnable = _pointViewModel.EventEnable;
+            // The check compares against EventEnable on every point row, even when the bound
+            // property is acked transitions, and against the transition events on an enrollment
+            // row, and raises the action only when the changed box differs. The other two flags
+            // are taken from the model, as a box not yet updated by its binding still shows the
+            // old value.
+            TransitionFlags eventEnable = _pointViewModel != null ? (TransitionFlags)_pointViewModel.EventEnable : _enrollmentViewModel.TransitionEvents;
             bool toOffNormal = ReferenceEquals(sender, ToOffNormalCheckBox) ? ToOffNormalCheckBox.Checked : eventEnable.ToOffNormal;
             bool toFault = ReferenceEquals(sender, ToFaultCheckBox) ? ToFaultCheckBox.Checked : eventEnable.ToFault;
             bool toNormal = ReferenceEquals(sender, ToNormalCheckBox) ? ToNormalCheckBox.Checked : eventEnable.ToNormal;
