@@ -67,6 +67,9 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             _projectListMessageDialogView = ICSDialogHelper.ProjectDialogView(Activity);
             _messageTitle = _projectListMessageDialogView.FindViewById<TextView>(Resource.Id.commonMessage);
             _checkmarkSelectedButton = _fragmentView.FindViewById<Button>(Resource.Id.menu_check);
+            // Subscribed once, ahead of the switch handler, so a confirm click closes the dialog
+            // of an earlier switch before the new one shows.
+            _checkmarkSelectedButton.Click += (sender, arg) => { _projectListMessageDialogView.Dismiss(); };
 
             // This second call's result is discarded; the dialog used later is the one stored
             // above.
@@ -218,10 +221,6 @@ namespace Honeywell.CpOpen.Tool.ICS.Android
             _messageTitle.Typeface = Typeface.CreateFromAsset(Context.Assets, ContextCompat.GetString(Context, Resource.String.medium_font));
 
             _projectListMessageDialogView.Show();
-            // Adds one more handler to the confirm button on every switch, so the handlers build
-            // up and each later click also dismisses the dialog.
-            _checkmarkSelectedButton.Click += (sender, arg) => { _projectListMessageDialogView.Dismiss(); };
-
         }
 
         private void NavigateToOverview()

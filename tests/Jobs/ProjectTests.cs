@@ -151,7 +151,8 @@ namespace Tests
         {
             var output = Phone.Run(_cloud.TwoProjects(), null, "click projectlayout", "item list 1", "click menu_check", "back", "back", "tab 1",
                 "click plantControllerLayout", "check checkbox_installed_controller", "back", "menu home", "click projectlayout", "click optionMenu#1",
-                "menu sync", "item importSourcesListView 0", "wait 2000", "click close_sync_button", "menu home", "menu home", "menu home", "click projectlayout");
+                "menu sync", "item importSourcesListView 0", "wait 2000", "click close_sync_button", "menu home", "menu home", "menu home", "click projectlayout",
+                "item list 0", "click menu_check", "dialog positive", "item list 1", "click menu_check");
 
             Assert.Contains("textViewProjectList TextView \"Projects (2)\"", output);
             var list = Phone.After(output, "click projectlayout");
@@ -164,7 +165,9 @@ namespace Tests
             var changed = Phone.After(output, "click projectlayout", 2);
             Assert.Contains("[1] IsSelected=@drawable/ic_complete textView2a=\"Riverside Clinic\" lastSyncedDate", changed);
             Assert.Contains("[0] textView2a=\"Sample Building\" status=\"Synced\"", changed);
-            Assert.Contains("[1] IsSelected=@drawable/ic_complete textView2a=\"Riverside Clinic\" status=\"Synced\"", Phone.Last(output));
+            Assert.Contains("[1] IsSelected=@drawable/ic_complete textView2a=\"Riverside Clinic\" status=\"Synced\"", Phone.After(output, "click projectlayout", 3));
+            // A second switch on the same list shows its own message.
+            Assert.Contains("commonMessage TextView \"The chosen project is now open.\"", Phone.Last(output));
         }
 
         [Fact]
