@@ -24,6 +24,7 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
         internal ConcurrentDictionary<int, DateTime> _requestTimeSentMapper;
         internal List<int> _sentRequestsForSingleProperty = new List<int>();
         internal List<BacnetProperty> _sentWriteRequests = new List<BacnetProperty>();
+        private bool _writeStatus = true;
         private Queue<BacnetReadWriteRequest> _requestDataForRPM;
         private List<PointEntityModel> _responseDataForRPM;
         private IQueuedProcessor<BacnetReadWriteRequestCallBackData> _readResponseQueueHandler;
@@ -105,9 +106,6 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
         {
             try
             {
-                // Cleared before the busy check, so results gathered by a read still in progress
-                // are dropped even when this call returns false.
-                _responseDataForRPM = null;
                 // Only one batched read runs at a time: either ids are still awaited or batches
                 // are still queued.
                 if ((_sentRequestsForSingleProperty != null && _sentRequestsForSingleProperty.Count > 0) ||
@@ -136,6 +134,9 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
                 {
                     return false;
                 }
+                // Cleared only once the read goes ahead, so a refused call leaves the results of a
+                // read still in progress.
+                _responseDataForRPM = null;
                 _requestDataForRPM = new Queue<BacnetReadWriteRequest>();
                 var listOfPropertiesToRead = new List<BacnetProperty>();
 
@@ -308,21 +309,37 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
                 }
 
                 var listOfPropertiesToWrite = GetListOfPropertiesToWrite(listOfPointSummaryEntityModel);
-                foreach (var pointEntityModelProperty in listOfPropertiesToWrite)
+                // When no point has a CP_OPEN or HPM property there is nothing to send, so the
+                // completion is raised at once and no timer is started.
+                if (!listOfPropertiesToWrite.Any())
                 {
-                    var bacnetPropertiesRequest = new BacnetReadWriteRequest
-                                                  {
-                                                      DeviceToSendRequest = device,
-                                                      RequestedPropertiesToWrite = new List<BacnetProperty> { pointEntityModelProperty },
-                                                      Callback = WritePointSummaryPropertiesCallBack
-                                                  };
-
-                    _asynchronousBacnetRequestSender.SendWritePropertyRequest(bacnetPropertiesRequest);
-                    // Each property is tracked after sending so the callback can remove it when
-                    // its reply arrives; the timer starts once all writes are sent.
-                    _sentWriteRequests.Add(pointEntityModelProperty);
+                    if (WritePropertyValuesCompleted != null)
+                    {
+                        WritePropertyValuesCompleted(this, new EventArgs<bool>(true));
+                    }
+                    return true;
                 }
-                RestartTimerForWriteProperties(MaxRequestTimeout);
+                // Replies are handled under the same lock, so none is matched before every write
+                // is tracked.
+                lock (LockObject)
+                {
+                    _writeStatus = true;
+                    foreach (var pointEntityModelProperty in listOfPropertiesToWrite)
+                    {
+                        var bacnetPropertiesRequest = new BacnetReadWriteRequest
+                                                      {
+                                                          DeviceToSendRequest = device,
+                                                          RequestedPropertiesToWrite = new List<BacnetProperty> { pointEntityModelProperty },
+                                                          Callback = WritePointSummaryPropertiesCallBack
+                                                      };
+
+                        // Each property is tracked before sending so the callback can remove it
+                        // when its reply arrives; the timer starts once all writes are sent.
+                        _sentWriteRequests.Add(pointEntityModelProperty);
+                        _asynchronousBacnetRequestSender.SendWritePropertyRequest(bacnetPropertiesRequest);
+                    }
+                    RestartTimerForWriteProperties(MaxRequestTimeout);
+                }
                 Logger.Debug("PointSummary", () => "PointSummaryBacnetHandler : WritePropertiesForPoints: End " + TimeProvider.GetCurrentTime());
                 return true;
             }
@@ -563,29 +580,31 @@ namespace Honeywell.CpOpen.Tool.ICS.Core.BacnetHandler
         {
             // Any error in a reply makes the final status false, but it is only reported once all
             // tracked writes have answered.
-            var status = true;
-            foreach (var property in bacnetResponseCallBackData.BacnetProperties)
+            lock (LockObject)
             {
-                if (property.IsError)
+                foreach (var property in bacnetResponseCallBackData.BacnetProperties)
                 {
-                    status = false;
+                    if (property.IsError)
+                    {
+                        _writeStatus = false;
+                    }
+                    // Writes are matched by object type, instance id and property id; a reply with no
+                    // match leaves the pending list as it is.
+                    var request = _sentWriteRequests.Find(p => p.ParentBacnetObjectType == property.ParentBacnetObjectType && p.ParentObjectInstanceId == property.ParentObjectInstanceId && p.PropertyId == property.PropertyId);
+                    if (request != null)
+                    {
+                        _sentWriteRequests.Remove(request);
+                    }
                 }
-                // Writes are matched by object type, instance id and property id; a reply with no
-                // match leaves the pending list as it is.
-                var request = _sentWriteRequests.Find(p => p.ParentBacnetObjectType == property.ParentBacnetObjectType && p.ParentObjectInstanceId == property.ParentObjectInstanceId && p.PropertyId == property.PropertyId);
-                if (request != null)
+                // The status is kept across the replies of the batch, so one failed write makes
+                // the completion false.
+                if (_sentWriteRequests.Count == 0)
                 {
-                    _sentWriteRequests.Remove(request);
-                }
-            }
-            // The completion event uses the status of the last reply only, since status is not
-            // kept across callbacks.
-            if (_sentWriteRequests.Count == 0)
-            {
-                _timeoutTimer.Stop();
-                if (WritePropertyValuesCompleted != null)
-                {
-                    WritePropertyValuesCompleted(this, new EventArgs<bool>(status));
+                    _timeoutTimer.Stop();
+                    if (WritePropertyValuesCompleted != null)
+                    {
+                        WritePropertyValuesCompleted(this, new EventArgs<bool>(_writeStatus));
+                    }
                 }
             }
         }
