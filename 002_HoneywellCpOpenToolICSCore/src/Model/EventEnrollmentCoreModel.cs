@@ -19,7 +19,7 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Model
         public int InstanceId { get; set; }
 
         [PropertyDetails(Source.Controller, IsEditable.Yes, 77)]
-        public int Name { get; set; }
+        public string Name { get; set; }
 
         [PropertyDetails(Source.Controller, IsEditable.Yes, 28)]
         public string Description { get; set; }
