@@ -347,9 +347,14 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
                             });
                         query = query.Where(predicate);
                     }
+                    else if (currentExcludeIds != null && currentExcludeIds.Any())
+                    {
+                        query = query.Where(x => !currentExcludeIds.Contains(x.Id));
+                    }
                     result.AddRange(query.ToList());
                 });
-            return result;
+            // The page is taken from the matches of all the chunks together.
+            return result.Skip(pageNum * pageSize).Take(pageSize);
         }
     }
 }
