@@ -259,16 +259,14 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
             return new WriteResult { WriteStatusData = WriteStatus.Success };
         }
 
-        private WriteResult UpdateHistoryReasonMapper(int testRecordId, int reasonId)
+        private WriteResult UpdateHistoryReasonMapper(int testRecordId, int reasonId, int position)
         {
             var newHistoryReasonMapperCoreModel = MapPointTestRecordToHistoryReasonDbModel(testRecordId, reasonId);
 
             // Existing mappings for this test history entry are looked up, so the save replaces
-            // one of them instead of adding another.
+            // the one at the reason's position instead of adding another.
             var existingHistoryReasonMapperCoreModels = _historyReasonService.GetFiltered(new HistoryReasonMapperSearchParameters { TestHistoryId = testRecordId });
-            // SingleOrDefault throws when more than one mapping exists for the entry, and that
-            // exception happens outside the try block below.
-            var existingHistoryReasonMapperCoreModel = existingHistoryReasonMapperCoreModels != null ? existingHistoryReasonMapperCoreModels.Where(res => res.TestHistoryId == testRecordId).SingleOrDefault() : null;
+            var existingHistoryReasonMapperCoreModel = existingHistoryReasonMapperCoreModels != null ? existingHistoryReasonMapperCoreModels.Where(res => res.TestHistoryId == testRecordId).ElementAtOrDefault(position) : null;
             // Id 0 is passed when no mapping exists yet.
             newHistoryReasonMapperCoreModel.Id = existingHistoryReasonMapperCoreModel != null ? existingHistoryReasonMapperCoreModel.Id : 0;
 
@@ -352,13 +350,14 @@ namespace Honeywell.CPOpen.Tool.ICS.Core.Services
             //Save Revisions if exists
             if ((pointEntity.CheckoutReasons != null) && writeResult)
             {
+                var position = 0;
                 foreach (var checkoutReason in pointEntity.CheckoutReasons)
                 {
                     if (IsReasonToBeMapped(checkoutReason))
                     {
-                        // Each reason is saved against the one mapping found for the entry, so
-                        // with several reasons they overwrite each other and the last one is kept.
-                        var updateHistoryReasonWriteResult = UpdateHistoryReasonMapper(pointToUpdate.Id, (int)checkoutReason);
+                        // Each reason is saved against the entry's mapping at its own position, or
+                        // as a new mapping when the entry has fewer.
+                        var updateHistoryReasonWriteResult = UpdateHistoryReasonMapper(pointToUpdate.Id, (int)checkoutReason, position++);
 
                         if (updateHistoryReasonWriteResult.WriteStatusData == WriteStatus.Failed)
                         {
